@@ -1,5 +1,5 @@
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using MPO_Editor.Model.Settings;
 using MPO_Editor.Model.StereoImages;
 using MPO_Editor.Model.IO;

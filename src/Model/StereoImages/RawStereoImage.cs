@@ -1,7 +1,4 @@
 using System.Threading.Tasks;
-using MPO_Editor.Model.Common;
-using MPO_Editor.Model.MPO;
-using MPO_Editor.Utilitys;
 
 namespace MPO_Editor.Model.StereoImages
 {

@@ -1,4 +1,4 @@
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using MPO_Editor.ViewModels.Browser;
 using MPO_Editor.ViewModels.Editor;
 using MPO_Editor.ViewModels.Home;

@@ -4,7 +4,6 @@ using XperiCode.JpegMetadata;
 using System.Windows;
 using System.Windows.Media.Media3D;
 using System.Windows.Input;
-using MPO_Editor.Models;
 using MPO_Editor.Views.Reference;
 using GalaSoft.MvvmLight.Command;
 

@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Input;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using MPO_Editor.Model.Content;
 using MPO_Editor.Model.IO;
 using MPO_Editor.Model.StereoImages;

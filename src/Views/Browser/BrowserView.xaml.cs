@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using MPO_Editor.Model.Browser;
 using MPO_Editor.Services.Loading;
 using MPO_Editor.Services.Paralax;

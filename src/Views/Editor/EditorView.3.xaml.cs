@@ -13,7 +13,6 @@ using MPO_Editor.ViewModels.Editor;
 using MPO_Editor.Utils.ViewSideUtils;
 using MPO_Editor.Model.Editor.Effects.SelectionEffects;
 using MPO_Editor.Model.Editor.Effects.FilterEffects;
-using MPO_Editor.Model.Editor.Effects.Enums;
 using MPO_Editor.Services.Effects.EffectsProvider;
 using MPO_Editor.Services.Effects.EffectsHistory;
 using MPO_Editor.Services.Settings;

@@ -7,7 +7,6 @@ using System.Windows.Shapes;
 using System.Windows.Threading;
 using MPO_Editor.ViewModels.Editor;
 using System.Windows.Interop;
-using MPO_Editor.Services.OpenSave;
 using MPO_Editor.Services.ServiceManager;
 using MPO_Editor.Services.StereoCursor;                     //for cursor changes
 using System.Runtime;

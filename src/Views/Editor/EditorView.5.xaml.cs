@@ -15,12 +15,9 @@ namespace MPO_Editor.Views.Editor
     using MPO_Editor.Model.Editor.Settings.ColorEffects.Brightness;
     using MPO_Editor.Services.Effects.EffectsHistory;
     using MPO_Editor.Services.Effects.EffectsProvider;
-    using MPO_Editor.Services.Effects.EffectsQueue;
     using MPO_Editor.Services.Settings;
     using MPO_Editor.Services.StereoCursor;
     using MPO_Editor.Utils.UserControls;
-    using MPO_Editor.Utils.UserControls.Animations.Loading_Animations;
-    using MPO_Editor.Utils.UserControls.InfoTabs;
     using MPO_Editor.ViewModels.Editor;
 
     using ServiceManager = MPO_Editor.Services.ServiceManager.ServiceManager;

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using MPO_Editor.Model.Editor.Effects.ColorEffects.RGBY;
 using MPO_Editor.Model.Editor.Effects.ColorEffects.RGBY.FlatChange;
 using MPO_Editor.Model.Editor.Effects.FilterEffects;
-using MPO_Editor.Model.Editor.Effects.Noise;
 using MPO_Editor.Model.Editor.Settings.ColorEffects.RGBY;
 using MPO_Editor.Services;
 using MPO_Editor.Services.Effects.EffectsHistory;
@@ -17,11 +16,6 @@ using MPO_Editor.Services.StereoCursor;
 using MPO_Editor.Utils;
 using MPO_Editor.Utils.UserControls;
 using MPO_Editor.Utils.ViewSideUtils;
-using MPO_Editor.ViewModel.Editor;
-using MPO_Editor.ViewModel.Editor.ColorEffects;
-using MPO_Editor.ViewModel.Editor.ColorEffects.RGBY;
-using MPO_Editor.ViewModel.Editor.EffectsHistory;
-using MPO_Editor.ViewModel.Main;
 
 namespace MPO_Editor.Views.Editor
 {

@@ -18,7 +18,7 @@ using MPO_Editor.Views.Settings;
 using MPO_Editor.Views.StereoImageCreator;
 using MPO_Editor.Views.Viewer;
 using MPO_Editor.Views.Welcome;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System;
 using System.Diagnostics;
 using System.IO;

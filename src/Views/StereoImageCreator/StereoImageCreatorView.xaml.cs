@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using MPO_Editor.Model.Browser;
 using MPO_Editor.Model.Editor.Effects.FilterEffects;
 using MPO_Editor.Model.StereoImages;

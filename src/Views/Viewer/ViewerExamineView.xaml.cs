@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using MPO_Editor.Interop.Interfaces;
 using MPO_Editor.Model.StereoImages;
 using MPO_Editor.Model.Settings;
 using MPO_Editor.Services.AutoHide;

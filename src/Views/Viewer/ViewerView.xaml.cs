@@ -10,7 +10,7 @@ using MPO_Editor.Services.ServiceManager;
 using MPO_Editor.Services.Settings;
 using MPO_Editor.Services.StereoCursor;
 using MPO_Editor.ViewModels.Viewer;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace MPO_Editor.Views.Viewer
 {

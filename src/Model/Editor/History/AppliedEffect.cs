@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Command;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using MPO_Editor.Model.Editor.Effects;
 using MPO_Editor.Model.Editor.Settings;
 using MPO_Editor.Model.StereoImages;

@@ -2,7 +2,6 @@ namespace MPO_Editor.ViewModels.Editor.Effects.ColorEffects
 {
     using Model;
     using Model.Editor.Effects.FilterEffects;
-    using Model.Editor.Effects.GenericEffects;
     using Utils.UserControls;
     using System;
 
