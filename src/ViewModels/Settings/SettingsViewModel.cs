@@ -127,6 +127,7 @@ namespace MPO_Editor.ViewModels.Settings
             // Persists only after all three groups have been replaced, so the stored content holds
             // a complete set.
             _settingsService.PernamentlySaveContent();
+            SettingsChanged = false;
         }
 
         /// <summary>
@@ -139,7 +140,6 @@ namespace MPO_Editor.ViewModels.Settings
                 if (_applySettingsCommand == null)
                 {
                     _applySettingsCommand = new RelayCommand(ApplyNewSettings);
-                    SettingsChanged = false;
                 }
 
                 return _applySettingsCommand;
@@ -156,7 +156,6 @@ namespace MPO_Editor.ViewModels.Settings
                 if (_saveToRegistryCommand == null)
                 {
                     _saveToRegistryCommand = new RelayCommand(SaveSettingsToRegistry);
-                    SettingsChanged = false;
                 }
                 return _saveToRegistryCommand;
             }
@@ -306,6 +305,7 @@ namespace MPO_Editor.ViewModels.Settings
             // Serializes the service's content, not the working copies, so it must come after the
             // three assignments above or the registry would get the previous values.
             RegistryManager.SaveAppSettings(_settingsService.SaveContentToString());
+            SettingsChanged = false;
         }
 
         private void LoadSettingsFromRegistry()
@@ -325,8 +325,8 @@ namespace MPO_Editor.ViewModels.Settings
         private void CancelSettings()
         {
             var messageResult = ServiceManager.Resolve<IAlerterService>()
-                .ShowAlert("Cancel changes",
-                    "If you proceed, all changed and unsaved settings will be discarded. Do you wish to continue?",
+                .ShowAlert("If you proceed, all changed and unsaved settings will be discarded. Do you wish to continue?",
+                    "Cancel changes",
                     MessageBoxButton.YesNo);
             // Any answer other than Yes leaves the working copies and the flag as they are.
             if (messageResult == MessageBoxResult.Yes)
@@ -342,8 +342,8 @@ namespace MPO_Editor.ViewModels.Settings
         private void ResetSettings()
         {
             var messageResult = ServiceManager.Resolve<IAlerterService>()
-             .ShowAlert("Restore default settings",
-                 "If you proceed, all changed and unsaved settings will be discarded and for all settings values the defaults are applied. Do you wish to continue?",
+             .ShowAlert("If you proceed, all changed and unsaved settings will be discarded and for all settings values the defaults are applied. Do you wish to continue?",
+                 "Restore default settings",
                  MessageBoxButton.YesNo);
             if (messageResult == MessageBoxResult.Yes)
             {

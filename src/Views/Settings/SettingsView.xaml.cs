@@ -85,8 +85,8 @@ namespace MPO_Editor.Views.Settings
             {
                 if (ServiceManager.Resolve<IAlerterService>()
                         .ShowAlert(
-                            "Выход из окна настроек.",
                             "Настройки были изменены.\r\nСохранить внесённые изменения?",
+                            "Выход из окна настроек.",
                             MessageBoxButton.YesNo,
                             true,
                             MessageBoxImage.Information) == MessageBoxResult.Yes)
