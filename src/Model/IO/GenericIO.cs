@@ -11,6 +11,7 @@ using System.Windows.Media.Imaging;
 using MPO_Editor.Model.Browser;
 using MPO_Editor.Model.IO.JPS;
 using MPO_Editor.Model.IO.MPO;
+using MPO_Editor.Model.Settings;
 using MPO_Editor.Model.StereoImages;
 using MPO_Editor.Services;
 using MPO_Editor.Services.Alerter;
@@ -192,6 +193,27 @@ namespace MPO_Editor.Model.IO
             return ret;
         }
 
+
+        /// <summary>
+        /// Returns the start offsets of the JPEG pictures held in the file: each SOI (FF D8) whose
+        /// next marker is APP0 or APP1 (FF E0 or FF E1). The SOI of an Exif thumbnail, which
+        /// another marker follows, is not counted.
+        /// </summary>
+        public static List<int> FindAllJpegTags(byte[] jpegImage)
+        {
+            var tagIndexes = new List<int>();
+            var soiTag = new byte[] { 0xFF, 0xD8, 0xFF };
+            var appTags = new byte[] { 0xE0, 0xE1 };
+
+            var index = GetJpegEof(jpegImage, soiTag, appTags, 0, jpegImage.Length - soiTag.Length);
+            while (index != -1)
+            {
+                tagIndexes.Add(index);
+                index = GetJpegEof(jpegImage, soiTag, appTags, index + 1, jpegImage.Length - soiTag.Length);
+            }
+
+            return tagIndexes;
+        }
 
         /// <summary>
         /// Returns the index where eofTag starts and is directly followed by a byte equal to tag[0]
@@ -421,18 +443,17 @@ namespace MPO_Editor.Model.IO
 
         public static bool FileIsStereoscopicImage(FileInfo file)
         {
-            // .jpg, .jpeg and .jps count by extension alone; an .mpo counts only when
-            // DisplayedItem.ItemContainsJustSingleJpeg is false for it.
+            // .jpg, .jpeg, .jps and .mpo count by extension alone. The side-by-side test of
+            // DisplayedItem.ItemContainsJustSingleJpeg does not apply to an .mpo, whose first
+            // picture is one eye only.
             var extension = file.Extension.ToLower();
             switch (extension)
             {
                 case ".jpg":
                 case ".jpeg":
                 case ".jps":
-                    return true;
-
                 case ".mpo":
-                    return !DisplayedItem.ItemContainsJustSingleJpeg(file.FullName);
+                    return true;
 
                 default:
                     return false;
@@ -471,6 +492,11 @@ namespace MPO_Editor.Model.IO
             return GetPositionOfCurrentImage(fullFilePath.Remove(fullFilePath.LastIndexOf("\\", StringComparison.Ordinal) + 1), fullFilePath.Remove(0, fullFilePath.LastIndexOf("\\", StringComparison.Ordinal) + 1));
         }
 
+        public static StereoImage GetNextPicture(string path, string currentName, bool makeSafeCopy)
+        {
+            return GetNextPicture(path, currentName, makeSafeCopy, 1);
+        }
+
         public static StereoImage GetNextPicture(string path, string currentName, bool makeSafeCopy, int position)
         {
             if (currentName.Contains("\\"))
@@ -503,9 +529,9 @@ namespace MPO_Editor.Model.IO
                         position--;
                     }
 
-                    // Skips .mpo and .jps files holding only one JPEG; reaching the end while
-                    // skipping returns null.
-                    while ((dirEnums.Current.Name.ToLower().Contains(".mpo") || dirEnums.Current.Name.ToLower().Contains(".jps")) &&
+                    // Skips .jpg, .jpeg and .jps files holding one picture rather than two side by
+                    // side; reaching the end while skipping returns null.
+                    while (!dirEnums.Current.Name.ToLower().EndsWith(".mpo") &&
                         DisplayedItem.ItemContainsJustSingleJpeg(dirEnums.Current.FullName))
                     {
                         if (!dirEnums.MoveNext())
@@ -567,7 +593,7 @@ namespace MPO_Editor.Model.IO
                 return null;
             }
 
-            while ((dirEnums.Current.Name.ToLower().Contains(".mpo") || dirEnums.Current.Name.ToLower().Contains(".jps")) && DisplayedItem.ItemContainsJustSingleJpeg(dirEnums.Current.FullName))
+            while (!dirEnums.Current.Name.ToLower().EndsWith(".mpo") && DisplayedItem.ItemContainsJustSingleJpeg(dirEnums.Current.FullName))
             {
                 if (!dirEnums.MoveNext())
                 {
@@ -624,8 +650,8 @@ namespace MPO_Editor.Model.IO
 
                 string theOtherImgName = imgName;
 
-                imgName = imgName + UserSettings.SettingsContainer.c_LeftImgPostfix;
-                theOtherImgName = theOtherImgName + UserSettings.SettingsContainer.c_RightImgPostfix;
+                imgName = imgName + UserSettings.SettingsContainer.c_LeftImgPostfix + ".jpg";
+                theOtherImgName = theOtherImgName + UserSettings.SettingsContainer.c_RightImgPostfix + ".jpg";
 
                 // FileMode.Create later truncates existing files, so the user is asked first; No
                 // returns false with nothing written.
@@ -813,7 +839,7 @@ namespace MPO_Editor.Model.IO
             }
             else if (imgName.ToLower().Contains(".jps"))
             {
-                return NormalizeImgName(imgName.Remove(imgName.Length - 5));
+                return NormalizeImgName(imgName.Remove(imgName.Length - 4));
             }
 
             return NormalizeImgName(imgName);
@@ -828,30 +854,30 @@ namespace MPO_Editor.Model.IO
         {
             if (imgName.ToLower().EndsWith(UserSettings.SettingsContainer.c_RightImgPostfix))
             {
-                if (imgName.Length > 5)
+                if (imgName.Length > 6)
                 {
-                    return imgName.Substring(0, imgName.Length - 5);
+                    return imgName.Substring(0, imgName.Length - 6);
                 }
             }
             if (imgName.ToLower().EndsWith(UserSettings.SettingsContainer.c_LeftImgPostfix))
             {
-                if (imgName.Length > 6)
-                {
-                    return imgName.Substring(0, imgName.Length - 6);
-                }
-            }
-            if (imgName.ToLower().EndsWith(UserSettings.SettingsContainer.c_RightImgPostfixLowerCase))
-            {
                 if (imgName.Length > 5)
                 {
                     return imgName.Substring(0, imgName.Length - 5);
                 }
             }
-            if (imgName.ToLower().EndsWith(UserSettings.SettingsContainer.c_LeftImgPostfixLowerCase))
+            if (imgName.ToLower().EndsWith(UserSettings.SettingsContainer.c_RightImgPostfixLowerCase))
             {
                 if (imgName.Length > 6)
                 {
                     return imgName.Substring(0, imgName.Length - 6);
+                }
+            }
+            if (imgName.ToLower().EndsWith(UserSettings.SettingsContainer.c_LeftImgPostfixLowerCase))
+            {
+                if (imgName.Length > 5)
+                {
+                    return imgName.Substring(0, imgName.Length - 5);
                 }
             }
 
@@ -864,9 +890,9 @@ namespace MPO_Editor.Model.IO
             }
             if (imgName.ToLower().EndsWith(".jps"))
             {
-                if (imgName.Length > 5)
+                if (imgName.Length > 4)
                 {
-                    return imgName.Substring(0, imgName.Length - 5);
+                    return imgName.Substring(0, imgName.Length - 4);
                 }
             }
 

@@ -241,6 +241,29 @@ namespace MPO_Editor.Model.IO
             return thumbnailWrapper != null ? ThumbnailIsAlreadyStored(thumbnailWrapper.FileName, thumbnailWrapper.IsLeftOne) : false;
         }
 
+        // True when the index of said eye holds an entry with exactly this file name
+        public bool ThumbnailIsAlreadyStored(string fileName, bool leftOne)
+        {
+            if (!isDBInitialialized)
+                return false;
+
+            var cachedValue = new byte[GetCachedLengthFromBeginingOfHeader(leftOne) - DBSizeInfoLength];
+            try
+            {
+                using (var fs = new FileStream(leftOne ? LeftThumbnailFilePath : RightThumbnailFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                {
+                    fs.Seek(DBSizeInfoLength, SeekOrigin.Begin);
+                    var read = fs.Read(cachedValue, 0, cachedValue.Length);
+                }
+            }
+            catch (IOException)
+            {
+                return false;
+            }
+
+            return Encoding.UTF8.GetString(cachedValue).Split(';').Any(entry => entry.StartsWith(fileName + ":", StringComparison.Ordinal));
+        }
+
         public bool RemoveThumbnail(ThumbnailWrapper wrapper)
         {
             return wrapper != null? RemoveThumbnail(wrapper.FileName) : false;
@@ -284,9 +307,8 @@ namespace MPO_Editor.Model.IO
                 var str = Encoding.UTF8.GetString(cachedValue);
                 var parsedResults = str.Split(';');
 
-                // This is a substring match, and the first hit wins. A name contained in another
-                // name, or in its image info, can select the wrong entry.
-                var desiredString = parsedResults.FirstOrDefault(c => c.Contains(fileName));
+                // The entry whose name, before its first ':', is exactly fileName.
+                var desiredString = parsedResults.FirstOrDefault(c => c.StartsWith(fileName + ":", StringComparison.Ordinal));
                 if (desiredString != null)                                                                                      // We have valid result
                 {
                     // Should contain next result

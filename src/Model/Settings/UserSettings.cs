@@ -42,5 +42,17 @@ namespace MPO_Editor.Model.Settings
             get { return advancedSettings; }
             set { advancedSettings = value; }
         }
+
+        /// <summary>
+        /// Fixed values of the settings: the postfixes that name the left and right picture of a
+        /// pair saved as two JPEG files (pic_left.jpg and pic_right.jpg).
+        /// </summary>
+        public static class SettingsContainer
+        {
+            public const string c_LeftImgPostfix = "_left";
+            public const string c_RightImgPostfix = "_right";
+            public const string c_LeftImgPostfixLowerCase = "_left";
+            public const string c_RightImgPostfixLowerCase = "_right";
+        }
     }
 }

@@ -1,6 +1,5 @@
 using GalaSoft.MvvmLight.CommandWpf;
 using System;
-using XperiCode.JpegMetadata;
 using System.Windows;
 using System.Windows.Media.Media3D;
 using System.Windows.Input;

@@ -175,6 +175,51 @@ namespace MPO_Editor.Model.IO.JPS
         }
 
         /// <summary>
+        /// Writes the APP3 marker, the segment length 18 (this length field, the identifier, the
+        /// 6 bytes of WriteMPOEmbeddedTIFF and the 2 of WritePictureInfoTag) and the JPS
+        /// identifier "_JPSJPS_".
+        /// </summary>
+        private void WriteAPP3Header(MemoryStream j)
+        {
+            this.WriteAPP3Header(j, 18);
+        }
+
+        private void WriteAPP3Header(MemoryStream j, int segmentLength)
+        {
+            j.Write(this._jpsRepresentation.APP3, 0, 2);
+            j.Write(new byte[2] { (byte)(segmentLength >> 8), (byte)segmentLength }, 0, 2);
+            j.Write(System.Text.Encoding.ASCII.GetBytes("_JPSJPS_"), 0, 8);
+        }
+
+        /// <summary>
+        /// Opens the single-image layout's APP3 segment. Its length is 26: this length field, the
+        /// identifier, the descriptor block length, the 4-byte descriptor, and the 10 bytes of
+        /// WriteSingleImageAlignmentInformation.
+        /// </summary>
+        private void WriteSingleImage2DTag(MemoryStream j)
+        {
+            this.WriteAPP3Header(j, 26);
+        }
+
+        /// <summary>
+        /// Writes the descriptor block length 12: the 4-byte descriptor and the 8 bytes of
+        /// alignment information after it. The 2 bytes that end the segment are the comment
+        /// block length 0.
+        /// </summary>
+        private void WriteSingleImageLayoutTag(MemoryStream j)
+        {
+            j.Write(new byte[2] { 0, 12 }, 0, 2);
+        }
+
+        /// <summary>
+        /// Writes the same 4-byte stereo descriptor as the JPS layout: 00, 00, 02, 01.
+        /// </summary>
+        private void WriteSingleImageInfoTag(MemoryStream j)
+        {
+            j.Write(new byte[4] { 0, 0, 2, 1 }, 0, 4);
+        }
+
+        /// <summary>
         /// Writes six fixed bytes: 00 04, 00, 00, 02, 01.
         /// </summary>
         private void WriteMPOEmbeddedTIFF(MemoryStream j)
@@ -319,8 +364,14 @@ namespace MPO_Editor.Model.IO.JPS
 
             encoder.Save(memStreamImgData);
 
-            //Write the Image Header
-            int soiOffset = this.GetSOIOffset(memStreamImgData);
+            //Write the Image Header: the SOI and the APP0 segment after it, so that the APP3
+            //segment written between header and data follows them inside the JPEG
+            int soiOffset = this.GetSOIOffset(memStreamImgData) + 2;
+            byte[] encoded = memStreamImgData.GetBuffer();
+            if (encoded[soiOffset] == 0xFF && encoded[soiOffset + 1] == 0xE0)
+            {
+                soiOffset += 2 + (encoded[soiOffset + 2] << 8 | encoded[soiOffset + 3]);
+            }
 
             byte[] app0Segment = new byte[soiOffset];
             memStreamImgData.Seek(0, SeekOrigin.Begin);

@@ -164,19 +164,24 @@ namespace MPO_Editor.Model.IO.MPO
         private void CreateImageDataSegments(string tempFilename, bool leftImage)
         {
             MemoryStream memoryStream;
+            byte[] buffer;
             using (var fileStream = new FileStream(tempFilename, FileMode.Open, FileAccess.Read))
             {
-                var buffer = new byte[fileStream.Length];
+                buffer = new byte[fileStream.Length];
                 var result = fileStream.Read(buffer, 0, (int)fileStream.Length);
                 memoryStream = new MemoryStream(buffer);
             }
-            // The search starts at 2 to skip the file's own leading FFD8. offsetToSOI is the next
-            // FFD8 after that, and offsetToSOS is the FFD8 after that one.
-            var offsetToSOI = GetOffsetOfNextMarker(memoryStream, "FFD8", 2);
-            var offsetToSOS = GetOffsetOfNextMarker(memoryStream, "FFD8", offsetToSOI + 2);
-            // The first FFE1 at or after offsetToSOS; everything from there to the end becomes
-            // imageData.
-            var offsetToFollowingAppMarker = GetOffsetOfNextMarker(memoryStream, "FFE1", offsetToSOS);
+            // The APPn segments that follow the file's own leading FFD8 start at offsetToSOI and
+            // end at offsetToSOS, the first marker that is no APPn (FFE0 to FFEF) marker; each
+            // segment's big-endian length after its marker counts itself but not the marker.
+            // Everything from there to the end becomes imageData.
+            var offsetToSOI = 2;
+            var offsetToSOS = offsetToSOI;
+            while (buffer[offsetToSOS] == 0xFF && (buffer[offsetToSOS + 1] & 0xF0) == 0xE0)
+            {
+                offsetToSOS += 2 + (buffer[offsetToSOS + 2] << 8 | buffer[offsetToSOS + 3]);
+            }
+            var offsetToFollowingAppMarker = offsetToSOS;
 
             // Holds the file's first two bytes, then the bytes from offsetToSOI up to offsetToSOS.
             // Example: offsets 20 and 5000 give 2 + 4980 = 4982 bytes.
@@ -269,6 +274,111 @@ namespace MPO_Editor.Model.IO.MPO
             _multiplePictureObject.FirstImageAPP2Segment = memoryStream.ToArray();
 
             memoryStream.Close();
+        }
+
+        /// <summary>
+        /// Writes the APP2 marker, the segment length, the MP format identifier "MPF\0" and the
+        /// little-endian TIFF header (II*\0, first IFD at offset 8). Offsets inside the MP
+        /// extension count from the endian field, 8 bytes after the marker. The first picture's
+        /// segment is 192 bytes: these 16, the MP index IFD (42), two MP entries (32), the
+        /// attribute IFD (54) and its values (48), so its length field holds 190.
+        /// </summary>
+        private static void WriteMPFormatIdentifier(MemoryStream memoryStream)
+        {
+            WriteMPFormatIdentifier(memoryStream, 190);
+        }
+
+        private static void WriteMPFormatIdentifier(MemoryStream memoryStream, int segmentLength)
+        {
+            memoryStream.Write(new byte[] { 0XFF, 0XE2, (byte)(segmentLength >> 8), (byte)segmentLength }, 0, 4);
+            memoryStream.Write(new byte[] { 0X4D, 0X50, 0X46, 0X00 }, 0, 4);
+            memoryStream.Write(new byte[] { 0X49, 0X49, 0X2A, 0X00, 0X08, 0X00, 0X00, 0X00 }, 0, 8);
+        }
+
+        /// <summary>
+        /// Writes the MP index IFD: three entries, MP format version "0100" (B000), number of
+        /// images 2 (B001) and the MP entry list of 32 bytes at offset 50 (B002), then the offset
+        /// of the next IFD, the attribute IFD, at 82. 42 bytes in all.
+        /// </summary>
+        private static void WriteMPIndexIFD(MemoryStream memoryStream)
+        {
+            memoryStream.Write(new byte[] { 0X03, 0X00 }, 0, 2);
+            WriteMPFormatVersion(memoryStream);
+            WriteIfdEntry(memoryStream, 0X01, 0XB0, MultiplePictureObject.LONG, 0X02);
+
+            memoryStream.Write(new byte[] { 0X02, 0XB0 }, 0, 2);
+            memoryStream.Write(MultiplePictureObject.UNDEFINED, 0, 2);
+            memoryStream.Write(new byte[] { 0X20, 0X00, 0X00, 0X00, 50, 0X00, 0X00, 0X00 }, 0, 8);
+
+            memoryStream.Write(new byte[] { 82, 0X00, 0X00, 0X00 }, 0, 4);
+        }
+
+        /// <summary>
+        /// Writes the 12-byte MP format version entry (B000, UNDEFINED, count 4, "0100").
+        /// </summary>
+        private static void WriteMPFormatVersion(MemoryStream memoryStream)
+        {
+            memoryStream.Write(new byte[] { 0X00, 0XB0 }, 0, 2);
+            memoryStream.Write(MultiplePictureObject.UNDEFINED, 0, 2);
+            memoryStream.Write(new byte[] { 0X04, 0X00, 0X00, 0X00, 0X30, 0X31, 0X30, 0X30 }, 0, 8);
+        }
+
+        /// <summary>
+        /// Writes the first picture's MP entry: the representative, disparity image attribute
+        /// 0x20020002, its size from its own SOI to its EOI (APP1 segment, the 192-byte MP
+        /// extension and the data), offset 0 as the first picture, and no dependent images.
+        /// </summary>
+        private void WriteFirstMPEntry(MemoryStream memoryStream)
+        {
+            memoryStream.Write(new byte[] { 0X02, 0X00, 0X02, 0X20 }, 0, 4);
+            var sizeFirstImage = _multiplePictureObject.FirstImageAPP1Segment.Length + 192 + _multiplePictureObject.FirstImageDataSegment.Length;
+            memoryStream.Write(BitConverter.GetBytes(sizeFirstImage), 0, 4);
+            memoryStream.Write(new byte[8], 0, 8);
+        }
+
+        /// <summary>
+        /// Returns the file offset where the second picture starts: after the first picture's APP1
+        /// segment, its whole MP extension (what the stream holds so far, the second entry of 16
+        /// bytes, the attribute IFD of 54 and its values of 48), its data, and the 24 bytes that
+        /// EncodeMultiplePictureObject leaves between the pictures.
+        /// </summary>
+        private int GetOffsetAttributeIfd(MemoryStream memoryStream)
+        {
+            return _multiplePictureObject.FirstImageAPP1Segment.Length + (int)memoryStream.Length + 16 + 54 + 48 +
+                   _multiplePictureObject.FirstImageDataSegment.Length + 24;
+        }
+
+        /// <summary>
+        /// The second picture's MP extension is 128 bytes: the 16-byte identifier, the attribute
+        /// IFD (66) and its values (46). Its length field holds 126.
+        /// </summary>
+        private static void WriteMPFormatIdentifier2(MemoryStream memoryStream)
+        {
+            WriteMPFormatIdentifier(memoryStream, 126);
+        }
+
+        /// <summary>
+        /// Starts the second picture's attribute IFD, which holds five entries, with the MP format
+        /// version entry that the picture needs because it has no MP index IFD.
+        /// </summary>
+        private static void WriteMPIndexIFD2(MemoryStream memoryStream)
+        {
+            memoryStream.Write(new byte[] { 0X05, 0X00 }, 0, 2);
+            WriteMPFormatVersion(memoryStream);
+        }
+
+        /// <summary>
+        /// Writes the rest of the second picture's attribute IFD: MP individual number 2, base
+        /// viewpoint number 1, convergence angle at offset 74 and baseline length at 82 (right
+        /// after the 66-byte IFD, in WriteMPAttributeValues2), then no next IFD.
+        /// </summary>
+        private static void WriteMPEntry2(MemoryStream memoryStream)
+        {
+            WriteIfdEntry(memoryStream, 0X01, 0XB1, MultiplePictureObject.LONG, 0X02);
+            WriteIfdEntry(memoryStream, 0X04, 0XB2, MultiplePictureObject.LONG, 0X01);
+            WriteIfdEntry(memoryStream, 0X05, 0XB2, MultiplePictureObject.SRATIONAL, 74);
+            WriteIfdEntry(memoryStream, 0X06, 0XB2, MultiplePictureObject.RATIONAL, 82);
+            memoryStream.Write(new byte[4], 0, 4);
         }
 
         private static void WriteMPAttributeIfd(MemoryStream memoryStream)

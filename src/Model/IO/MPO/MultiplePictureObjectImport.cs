@@ -42,8 +42,9 @@ namespace MPO_Editor.Model.IO.MPO
             EnsureRange(file, offsetOfAttributeIFD, 4);
             var valueImage1 = GetLengthOfFirstJpeg(file, offsetOfAttributeIFD);
             // JPEG segment lengths are big-endian, and bytes +2 and +3 follow the two-byte marker
-            // at offsetOfAttributeIFD.
-            var segmentLength = file[offsetOfAttributeIFD + 2] << 8 | file[offsetOfAttributeIFD + 3];
+            // at offsetOfAttributeIFD. The length leaves the marker out, so the segment ends 2 bytes
+            // further on.
+            var segmentLength = 2 + (file[offsetOfAttributeIFD + 2] << 8 | file[offsetOfAttributeIFD + 3]);
             // The cast to long stops offset plus length from overflowing int. A negative length
             // read from the header is rejected here as well.
             EnsureRange(file, (long)offsetOfAttributeIFD + segmentLength, valueImage1);
@@ -59,7 +60,7 @@ namespace MPO_Editor.Model.IO.MPO
 
             offsetOfAttributeIFD = GetOffsetOfAttributeIFD(file, offsetOfSecondImage);
             EnsureRange(file, offsetOfAttributeIFD, 4);
-            segmentLength = file[offsetOfAttributeIFD + 2] << 8 | file[offsetOfAttributeIFD + 3];
+            segmentLength = 2 + (file[offsetOfAttributeIFD + 2] << 8 | file[offsetOfAttributeIFD + 3]);
             // Covers everything after the second picture's segment up to the end of the file.
             var remaining = file.Length - offsetOfAttributeIFD - segmentLength;
             EnsureRange(file, (long)offsetOfAttributeIFD + segmentLength, remaining);
@@ -83,6 +84,25 @@ namespace MPO_Editor.Model.IO.MPO
         {
             if (offset < 0 || count < 0 || offset + count > file.Length)
                 throw new InvalidOperationException("The MPO file is corrupt, a segment lies outside the file");
+        }
+
+        /// <summary>
+        /// Returns the offset of the first APP2 marker (FF E2) at or after startIndex whose segment
+        /// carries the MP format identifier "MPF\0". The two bytes after the marker hold the
+        /// segment length.
+        /// </summary>
+        private static int GetOffsetOfAttributeIFD(byte[] file, int startIndex)
+        {
+            for (var i = startIndex; i + 8 <= file.Length; i++)
+            {
+                if (file[i] == 0xFF && file[i + 1] == 0xE2 &&
+                    file[i + 4] == 'M' && file[i + 5] == 'P' && file[i + 6] == 'F' && file[i + 7] == 0)
+                {
+                    return i;
+                }
+            }
+
+            throw new InvalidOperationException("The MPO file is corrupt, no MP extension (APP2 MPF segment) was found");
         }
 
         private byte[] GetFileAsByteArray()
