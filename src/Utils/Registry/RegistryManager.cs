@@ -191,6 +191,19 @@ namespace MPO_Editor.Utils.Registry
             => DeleteFromRegistry(REGISTRY_APP_CONFIG_KEY);
 
         /// <summary>
+        /// Reads the trial record (';'-separated, field 1 is the expiry); null when none is stored.
+        /// ClearAllStoredRegistryRecords leaves this record in place.
+        /// </summary>
+        public static string ReadHandlerResult()
+            => ReadFromRegistry(REGISTRY_APP_VERSION_CFG_KEY);
+
+        /// <summary>
+        /// Writes the trial record.
+        /// </summary>
+        public static void NotifyMessage(string message)
+            => SaveToRegistry(REGISTRY_APP_VERSION_CFG_KEY, message);
+
+        /// <summary>
         /// Метод, записывающий служебные записи в реестр
         /// </summary>
         public static void PerformObfuscations()

@@ -162,7 +162,7 @@ namespace MPO_Editor.Views.Home
                     var difference = readTime - currentTime;
                     var daysUsed = (int)difference.Days;
                     ServiceManager.Resolve<IAlerterService>()
-                        .ShowAlert($"MPO Editor free trial ended {daysUsed} days ago!", "MPO Editor", 
+                        .ShowAlert($"MPO Editor free trial ends in {daysUsed} days!", "MPO Editor", 
                         MessageBoxButton.OK, false, MessageBoxImage.None);
                 }
                 else
