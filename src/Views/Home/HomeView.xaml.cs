@@ -295,7 +295,8 @@ namespace MPO_Editor.Views.Home
                 .ShowAlert("Open a web browser?", "MPO Editor", MessageBoxButton.OKCancel,
                true, MessageBoxImage.None) == MessageBoxResult.OK)
             {
-                Process.Start("http://www.stereo-viewer.example");
+                // The shell opens the address in the default browser; without it Process.Start throws.
+                Process.Start(new ProcessStartInfo("http://www.stereo-viewer.example") { UseShellExecute = true });
             }
 
             Focus();
