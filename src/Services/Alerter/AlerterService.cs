@@ -57,6 +57,14 @@ namespace MPO_Editor.Services.Alerter
             }
         }
 
+        /// <summary>
+        /// The same Alerter window: it has no icon of its own for the image, only the info icon.
+        /// </summary>
+        public MessageBoxResult ShowAlert(string message, string caption, MessageBoxButton buttons, bool useInfoIcon, MessageBoxImage image)
+        {
+            return ShowAlert(message, caption, buttons, useInfoIcon, (StereoImage)null);
+        }
+
         public MessageBoxResult ShowSaveAlert(StereoImage imgToSave, string message, string caption="")
         {
             CancelSelected = false;

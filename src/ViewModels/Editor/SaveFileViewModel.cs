@@ -523,7 +523,7 @@ namespace MPO_Editor.ViewModels.Editor
 
                     // Shows only the part after the last backslash, e.g. "pic.mpo", or
                     // "pic_left.jpg & _right.jpg" for a pair.
-                    ServiceManager.Resolve<INotificationService>().ShowNotification(NotifierSource.EditorFileDialog, String.Format("{0} successfully saved.", previousPath.Split('\\').Last()));
+                    ServiceManager.Resolve<INotificationService>().ShowNotification(NotifierSource.EDITOR, String.Format("{0} successfully saved.", previousPath.Split('\\').Last()));
                     // Closes only on success. A failed save leaves the dialog open with no
                     // notification from here.
                     OnClosingView();

@@ -734,7 +734,7 @@ namespace MPO_Editor.ViewModels.StereoImageCreator
 					if (res)
 					{
 						INotificationService notifier = ServiceManager.Resolve<INotificationService>();
-						notifier.ShowNotification(NotifierSource.StereoImageCreator, 
+						notifier.ShowNotification(NotifierSource.STEREO_IMAGE_CREATOR, 
 							finalName.Split('\\').Last() + Strings.StereoImageCreatorViewModel_logSave_notificationText);
 					}
 				}));
