@@ -178,6 +178,9 @@ namespace MPO_Editor.ViewModels.Home
                 else
                 {
                     this._contentService.RemoveFavoriteFolder(folders[favi]);
+                    // The removal raised ContentUpdated, whose handler has already rebuilt the whole
+                    // list; going on here would add the remaining folders a second time.
+                    return;
                 }
             }
             // The last entry is added with the true flag whenever it is non-empty, without a
