@@ -101,7 +101,7 @@ namespace MPO_Editor.Model.Editor.Effects.ColorEffects
             Parallel.Invoke(
                 () => { temp1 = ComputeRows(imageData, 0, imageData.NumberOfRows / 4, instance, baseProgress, portion, func, precomputedValues, true); },
                 () => { temp2 = ComputeRows(imageData, imageData.NumberOfRows / 4, imageData.NumberOfRows / 2, instance, baseProgress, portion, func, precomputedValues); },
-                () => { temp3 = ComputeRows(imageData, imageData.NumberOfRows / 2, 3 * imageData.NumberOfRows / 4, instance, baseProgress, portion, func, precomputedValues, true); },
+                () => { temp3 = ComputeRows(imageData, imageData.NumberOfRows / 2, 3 * imageData.NumberOfRows / 4, instance, baseProgress, portion, func, precomputedValues); },
                 () => { temp4 = ComputeRows(imageData, 3 * imageData.NumberOfRows / 4, imageData.NumberOfRows, instance, baseProgress, portion, func, precomputedValues); });
 
             //combine differend parts

@@ -66,10 +66,10 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
             byte[] returnData = new byte[adjustedData.Length];
             for (int i = 0; i < adjustedData.Length; i++)
             {
-                // Filtered values can leave 0..255, so they are clamped before the cast, and the
-                // cast truncates (254.9 becomes 254). originalData must be at least as long as
-                // adjustedData.
-                returnData[i] = (byte)Math.Min(255, Math.Max(0, (float)adjustedData[i] * strength + (float)originalData[i] * reverseStrength));
+                // Filtered values can leave 0..255, so they are clamped, and then rounded, so float
+                // noise doesn't cost a level (254.9 becomes 255). originalData must be at least as
+                // long as adjustedData.
+                returnData[i] = (byte)Math.Round(Math.Min(255, Math.Max(0, (float)adjustedData[i] * strength + (float)originalData[i] * reverseStrength)));
             }
 
             return returnData;
@@ -117,9 +117,9 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
 
             for (int i = 0; i < firstArray.Length; i++)
             {
-                // Float division never throws: a zero divisor yields infinity, or NaN when the
-                // dividend is also zero.
-                tempArray[i] = firstArray[i] / secondArray[i];
+                // A zero divisor (a flat patch) gives 0, not infinity or NaN, which would turn the
+                // pixel black.
+                tempArray[i] = secondArray[i] == 0 ? 0 : firstArray[i] / secondArray[i];
             }
 
             return tempArray;

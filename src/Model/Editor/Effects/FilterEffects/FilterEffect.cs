@@ -220,42 +220,44 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
             // Each band result keeps pixels at their full-image offsets, so the source offset
             // equals the destination offset. Each task writes only its own channel array, so the
             // three tasks share no output.
+            // Band k starts at row k * NumberOfRows / 8, so the bands are copied back by whole rows.
+            int Offset(int band) => band * image.NumberOfRows / 8 * (image.Stride / 4);
             Parallel.Invoke(
                 () =>
                 {
-                    Array.Copy(fifteenth.Red, result0, result0.Length / 8);
-                    Array.Copy(twelfth.Red, result0.Length / 8, result0, result0.Length / 8, result0.Length / 8);
-                    Array.Copy(thirteenth.Red, result0.Length / 4, result0, result0.Length / 4, result0.Length / 8);
-                    Array.Copy(tenth.Red, 3 * result0.Length / 8, result0, 3 * result0.Length / 8, result0.Length / 8);
-                    Array.Copy(eleventh.Red, result0.Length / 2, result0, result0.Length / 2, result0.Length / 8);
-                    Array.Copy(eighth.Red, 5 * result0.Length / 8, result0, 5 * result0.Length / 8, result0.Length / 8);
-                    Array.Copy(fourteenth.Red, 3 * result0.Length / 4, result0, 3 * result0.Length / 4, result0.Length / 8);
-                    Array.Copy(ninth.Red, 7 * result0.Length / 8, result0, 7 * result0.Length / 8, result0.Length / 8);
+                    Array.Copy(fifteenth.Red, result0, Offset(1));
+                    Array.Copy(twelfth.Red, Offset(1), result0, Offset(1), Offset(2) - Offset(1));
+                    Array.Copy(thirteenth.Red, Offset(2), result0, Offset(2), Offset(3) - Offset(2));
+                    Array.Copy(tenth.Red, Offset(3), result0, Offset(3), Offset(4) - Offset(3));
+                    Array.Copy(eleventh.Red, Offset(4), result0, Offset(4), Offset(5) - Offset(4));
+                    Array.Copy(eighth.Red, Offset(5), result0, Offset(5), Offset(6) - Offset(5));
+                    Array.Copy(fourteenth.Red, Offset(6), result0, Offset(6), Offset(7) - Offset(6));
+                    Array.Copy(ninth.Red, Offset(7), result0, Offset(7), Offset(8) - Offset(7));
 
 
                 },
                 () =>
                 {
-                    Array.Copy(fifteenth.Green, result1, result1.Length / 8);
-                    Array.Copy(twelfth.Green, result1.Length / 8, result1, result1.Length / 8, result1.Length / 8);
-                    Array.Copy(thirteenth.Green, result1.Length / 4, result1, result1.Length / 4, result1.Length / 8);
-                    Array.Copy(tenth.Green, 3 * result1.Length / 8, result1, 3 * result1.Length / 8, result1.Length / 8);
-                    Array.Copy(eleventh.Green, result1.Length / 2, result1, result1.Length / 2, result1.Length / 8);
-                    Array.Copy(eighth.Green, 5 * result1.Length / 8, result1, 5 * result1.Length / 8, result1.Length / 8);
-                    Array.Copy(fourteenth.Green, 3 * result1.Length / 4, result1, 3 * result1.Length / 4, result1.Length / 8);
-                    Array.Copy(ninth.Green, 7 * result1.Length / 8, result1, 7 * result1.Length / 8, result1.Length / 8);
+                    Array.Copy(fifteenth.Green, result1, Offset(1));
+                    Array.Copy(twelfth.Green, Offset(1), result1, Offset(1), Offset(2) - Offset(1));
+                    Array.Copy(thirteenth.Green, Offset(2), result1, Offset(2), Offset(3) - Offset(2));
+                    Array.Copy(tenth.Green, Offset(3), result1, Offset(3), Offset(4) - Offset(3));
+                    Array.Copy(eleventh.Green, Offset(4), result1, Offset(4), Offset(5) - Offset(4));
+                    Array.Copy(eighth.Green, Offset(5), result1, Offset(5), Offset(6) - Offset(5));
+                    Array.Copy(fourteenth.Green, Offset(6), result1, Offset(6), Offset(7) - Offset(6));
+                    Array.Copy(ninth.Green, Offset(7), result1, Offset(7), Offset(8) - Offset(7));
 
                 },
                 () =>
                 {
-                    Array.Copy(fifteenth.Blue, result2, result2.Length / 8);
-                    Array.Copy(twelfth.Blue, result2.Length / 8, result2, result2.Length / 8, result2.Length / 8);
-                    Array.Copy(thirteenth.Blue, result2.Length / 4, result2, result2.Length / 4, result2.Length / 8);
-                    Array.Copy(tenth.Blue, 3 * result2.Length / 8, result2, 3 * result2.Length / 8, result2.Length / 8);
-                    Array.Copy(eleventh.Blue, result2.Length / 2, result2, result2.Length / 2, result2.Length / 8);
-                    Array.Copy(eighth.Blue, 5 * result2.Length / 8, result2, 5 * result2.Length / 8, result2.Length / 8);
-                    Array.Copy(fourteenth.Blue, 3 * result2.Length / 4, result2, 3 * result2.Length / 4, result2.Length / 8);
-                    Array.Copy(ninth.Blue, 7 * result2.Length / 8, result2, 7 * result2.Length / 8, result2.Length / 8);
+                    Array.Copy(fifteenth.Blue, result2, Offset(1));
+                    Array.Copy(twelfth.Blue, Offset(1), result2, Offset(1), Offset(2) - Offset(1));
+                    Array.Copy(thirteenth.Blue, Offset(2), result2, Offset(2), Offset(3) - Offset(2));
+                    Array.Copy(tenth.Blue, Offset(3), result2, Offset(3), Offset(4) - Offset(3));
+                    Array.Copy(eleventh.Blue, Offset(4), result2, Offset(4), Offset(5) - Offset(4));
+                    Array.Copy(eighth.Blue, Offset(5), result2, Offset(5), Offset(6) - Offset(5));
+                    Array.Copy(fourteenth.Blue, Offset(6), result2, Offset(6), Offset(7) - Offset(6));
+                    Array.Copy(ninth.Blue, Offset(7), result2, Offset(7), Offset(8) - Offset(7));
                 });
 
             // The stitched channels are wrapped with the source image's pixel size and dimensions.
@@ -318,28 +320,30 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
 
             // The offsets match on both sides because each band result is laid out like the full
             // image. There is one task per output channel array.
+            // Band k starts at row k * NumberOfRows / 4, so the bands are copied back by whole rows.
+            int Offset(int band) => band * image.NumberOfRows / 4 * (image.Stride / 4);
             Parallel.Invoke(
                 () =>
                 {
-                    Array.Copy(fifth.Red, result0, result0.Length / 4);
-                    Array.Copy(fourth.Red, result0.Length / 4, result0, result0.Length / 4, result0.Length / 4);
-                    Array.Copy(sixth.Red, result0.Length / 2, result0, result0.Length / 2, result0.Length / 4);
-                    Array.Copy(third.Red, 3 * result0.Length / 4, result0, 3 * result0.Length / 4, result0.Length / 4);
+                    Array.Copy(fifth.Red, result0, Offset(1));
+                    Array.Copy(fourth.Red, Offset(1), result0, Offset(1), Offset(2) - Offset(1));
+                    Array.Copy(sixth.Red, Offset(2), result0, Offset(2), Offset(3) - Offset(2));
+                    Array.Copy(third.Red, Offset(3), result0, Offset(3), Offset(4) - Offset(3));
                 },
                 () =>
                 {
-                    Array.Copy(fifth.Green, result1, result1.Length / 4);
-                    Array.Copy(fourth.Green, result1.Length / 4, result1, result1.Length / 4, result1.Length / 4);
-                    Array.Copy(sixth.Green, result1.Length / 2, result1, result1.Length / 2, result1.Length / 4);
-                    Array.Copy(third.Green, 3 * result1.Length / 4, result1, 3 * result1.Length / 4, result1.Length / 4);
+                    Array.Copy(fifth.Green, result1, Offset(1));
+                    Array.Copy(fourth.Green, Offset(1), result1, Offset(1), Offset(2) - Offset(1));
+                    Array.Copy(sixth.Green, Offset(2), result1, Offset(2), Offset(3) - Offset(2));
+                    Array.Copy(third.Green, Offset(3), result1, Offset(3), Offset(4) - Offset(3));
 
                 },
                 () =>
                 {
-                    Array.Copy(fifth.Blue, result2, result2.Length / 4);
-                    Array.Copy(fourth.Blue, result2.Length / 4, result2, result2.Length / 4, result2.Length / 4);
-                    Array.Copy(sixth.Blue, result2.Length / 2, result2, result2.Length / 2, result2.Length / 4);
-                    Array.Copy(third.Blue, 3 * result2.Length / 4, result2, 3 * result2.Length / 4, result2.Length / 4);
+                    Array.Copy(fifth.Blue, result2, Offset(1));
+                    Array.Copy(fourth.Blue, Offset(1), result2, Offset(1), Offset(2) - Offset(1));
+                    Array.Copy(sixth.Blue, Offset(2), result2, Offset(2), Offset(3) - Offset(2));
+                    Array.Copy(third.Blue, Offset(3), result2, Offset(3), Offset(4) - Offset(3));
                 });
 
             return new RawImageData(image.BytesPerPixel, image.NumberOfRows, image.NumberOfColums, result0, result1,
@@ -388,22 +392,24 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
 
             // Source and destination offsets are equal because each half result is laid out like
             // the full image.
+            // Band k starts at row k * NumberOfRows / 2, so the bands are copied back by whole rows.
+            int Offset(int band) => band * image.NumberOfRows / 2 * (image.Stride / 4);
             Parallel.Invoke(
                 () =>
                 {
-                    Array.Copy(two.Red, result0, result0.Length / 2);
-                    Array.Copy(one.Red, result0.Length / 2, result0, result0.Length / 2, result0.Length / 2);
+                    Array.Copy(two.Red, result0, Offset(1));
+                    Array.Copy(one.Red, Offset(1), result0, Offset(1), Offset(2) - Offset(1));
                 },
                 () =>
                 {
-                    Array.Copy(two.Green, result1, result1.Length / 2);
-                    Array.Copy(one.Green, result1.Length / 2, result1, result1.Length / 2, result1.Length / 2);
+                    Array.Copy(two.Green, result1, Offset(1));
+                    Array.Copy(one.Green, Offset(1), result1, Offset(1), Offset(2) - Offset(1));
 
                 },
                 () =>
                 {
-                    Array.Copy(two.Blue, result2, result2.Length / 2);
-                    Array.Copy(one.Blue, result2.Length / 2, result2, result2.Length / 2, result2.Length / 2);
+                    Array.Copy(two.Blue, result2, Offset(1));
+                    Array.Copy(one.Blue, Offset(1), result2, Offset(1), Offset(2) - Offset(1));
                 });
 
             return new RawImageData(image.BytesPerPixel, image.NumberOfRows, image.NumberOfColums, result0, result1,

@@ -6,9 +6,9 @@ namespace MPO_Editor.Model.Editor.Settings.ColorEffects
 {
     /// <summary>
     /// Maps every pixel level through one linear factor taken from the signed percentage. Positive
-    /// changes use 1 + change / 50, so 25 gives 1.5 and level 100 becomes 150. Zero and negative
-    /// changes use 1.1 + change / 50, so -25 gives 0.6 and level 101 becomes 60.6, which the cast
-    /// truncates to 60.
+    /// changes and zero use 1 + change / 50, so 25 gives 1.5 and level 100 becomes 150, and 0 leaves
+    /// every level as it is. Negative changes use 1.1 + change / 50, so -25 gives 0.6 and level 101
+    /// becomes 60.6, which the cast truncates to 60.
     /// </summary>
     public class ContrastSettings : ColorEffectSettings
     {
@@ -39,7 +39,7 @@ namespace MPO_Editor.Model.Editor.Settings.ColorEffects
             Dictionary<int, int> _precomputedValues = new Dictionary<int, int>();
 
             //When the contrastChange is positive than the change will result in higher contrast.
-            if (this.ColorEffectChange > 0)
+            if (this.ColorEffectChange >= 0)
             {
                 //Computes a double which will be used to increase the contrast.
                 double _newValue = (double)this.ColorEffectChange / 50 + 1;

@@ -44,29 +44,23 @@ namespace MPO_Editor.Model.Editor.Settings.ColorEffects
             //Initialize the dictionary which will hold the precalculated values.
             Dictionary<int, int> _precalculatedValues = new Dictionary<int,int>();
 
-            //When there is a change then only do the following.
-            if (ColorEffectChange != 0)
+            //Converts the percentage to a correct value which will be used to multiply.
+            //For 100% the result will be 1 for multiplying.
+            double _newValue = (double)this.ColorEffectChange / 100;
+
+            //A for loop is used to iteratate over the 256 possible pixel values.
+            for (int _possiblePixelValue = 0; _possiblePixelValue < 256; _possiblePixelValue++)
             {
-                //Converts the percentage to a correct value which will be used to multiply.
-                //For 100% the result will be 1 for multiplying.
-                double _newValue = (double)this.ColorEffectChange / 100;
+                //The byte _newExposureValue contains a value which will be the new pixel value.
+                //This value is calculated using the exponental funtion.
+                //pow(2, argument) = 2^argument.
+                byte _newExposureValue = (byte)(Math.Min(255, _possiblePixelValue * Math.Pow(2, _newValue)));
 
-                //A for loop is used to iteratate over the 256 possible pixel values.
-                for (int _possiblePixelValue = 0; _possiblePixelValue < 256; _possiblePixelValue++)
-                {
-                    //The byte _newExposureValue contains a value which will be the new pixel value.
-                    //This value is calculated using the exponental funtion.
-                    //pow(2, argument) = 2^argument.
-                    byte _newExposureValue = (byte)(Math.Min(255, _possiblePixelValue * Math.Pow(2, _newValue)));
-
-                    //A new key entry is added to the dictionary.
-                    _precalculatedValues.Add(_possiblePixelValue, _newExposureValue);
-                }
+                //A new key entry is added to the dictionary.
+                _precalculatedValues.Add(_possiblePixelValue, _newExposureValue);
             }
 
-            // A zero change returns an empty dictionary rather than an identity table, so indexing
-            // it by any level throws KeyNotFoundException. Any other change gives 256 entries with
-            // keys 0 to 255.
+            // The table gives 256 entries with keys 0 to 255; a zero change gives the identity.
             return _precalculatedValues; //Return the _precalculatedValues dictionary with the new key entry.
         }
         //--------------------------------------------------------------------------------------------------------------
@@ -87,8 +81,7 @@ namespace MPO_Editor.Model.Editor.Settings.ColorEffects
             //Decrease.
             if (this.ColorEffectChange >= 0)
             {
-                // Zero falls in this branch and reads as an increase of 0%, even though the table
-                // for zero is empty.
+                // Zero falls in this branch and reads as an increase of 0%.
                 _changeState = "Increase";
             }
             else

@@ -42,24 +42,20 @@ namespace MPO_Editor.Model.Editor.Settings.ColorEffects
             //Make a new dictionary which will hold the new pixel values.
             Dictionary<int, int> _computedValues = new Dictionary<int, int>();
 
-            //If the color change is not zero then do the following, otherwise no changes need to be made.
-            if (ColorEffectChange != 0)
+            //Do the computation for each pixel value.
+            for (int _pixelValue = 0; _pixelValue < 256; _pixelValue++)
             {
-                //Do the computation for each pixel value.
-                for (int _pixelValue = 0; _pixelValue < 256; _pixelValue++)
-                {
-                    //Use the bellcurve formula to determine the new value.
-                    int _newValue = (int)(ColorEffectChange
-                        * BrightnesAdjuster.BrightnessCorrectionConstant * BrightnesAdjuster.GaussianConstantA
-                        * Math.Exp(Math.Pow(_pixelValue - Dark_Value_Perception, 2)
-                        / BrightnesAdjuster.GaussianExponentDenominator * 0.1));
+                //Use the bellcurve formula to determine the new value.
+                int _newValue = (int)(ColorEffectChange
+                    * BrightnesAdjuster.BrightnessCorrectionConstant * BrightnesAdjuster.GaussianConstantA
+                    * Math.Exp(Math.Pow(_pixelValue - Dark_Value_Perception, 2)
+                    / BrightnesAdjuster.GaussianExponentDenominator * 0.1));
 
-                    //Add the new key value pair to the dictionary.
-                    _computedValues.Add(_pixelValue, _newValue);
-                }
+                //Add the new key value pair to the dictionary.
+                _computedValues.Add(_pixelValue, _newValue);
             }
 
-            // A zero change gives an empty dictionary, otherwise there are 256 entries. Unlike the
+            // There are 256 entries, all 0 for a zero change. Unlike the
             // contrast and exposure tables, these values are neither clamped nor cast to byte. The
             // int cast truncates them toward zero, they carry the sign of the change, and they can
             // lie outside 0 to 255.
@@ -93,7 +89,7 @@ namespace MPO_Editor.Model.Editor.Settings.ColorEffects
 
             //Uses the string format method to format the _changeState and the ColorEffectChange filled in into
             //the string.
-            return String.Format("{0} brightness by {1}%", _changeState, this.ColorEffectChange);
+            return String.Format("{0} fill light by {1}%", _changeState, this.ColorEffectChange);
         }
     }
 }

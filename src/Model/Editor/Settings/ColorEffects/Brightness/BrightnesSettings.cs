@@ -82,7 +82,7 @@ namespace MPO_Editor.Model.Editor.Settings.ColorEffects.Brightness
         public override string ToString()
         {
             string correctionDirection;
-            if (SelectedSpectrum < 0)
+            if (ColorEffectChange >= 0)
             {
                 correctionDirection = "+";
             }

@@ -160,7 +160,7 @@ namespace MPO_Editor.Model.Editor.Settings.ColorEffects.Brightness
 
             if (toReturn.Length > 2)
             {
-                toReturn = toReturn.Remove(toReturn.Length - 3);
+                toReturn = toReturn.Remove(toReturn.Length - 2);
             }
 
             return toReturn;

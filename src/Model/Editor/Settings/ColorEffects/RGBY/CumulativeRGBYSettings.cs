@@ -70,7 +70,7 @@ namespace MPO_Editor.Model.Editor.Settings.ColorEffects.RGBY
 
             if (toReturn.Length > 2)
             {
-                toReturn = toReturn.Remove(toReturn.Length - 3);
+                toReturn = toReturn.Remove(toReturn.Length - 2);
             }
 
             return toReturn;

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using MPO_Editor.Model.Editor.Effects;
+using MPO_Editor.Model.Editor.Effects.ColorEffects;
+using MPO_Editor.Model.Editor.Effects.FilterEffects;
+using MPO_Editor.Model.Editor.Settings;
+using MPO_Editor.Model.Editor.Settings.ColorEffects;
+using Xunit;
+using static StereoImageEditor.Tests.Effects.EffectImages;
+
+namespace StereoImageEditor.Tests.Effects
+{
+    public class ColorEffectsTests
+    {
+        private static (byte, byte, byte) Pixel(MPO_Editor.Model.StereoImages.RawImageData image, int index)
+        {
+            return (image.Red[index], image.Green[index], image.Blue[index]);
+        }
+
+        [Fact]
+        public void Contrast_ScalesBothHalves()
+        {
+            var image = new ContrastAdjuster().ApplyEffect(Pair(Flat(4, 4, 100, 100, 100), Flat(4, 4, 200, 10, 100)),
+                new ContrastSettings(25, ApplyOptions.Both), Worker());
+
+            Assert.Equal((150, 150, 150), Pixel(image.LeftImageData, 5));
+            Assert.Equal((255, 15, 150), Pixel(image.RightImageData, 5));
+        }
+
+        [Fact]
+        public void Contrast_Zero_LeavesTheImage()
+        {
+            var image = new ContrastAdjuster().ApplyEffect(Pair(Flat(4, 4, 100, 0, 255), Flat(4, 4, 1, 2, 3)),
+                new ContrastSettings(0, ApplyOptions.Both), Worker());
+
+            Assert.Equal((100, 0, 255), Pixel(image.LeftImageData, 15));
+            Assert.Equal((1, 2, 3), Pixel(image.RightImageData, 0));
+        }
+
+        [Fact]
+        public void Exposure_HundredPercent_DoublesTheLevels()
+        {
+            var image = new ExposureAdjuster().ApplyEffect(Pair(Flat(4, 4, 100, 20, 200), Flat(4, 4, 100, 20, 200)),
+                new ExposureSettings(100, ApplyOptions.RightOnly), Worker());
+
+            Assert.Equal((100, 20, 200), Pixel(image.LeftImageData, 3));
+            Assert.Equal((200, 40, 255), Pixel(image.RightImageData, 3));
+        }
+
+        [Fact]
+        public void Exposure_Zero_LeavesTheImage()
+        {
+            var image = new ExposureAdjuster().ApplyEffect(Pair(Flat(4, 4, 100, 20, 200), Flat(4, 4, 7, 8, 9)),
+                new ExposureSettings(0, ApplyOptions.Both), Worker());
+
+            Assert.Equal((100, 20, 200), Pixel(image.LeftImageData, 0));
+            Assert.Equal((7, 8, 9), Pixel(image.RightImageData, 0));
+        }
+
+        [Fact]
+        public void Gamma_Brighten_RaisesTheLevelsOfTheChosenHalf()
+        {
+            // Gamma +100 stores -100 and raises each level to the power 1.25: 16 becomes 32.
+            var image = new GammaAdjuster().ApplyEffect(Pair(Flat(4, 4, 16, 16, 16), Flat(4, 4, 16, 16, 16)),
+                new GammaSettings(100, ApplyOptions.LeftOnly), Worker());
+
+            Assert.Equal((32, 32, 32), Pixel(image.LeftImageData, 10));
+            Assert.Equal((16, 16, 16), Pixel(image.RightImageData, 10));
+        }
+
+        [Fact]
+        public void Saturation_MovesTheChannelsAwayFromTheIntensity()
+        {
+            var image = new SaturationAdjuster().ApplyEffect(Pair(Flat(4, 4, 200, 100, 50), Flat(4, 4, 200, 100, 50)),
+                new SaturationSettings(50, ApplyOptions.Both), Worker());
+
+            Assert.Equal((233, 83, 8), Pixel(image.LeftImageData, 7));
+            Assert.Equal((233, 83, 8), Pixel(image.RightImageData, 7));
+        }
+
+        [Fact]
+        public void Vibrance_BoostsReddishPixelsMoreThanBluishOnes()
+        {
+            // The adjuster is internal to the program; it is created the way the provider creates
+            // it, by its parameterless constructor, and used through the public interface.
+            var type = typeof(ColorEffect).Assembly.GetType("App.Casting.VibranceAdjuster");
+            var vibrance = (INonSelectionEffect)Activator.CreateInstance(type, true);
+            var image = vibrance.ApplyEffect(Pair(Flat(1, 2, 200, 100, 50), Flat(1, 2, 50, 100, 200)),
+                new VibranceSettings(40, ApplyOptions.Both), Worker());
+
+            Assert.Equal(EffectName.Vibrance, vibrance.EffectName);
+            Assert.Equal((223, 92, 27), Pixel(image.LeftImageData, 0));
+            Assert.Equal((47, 100, 206), Pixel(image.RightImageData, 0));
+        }
+
+        [Fact]
+        public void Progress_OnlyTheFirstRowBlockReports_SoItNeverRunsBackwards()
+        {
+            var progress = new List<int>();
+            new ContrastAdjuster().ApplyEffect(Pair(Flat(800, 1, 10, 10, 10), Flat(800, 1, 10, 10, 10)),
+                new ContrastSettings(10, ApplyOptions.LeftOnly), Worker(progress));
+
+            // Four row blocks (two below four cores); the first reports every 100th row against
+            // its own end row.
+            var expected = Environment.ProcessorCount < 4 ? new[] { 0, 25, 50, 75 } : new[] { 0, 50 };
+            Assert.Equal(expected, progress);
+        }
+    }
+}
