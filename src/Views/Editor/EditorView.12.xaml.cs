@@ -3,8 +3,10 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using MPO_Editor.Model.Editor.Effects.FilterEffects;
+using MPO_Editor.Model.Editor.Effects.SelectionEffects;
 using MPO_Editor.Resources.Library;
 using MPO_Editor.Services.AutoHide;
+using MPO_Editor.Services.Effects.EffectsHistory;
 using MPO_Editor.Services.Effects.EffectsProvider;
 using MPO_Editor.Services.ServiceManager;
 using MPO_Editor.Services.Settings;
@@ -20,6 +22,29 @@ namespace MPO_Editor.Views.Editor
     {
         private sealed partial class CurrentRatioUpdater
         {
+            private readonly UpdateContext Context;
+
+            /// <summary>
+            /// Height over width of the current left picture.
+            /// </summary>
+            private readonly double Ratio;
+
+            /// <param name="splitRatio">Height over width of the previews' parent Grid.</param>
+            internal CurrentRatioUpdater(EditorView view, IEffectsHistoryService historyService, ApplyOptions options, double splitRatio)
+            {
+                Context = new UpdateContext { View = view, HistoryService = historyService, Options = options, SplitRatio = splitRatio };
+                var image = historyService.GetCurrentImage();
+                Ratio = (double) image.LeftImage.PixelHeight / image.LeftImage.PixelWidth;
+            }
+
+            private sealed class UpdateContext
+            {
+                public EditorView View;
+                public IEffectsHistoryService HistoryService;
+                public ApplyOptions Options;
+                public double SplitRatio;
+            }
+
             /// <summary>
             /// Sizes the first preview so width to height is always 1 to (2 × Ratio). It fits the
             /// parent Grid's width when SplitRatio is at least Ratio, and its height otherwise. For

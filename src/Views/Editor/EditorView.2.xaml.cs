@@ -98,7 +98,7 @@ namespace MPO_Editor.Views.Editor
             // Registered under ViewType.Editor; CloseEditor unregisters the same key.
             autoHideService.Register(new GridPair(ViewType.Editor, ref OptionsGrid, ref SummaryGrid));
 
-            autoHideService.Hide += ScheduleCursorHide;
+            autoHideService.Hide += CreateCursorHideHandler(autoHideService);
         }
 
         /// <summary>
@@ -316,6 +316,25 @@ namespace MPO_Editor.Views.Editor
             }
         }
 
+        /// <summary>
+        /// Auto-hides or shows the controls and the pointer, then moves the stereo cursor.
+        /// </summary>
+        private void EditorView_OnMouseMove(object sender, System.Windows.Input.MouseEventArgs e)
+        {
+            new MouseMoveState { sender = e, view = this }.HandleCursorMove();
+            viewModel.MouseMoveCommand.Execute(e);
+        }
+
+        private void EditorView_OnPreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+        {
+            viewModel.KeyPressedCommand.Execute(e);
+        }
+
+        private void EditorView_OnMouseWheel(object sender, System.Windows.Input.MouseWheelEventArgs e)
+        {
+            viewModel.NavigationCommand.Execute(e);
+        }
+
         #endregion
 
         #region Private Methods
@@ -366,23 +385,23 @@ namespace MPO_Editor.Views.Editor
             viewModel.InitVibranceViewModel(RefreshVibranceOptions, UpdateVibranceLabels, ResetVibranceAndApply);
 
             viewModel.InitRGBYViewModel(RefreshRgbyOptions, UpdateIntegerLabelsOne, UpdateIntegerLabelsTwo,
-                UpdateIntegerLabelsThree, UpdateRgbyPreview, CreateCumulativeRgbySettings, ResetRgbyLabels);
+                UpdateIntegerLabelsThree, RGBYPreviewChanged, GetNewRGBYSettings, ResetFlatChangeSettings);
 
-            viewModel.InitRotateViewModel(OnRotateEnter, OnRotateMouseDown, OnRotateMouseUp,
-                BeginRotationSelection);
+            viewModel.InitRotateViewModel(RotationValueChanged, RotationValueChanged2, ResetRectanglesPositions,
+                SharpnessEffect_Click);
 
-            viewModel.InitSharpnessViewModel(RefreshSharpnessOptions, UpdateSharpnessLabels, ResetSharpnessAndApply);
+            viewModel.InitSharpnessViewModel(ApplySharpness, SharpnessValueChanged, ResetSharpnessSettings);
 
-            viewModel.InitDeblurViewModel(RefreshDeblurOptions, UpdateDeblurLabels, ResetDeblurAndApply);
+            viewModel.InitDeblurViewModel(ApplyDeblur, DeblurValueChanged, ResetDeblurSettings);
 
-            viewModel.InitNoiseCancelationViewModel(RefreshNoiseCancelationOptions, UpdateNoiseCancelationLabels,
-                ResetNoiseCancelationAndApply);
+            viewModel.InitNoiseCancelationViewModel(ApplyNoiseCancelation, NoiseCancelationValueChanged,
+                ResetDenoiseSettings);
 
             viewModel.InitSmartCropViewModel();
 
-            viewModel.InitDeptViewModel(OnDeptEnter, OnDeptLeave);
+            viewModel.InitDeptViewModel(ColorCorrectionPreviewChanged, ResetColorCorrectionSettings);
 
-            viewModel.InitVFixViewModel(OnVFixEnter, OnVFixLeave);
+            viewModel.InitVFixViewModel(DebayerPreviewChanged, ResetDebayerSettings);
         }
 
         /// <summary>

@@ -85,7 +85,19 @@ namespace MPO_Editor.Views.Editor
 			var alteredImage = effectsHistoryService.AppliedEffect;
 			double ratio = ((Grid)FirstImage.Parent).Height / ((Grid)FirstImage.Parent).Width;
 
-			if (alteredImage != null)
+			// One side only: both previews show that side, cut 162 columns apart.
+			if (options != ApplyOptions.Both)
+			{
+				if (alteredImage != null)
+					UpdateImages(options, alteredImage, ratio);
+				else
+				{
+					var updater = new CurrentRatioUpdater(this, effectsHistoryService, options, ratio);
+					updater.RefreshPrimaryImage();
+					updater.RefreshSecondaryImage();
+				}
+			}
+			else if (alteredImage != null)
 			{
 				var ratio2 = (double)alteredImage.AlteredMpoImage.LeftImage.PixelHeight / alteredImage.AlteredMpoImage.LeftImage.PixelWidth;
 

@@ -38,10 +38,10 @@ namespace MPO_Editor.Views.Editor
                 DarkMidtonesSlider.Value = 0;
                 DarkMidtonesLabel.Content = DarkMidtonesSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
                 FifteenthSlider.Value = 0;
-                FifteenthLabel.Content = FifteenthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                FourteenthLabel.Content = FifteenthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 LightShadowsSlider.Value = 0;
-                FourteenthLabel.Content = LightShadowsSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                FifteenthLabel.Content = LightShadowsSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
                 BrightnessSlider.Value = 0;
                 // Only the two Brightness value labels get the prefix from resource 8564. The
                 // other brightness labels show the bare number.

@@ -4,9 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using MPO_Editor.Model.Editor.Effects.ColorEffects.RGBY;
-using MPO_Editor.Model.Editor.Effects.ColorEffects.RGBY.FlatChange;
+using MPO_Editor.Model.Editor.Effects.ColorEffects;
 using MPO_Editor.Model.Editor.Effects.FilterEffects;
+using MPO_Editor.Model.Editor.Effects.SelectionEffects;
 using MPO_Editor.Model.Editor.Settings.ColorEffects.RGBY;
 using MPO_Editor.Services;
 using MPO_Editor.Services.Effects.EffectsHistory;
@@ -83,13 +83,13 @@ namespace MPO_Editor.Views.Editor
         }
 
         /// <summary>
-        /// Acts only when the current effect is a flat RGBY change. It zeroes all eight sliders and
+        /// Acts only when the current effect is the RGBY adjuster. It zeroes all eight sliders and
         /// their labels, then re-applies the effect to both images.
         /// </summary>
         private void ResetFlatChangeSettings()
         {
             var effectService = ServiceManager.Resolve<IEffectsProviderService>();
-            if (!(effectService.CurrentEffect is RGBYFlatChange))
+            if (!(effectService.CurrentEffect is RGBYAdjuster))
                 return;
             TwentySecondSlider.Value = 0;
             TwentyFirstLabel.Content = TwentySecondSlider.Value.ToString();
@@ -136,20 +136,21 @@ namespace MPO_Editor.Views.Editor
         }
 
         /// <summary>
-        /// Acts only when the current effect is a rectangle rotation.
+        /// Acts only when the current effect is the rotation.
         /// </summary>
         private void ResetRectanglesPositions()
         {
             var effectService = ServiceManager.Resolve<IEffectsProviderService>();
-            if (!(effectService.CurrentEffect is RectangleRotation))
+            if (!(effectService.CurrentEffect is RotateEffect))
                 return;
             EighthSlider.Value = 0;
+            ThirtySecondSlider.Value = 0;
             FirstStepper.CurrentValue = 0;
             // Labels are rebuilt as prefix, number, suffix, e.g. prefix "", 0 and suffix "°" give
             // "0°".
-            FirstStepper.ValueLabel.Content = string.Format("{0}{1}{2}", FirstStepper.Prefix, 0, FirstStepper.Suffix);
+            FirstStepper.valueLabel.Content = string.Format("{0}{1}{2}", FirstStepper.Prefix, 0, FirstStepper.Suffix);
             SecondStepper.CurrentValue = 0;
-            SecondStepper.ValueLabel.Content = string.Format("{0}{1}{2}", SecondStepper.Prefix, 0, SecondStepper.Suffix);
+            SecondStepper.valueLabel.Content = string.Format("{0}{1}{2}", SecondStepper.Prefix, 0, SecondStepper.Suffix);
 
             RotationSelector_OnApplyOptionsChanged(null, new ApplyOptionsEventArgs { Option = ApplyOptions.Both });
         }
@@ -158,6 +159,8 @@ namespace MPO_Editor.Views.Editor
         {
             FirstCheckBox.IsChecked = false;
             SecondCheckBox.IsChecked = false;
+            ThirdCheckBox.IsChecked = false;
+            FourthCheckBox.IsChecked = false;
         }
 
         private void ApplySharpness()
@@ -184,7 +187,7 @@ namespace MPO_Editor.Views.Editor
         private void ResetSharpnessSettings()
         {
             var effectService = ServiceManager.Resolve<IEffectsProviderService>();
-            if (!(effectService.CurrentEffect is SharpnessFilterEffect))
+            if (!(effectService.CurrentEffect is SharpnessAdjuster))
                 return;
             TwelfthSlider.Value = 0;
             // This fixed text is written directly, not computed from the slider value.
@@ -220,7 +223,7 @@ namespace MPO_Editor.Views.Editor
         private void ResetDeblurSettings()
         {
             var effectService = ServiceManager.Resolve<IEffectsProviderService>();
-            if (!(effectService.CurrentEffect is DeblurFilterEffect))
+            if (!(effectService.CurrentEffect is DeblurAdjuster))
                 return;
             EleventhSlider.Value = 0;
             TenthLabel.Content = "10x10";
@@ -254,7 +257,7 @@ namespace MPO_Editor.Views.Editor
         private void ResetDenoiseSettings()
         {
             var effectService = ServiceManager.Resolve<IEffectsProviderService>();
-            if (!(effectService.CurrentEffect is NoiseCancelationFilterEffect))
+            if (!(effectService.CurrentEffect is NoiseCancelingAdjuster))
                 return;
             ThirteenthSlider.Value = 0;
             // "0x0" is what NoiseCancelationValueChanged produces for a slider value of 0.
@@ -280,9 +283,10 @@ namespace MPO_Editor.Views.Editor
         private void ResetColorCorrectionSettings()
         {
             var effectService = ServiceManager.Resolve<IEffectsProviderService>();
-            if (!(effectService.CurrentEffect is ColorCorrectionFilterEffect))
+            if (!(effectService.CurrentEffect is DepthEffect))
                 return;
             NinthSlider.Value = 0;
+            ThirtyThirdSlider.Value = 0;
             // Refreshes the labels through the preview handler. That handler returns early when no
             // effect is initialized, so the labels then keep their old text.
             ColorCorrectionPreviewChanged();
@@ -302,9 +306,10 @@ namespace MPO_Editor.Views.Editor
         private void ResetDebayerSettings()
         {
             var effectService = ServiceManager.Resolve<IEffectsProviderService>();
-            if (!(effectService.CurrentEffect is DebayerFilterEffect))
+            if (!(effectService.CurrentEffect is VerticalParalaxFixEffect))
                 return;
             TenthSlider.Value = 0;
+            ThirtyFifthSlider.Value = 0;
             DebayerPreviewChanged();
         }
 
