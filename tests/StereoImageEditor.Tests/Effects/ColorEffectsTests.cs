@@ -5,6 +5,7 @@ using MPO_Editor.Model.Editor.Effects.ColorEffects;
 using MPO_Editor.Model.Editor.Effects.FilterEffects;
 using MPO_Editor.Model.Editor.Settings;
 using MPO_Editor.Model.Editor.Settings.ColorEffects;
+using MPO_Editor.Model.Editor.Settings.ColorEffects.Brightness;
 using Xunit;
 using static StereoImageEditor.Tests.Effects.EffectImages;
 
@@ -104,6 +105,53 @@ namespace StereoImageEditor.Tests.Effects
             // its own end row.
             var expected = Environment.ProcessorCount < 4 ? new[] { 0, 25, 50, 75 } : new[] { 0, 50 };
             Assert.Equal(expected, progress);
+        }
+
+        [Fact]
+        public void Brightness_WholeRange_AddsTheChangeAndSparesTheBrightestLevels()
+        {
+            Settings();
+            var image = new BrightnesAdjuster().ApplyEffect(Pair(Grey(1, 4, new byte[] { 20, 100, 200, 250 }), Flat(1, 4, 100, 50, 20)),
+                new BrightnesSettings(30, ApplyOptions.Both), Worker());
+
+            Assert.Equal(new byte[] { 50, 130, 216, 251 }, image.LeftImageData.Red);
+            Assert.Equal((130, 80, 50), Pixel(image.RightImageData, 2));
+        }
+
+        [Fact]
+        public void Brightness_OneToneRange_ChangesOnlyThatRange()
+        {
+            Settings();
+            var range = new CumulativeRangeBrightnesSettings(ApplyOptions.LeftOnly);
+            range.AddValue(50, SelectedSpectrum.Midtones);
+
+            var image = new BrightnesAdjuster().ApplyEffect(Pair(Grey(1, 4, new byte[] { 20, 127, 200, 250 }), Flat(1, 4, 127, 127, 127)),
+                range, Worker());
+
+            Assert.Equal(new byte[] { 20, 151, 200, 250 }, image.LeftImageData.Green);
+            Assert.Equal((127, 127, 127), Pixel(image.RightImageData, 1));
+        }
+
+        [Fact]
+        public void FillLight_LiftsTheLevelsAroundItsPeak()
+        {
+            Settings();
+            var image = new FillLightAdjuster().ApplyEffect(Pair(Grey(1, 4, new byte[] { 20, 144, 200, 250 }), Flat(1, 4, 100, 50, 20)),
+                new FillLightSettings(50, ApplyOptions.Both), Worker());
+
+            Assert.Equal(new byte[] { 21, 168, 213, 252 }, image.LeftImageData.Blue);
+            Assert.Equal((117, 67, 37), Pixel(image.RightImageData, 0));
+        }
+
+        [Fact]
+        public void FillLight_Zero_LeavesTheImage()
+        {
+            Settings();
+            var image = new FillLightAdjuster().ApplyEffect(Pair(Flat(2, 2, 144, 20, 200), Flat(2, 2, 1, 2, 3)),
+                new FillLightSettings(0, ApplyOptions.Both), Worker());
+
+            Assert.Equal((144, 20, 200), Pixel(image.LeftImageData, 3));
+            Assert.Equal((1, 2, 3), Pixel(image.RightImageData, 3));
         }
     }
 }

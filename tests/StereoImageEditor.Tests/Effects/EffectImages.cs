@@ -1,7 +1,12 @@
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using CommonServiceLocator;
+using GalaSoft.MvvmLight.Ioc;
+using MPO_Editor.Model.Settings;
 using MPO_Editor.Model.StereoImages;
+using MPO_Editor.Services.Settings;
 
 namespace StereoImageEditor.Tests.Effects
 {
@@ -54,6 +59,27 @@ namespace StereoImageEditor.Tests.Effects
                 worker.ProgressChanged += (s, e) => { lock (progress) { progress.Add(e.ProgressPercentage); } };
             }
             return worker;
+        }
+
+        /// <summary>
+        /// Registers the settings service as the program does (ViewModelLocator). Its constructor
+        /// reads the registry, which this machine lacks, so it is made uninitialised and holds the
+        /// defaults it holds when nothing is stored.
+        /// </summary>
+        public static UserSettings Settings()
+        {
+            lock (typeof(EffectImages))
+            {
+                ServiceLocator.SetLocatorProvider(() => SimpleIoc.Default);
+                if (!SimpleIoc.Default.IsRegistered<ISettingsService>())
+                {
+                    var service = (SettingsService)RuntimeHelpers.GetUninitializedObject(typeof(SettingsService));
+                    typeof(SettingsService).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .SetValue(service, new UserSettings(true));
+                    SimpleIoc.Default.Register<ISettingsService>(() => service);
+                }
+                return SimpleIoc.Default.GetInstance<ISettingsService>().Settings;
+            }
         }
     }
 }

@@ -1,6 +1,9 @@
 using MPO_Editor.Model.Editor.Effects.FilterEffects;
+using MPO_Editor.Model.Editor.Settings.ColorEffects;
+using MPO_Editor.Model.Editor.Settings.ColorEffects.Brightness;
 using MPO_Editor.Model.Editor.Settings.ColorEffects.RGBY;
 using Xunit;
+using static StereoImageEditor.Tests.Effects.EffectImages;
 
 namespace StereoImageEditor.Tests.Effects
 {
@@ -18,6 +21,31 @@ namespace StereoImageEditor.Tests.Effects
             settings.AddValue(-5, ColorType.Blue);
 
             Assert.Equal("Red (-): 20, Blue (+): -5", settings.ToString());
+        }
+
+        [Fact]
+        public void Brightness_HistoryText_SignFollowsTheChange()
+        {
+            Settings();
+
+            Assert.Equal("Brightness (+): All\n - Change: 30", new BrightnesSettings(30, ApplyOptions.Both).ToString());
+            Assert.Equal("Brightness (-): All\n - Change: -30", new BrightnesSettings(-30, ApplyOptions.Both).ToString());
+        }
+
+        [Fact]
+        public void CumulativeRange_HistoryText_KeepsTheLastCharacter()
+        {
+            Settings();
+            var settings = new CumulativeRangeBrightnesSettings(ApplyOptions.Both);
+            settings.AddValue(50, SelectedSpectrum.Midtones);
+
+            Assert.Equal("Brightness (+): Midtones\n - Change: 50", settings.ToString());
+        }
+
+        [Fact]
+        public void FillLight_HistoryText_NamesFillLight()
+        {
+            Assert.Equal("Increase fill light by 10%", new FillLightSettings(10, ApplyOptions.Both).ToString());
         }
     }
 }
