@@ -1202,6 +1202,14 @@ namespace MPO_Editor.ViewModels.Editor
             }
         }
 
+        /// <summary>
+        /// Tells whether an effect has been started and not yet applied or undone.
+        /// </summary>
+        public bool EffectIsInitialized()
+        {
+            return _effectsProviderService.CurrentEffect != null;
+        }
+
         #region Commands
         /// <summary>
         /// Gets the command which opens the user to ExamineView
@@ -1933,6 +1941,18 @@ namespace MPO_Editor.ViewModels.Editor
                                 case EffectName.NoiseCancelation:
                                     NoiseCancelationViewModel.CancelImageProcessing();
                                     break;
+                                case EffectName.Crop:
+                                    // The selection is cut out now and becomes the pending result.
+                                    CropViewModel.ApplyCrop();
+                                    break;
+                            }
+
+                            // The pending result goes into the history before deactivation drops
+                            // it. A crop without a selection has no image to keep.
+                            if (_effectsHistoryService.AppliedEffect != null && _effectsHistoryService.AppliedEffect.AlteredMpoImage != null)
+                            {
+                                _effectsHistoryService.AddEffect();
+                                enableBtns?.Invoke();
                             }
                         }
 

@@ -60,8 +60,10 @@ namespace MPO_Editor.Services.Effects.EffectsHistory
             set
             {
                 // The stored value is replaced even when it is null. Only a non-null image gets
-                // frozen.
+                // frozen. Whatever is set, the latest entry counts as displayed until a caller
+                // previewing an older one sets CurrentlyDisplayedEffectIndex after this.
                 _appliedEffect = value;
+                _currentlyDisplayed = _appliedEffectsToCurrentImage.Count - 1;
                 if (_appliedEffect != null)
                 {
                     if (_appliedEffect.AlteredMpoImage != null)
@@ -78,7 +80,7 @@ namespace MPO_Editor.Services.Effects.EffectsHistory
         }
 
         /// <summary>
-        /// Only stored. This class never reads it itself.
+        /// Set back to the latest entry whenever AppliedEffect is set.
         /// </summary>
         public int CurrentlyDisplayedEffectIndex
         {

@@ -92,10 +92,11 @@ namespace MPO_Editor.Services.Effects.EffectsProvider
             // Activating a new effect first drops the pending result of the previous one. It also
             // drops every committed entry above the displayed one. RevertChangesToEffect(n) pops
             // entries n and up. Example: entries 0..3 with index 1 displayed gives n = 2, so 3 and
-            // 2 are popped and 0 and 1 remain.
+            // 2 are popped and 0 and 1 remain. With the latest entry displayed nothing is popped.
             if (_effectsHistoryManager.AppliedEffect != null)
             {
                 _effectsHistoryManager.RevertChangesToEffect(_effectsHistoryManager.CurrentlyDisplayedEffectIndex + 1);
+                _effectsHistoryManager.RevertCurrentEffect();
             }
             // Listeners see the progress reset to 0 before the new effect exists.
             OnProgressUpdated(0);

@@ -72,6 +72,8 @@ namespace MPO_Editor.ViewModels.Editor.Effects
         private void InitiateRotateEffect()
         {
             ServiceManager.Resolve<IEffectsProviderService>().ActivateEffect<RotateEffect>();
+            // Each opening starts from the unrotated image, so any angle applies again.
+            _currentDegree = 0;
             IsEffectActive = true;
             _initRotateEffectAction();
             UncheckHelperGridLinesAction();
