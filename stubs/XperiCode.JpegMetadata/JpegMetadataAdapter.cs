@@ -24,21 +24,23 @@ namespace XperiCode.JpegMetadata
         {
             try
             {
-                BitmapFrame frame;
+                byte[] saved;
+                // The source stays open until the new file is encoded, since the frame's metadata
+                // is read from it.
                 using (var source = new MemoryStream(File.ReadAllBytes(_path)))
+                using (var target = new MemoryStream())
                 {
                     var decoder = new JpegBitmapDecoder(source, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
-                    frame = decoder.Frames[0];
-                }
+                    var frame = decoder.Frames[0];
+                    var metadata = frame.Metadata as BitmapMetadata;
 
-                var metadata = frame.Metadata as BitmapMetadata;
-                var encoder = new JpegBitmapEncoder { QualityLevel = 100 };
-                encoder.Frames.Add(BitmapFrame.Create(frame, frame.Thumbnail, metadata != null ? metadata.Clone() : null, frame.ColorContexts));
-
-                using (var target = new FileStream(_path, FileMode.Create, FileAccess.Write))
-                {
+                    var encoder = new JpegBitmapEncoder { QualityLevel = 100 };
+                    encoder.Frames.Add(BitmapFrame.Create(frame, frame.Thumbnail, metadata != null ? metadata.Clone() : null, frame.ColorContexts));
                     encoder.Save(target);
+                    saved = target.ToArray();
                 }
+
+                File.WriteAllBytes(_path, saved);
                 return true;
             }
             catch (Exception)
