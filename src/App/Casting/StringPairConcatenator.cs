@@ -1,0 +1,7 @@
+namespace App.Casting
+{
+    static class StringPairConcatenator
+    {
+        public static string ConcatenateStringPair(string first, string second) => first + second;
+    }
+}

@@ -1,0 +1,23 @@
+using System.Windows.Controls;
+
+namespace MPO_Editor.Services.AutoHide
+{
+    /// <summary>
+    /// The two panels of a view (one for each eye) that hide and show together.
+    /// </summary>
+    public class GridPair
+    {
+        public GridPair(ViewType type, ref Grid first, ref Grid second)
+        {
+            Type = type;
+            First = first;
+            Second = second;
+        }
+
+        public ViewType Type { get; }
+
+        public Grid First { get; }
+
+        public Grid Second { get; }
+    }
+}
