@@ -148,8 +148,8 @@ namespace MPO_Editor.Model.IO
         {
             // These are plain concatenations, and no separator is inserted between folder and file
             // name.
-            LeftThumbnailFilePath = selectedFolderPath + Resources.LEFTTHUMBNAILS_DB_FILENAME;                                  // Create absolute path for the DB files
-            RightThumbnailFilePath = selectedFolderPath + Resources.RIGHTHUMBNAILS_DB_FILENAME;
+            LeftThumbnailFilePath = selectedFolderPath + Properties.Resources.LEFTTHUMBNAILS_DB_FILENAME;                                  // Create absolute path for the DB files
+            RightThumbnailFilePath = selectedFolderPath + Properties.Resources.RIGHTHUMBNAILS_DB_FILENAME;
         }
 
         private IEnumerable<ThumbnailWrapper> PerformGetAllThumbFromDB(bool leftOne)

@@ -1188,16 +1188,16 @@ namespace MPO_Editor.ViewModels.Editor
                 {
                     // LeftImageIsBlured picks the eye named in the message; any other unequal
                     // result names the right eye.
-                    string eye = result.LeftImageIsBlured ? Resources.ViewModel_EditorViewModel_Sharpness_Analysis_Left_Eye : Resources.ViewModel_EditorViewModel_Sharpness_Analysis_Right_Eye;
+                    string eye = result.LeftImageIsBlured ? Properties.Resources.ViewModel_EditorViewModel_Sharpness_Analysis_Left_Eye : Properties.Resources.ViewModel_EditorViewModel_Sharpness_Analysis_Right_Eye;
 
-                    ServiceManager.Resolve<INotificationService>().ShowNotificationWithAction(NotifierSource.EDITOR, string.Format(Resources.ViewModel_EditorViewModel_Sharpness_Analysis_Info, eye), () =>
+                    ServiceManager.Resolve<INotificationService>().ShowNotificationWithAction(NotifierSource.EDITOR, string.Format(Properties.Resources.ViewModel_EditorViewModel_Sharpness_Analysis_Info, eye), () =>
                     {
                         ExamineCommand.Execute(null);
-                    }, Resources.ViewModel_EditorViewModel_Sharpness_Analysis_Provide);
+                    }, Properties.Resources.ViewModel_EditorViewModel_Sharpness_Analysis_Provide);
                 }
                 else
                 {
-                    ServiceManager.Resolve<INotificationService>().ShowNotification(NotifierSource.EDITOR, Resources.ViewModel_EditorViewModel_Sharpness_Analysis_Done);
+                    ServiceManager.Resolve<INotificationService>().ShowNotification(NotifierSource.EDITOR, Properties.Resources.ViewModel_EditorViewModel_Sharpness_Analysis_Done);
                 }
             }
         }
@@ -1375,7 +1375,7 @@ namespace MPO_Editor.ViewModels.Editor
                                 }
                                 else
                                 {
-                                    var result = ServiceManager.Resolve<IAlerterService>().ShowSaveAlert(_effectsHistoryService.GetCurrentImage(), Resources.ViewModel_Alert_Save_NoChanged_Msg, Resources.ViewModel_Alert_Save_NoChanged_Caption);
+                                    var result = ServiceManager.Resolve<IAlerterService>().ShowSaveAlert(_effectsHistoryService.GetCurrentImage(), Properties.Resources.ViewModel_Alert_Save_NoChanged_Msg, Properties.Resources.ViewModel_Alert_Save_NoChanged_Caption);
 
                                     switch (result)
                                     {
@@ -1434,7 +1434,7 @@ namespace MPO_Editor.ViewModels.Editor
                                 }
                                 else
                                 {
-                                    var result = ServiceManager.Resolve<IAlerterService>().ShowSaveAlert(_effectsHistoryService.GetCurrentImage(), Resources.ViewModel_Alert_Save_NoChanged_Msg, Resources.ViewModel_Alert_Save_NoChanged_Caption);
+                                    var result = ServiceManager.Resolve<IAlerterService>().ShowSaveAlert(_effectsHistoryService.GetCurrentImage(), Properties.Resources.ViewModel_Alert_Save_NoChanged_Msg, Properties.Resources.ViewModel_Alert_Save_NoChanged_Caption);
 
                                     switch (result)
                                     {
@@ -1658,7 +1658,7 @@ namespace MPO_Editor.ViewModels.Editor
 
                         if (ServiceManager.Resolve<ISettingsService>().Settings.AdvancedSettings.ConfirmDeletion)
                         {
-                            deletionConfirmation = ServiceManager.Resolve<IAlerterService>().ShowAlert(string.Format(Resources.ViewModel_Alert_Delete_Msg, tempPath), Resources.ViewModel_Alert_Delete_Caption, MessageBoxButton.YesNo, false, _effectsHistoryService.GetCurrentImage());
+                            deletionConfirmation = ServiceManager.Resolve<IAlerterService>().ShowAlert(string.Format(Properties.Resources.ViewModel_Alert_Delete_Msg, tempPath), Properties.Resources.ViewModel_Alert_Delete_Caption, MessageBoxButton.YesNo, false, _effectsHistoryService.GetCurrentImage());
                         }
                         if (deletionConfirmation.Equals(MessageBoxResult.Yes))
                         {
@@ -2073,7 +2073,7 @@ namespace MPO_Editor.ViewModels.Editor
                         {
                             if (_effectsHistoryService.GetCurrentImage() != null)
                             {
-                                var result = ServiceManager.Resolve<IAlerterService>().ShowSaveAlert(_effectsHistoryService.GetCurrentImage(), Resources.ViewModel_Alert_Save_NoChanged_Msg, Resources.ViewModel_Alert_Save_NoChanged_Caption);
+                                var result = ServiceManager.Resolve<IAlerterService>().ShowSaveAlert(_effectsHistoryService.GetCurrentImage(), Properties.Resources.ViewModel_Alert_Save_NoChanged_Msg, Properties.Resources.ViewModel_Alert_Save_NoChanged_Caption);
 
                                 switch (result)
                                 {
