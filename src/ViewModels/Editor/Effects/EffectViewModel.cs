@@ -39,6 +39,8 @@ namespace MPO_Editor.ViewModels.Editor.Effects
                 if (_isEffectActive != value)
                 {
                     _isEffectActive = value;
+                    // The editor window shows the effect's panel while this is true.
+                    RaisePropertyChanged(() => IsEffectActive);
                     EffectActiveChanged?.Invoke(this, EventArgs.Empty);
                 }
             }
