@@ -1,0 +1,66 @@
+using GalaSoft.MvvmLight.Ioc;
+using MPO_Editor.Model.Editor.Effects.ColorEffects;
+using MPO_Editor.Services.Effects.EffectsHistory;
+using MPO_Editor.Services.Effects.EffectsProvider;
+using MPO_Editor.Services.StereoCursor;
+using MPO_Editor.ViewModels.Editor.Effects;
+using MPO_Editor.ViewModels.Editor.Effects.ColorEffects;
+using StereoImageEditor.Tests.Effects;
+using Xunit;
+
+namespace StereoImageEditor.Tests.ViewModels
+{
+    /// <summary>
+    /// The effect panels run on the program's own effects provider and history, registered as the
+    /// program registers them. Setting the history's pending result freezes WPF bitmaps, which
+    /// can't load here, so apply, undo and the commit are followed through the code instead.
+    /// </summary>
+    public class EffectViewModelTests
+    {
+        private static IEffectsProviderService Services()
+        {
+            EffectImages.Settings();
+            lock (typeof(EffectImages))
+            {
+                if (!SimpleIoc.Default.IsRegistered<IEffectsHistoryService>())
+                    SimpleIoc.Default.Register<IEffectsHistoryService, EffectsHistoryService>();
+                if (!SimpleIoc.Default.IsRegistered<IEffectsProviderService>())
+                    SimpleIoc.Default.Register<IEffectsProviderService, EffectsProviderService>();
+                // Every view model resolves the stereo cursor; these panels never use it.
+                if (!SimpleIoc.Default.IsRegistered<IStereoCursorService>())
+                    SimpleIoc.Default.Register<IStereoCursorService>(() => null);
+            }
+            return SimpleIoc.Default.GetInstance<IEffectsProviderService>();
+        }
+
+        [Fact]
+        public void ColourPanel_Initiate_ActivatesItsAdjusterAndTellsTheEditorOnce()
+        {
+            var provider = Services();
+            int inits = 0, changes = 0, resets = 0;
+            var viewModel = new ContrastViewModel(() => inits++, options => { }, () => { }, () => resets++);
+            viewModel.EffectActiveChanged += (s, e) => changes++;
+
+            viewModel.InitiateContrastEffectCommand.Execute(null);
+            viewModel.InitiateContrastEffectCommand.Execute(null);
+
+            Assert.IsType<ContrastAdjuster>(provider.CurrentEffect);
+            Assert.True(viewModel.IsEffectActive);
+            // The editor toggles its flag on each change, so a second start must not raise it again.
+            Assert.Equal(1, changes);
+            Assert.Equal(2, inits);
+
+            viewModel.ResetEffect();
+            Assert.Equal(1, resets);
+        }
+
+        [Fact]
+        public void Reset_WithoutAResetAction_DoesNothing()
+        {
+            Services();
+
+            // The editor hands smart crop no reset action.
+            new EffectViewModel(() => { }, null).ResetEffect();
+        }
+    }
+}
