@@ -89,6 +89,10 @@ namespace MPO_Editor.Utils.UserControls
                         return;
                     }
 
+                    firstLeftImage.Width = (int)(SystemParameters.PrimaryScreenWidth / 2);
+                    firstLeftImage.Height = (int)SystemParameters.PrimaryScreenHeight;
+                    firstRightImage.Width = (int)(SystemParameters.PrimaryScreenWidth / 2);
+                    firstRightImage.Height = (int)SystemParameters.PrimaryScreenHeight;
                     firstLeftImage.Source = imageToShow.LeftImage;
                     firstRightImage.Source = imageToShow.RightImage;
                     return;
@@ -256,6 +260,10 @@ namespace MPO_Editor.Utils.UserControls
                         return;
                     }
 
+                    firstLeftImage.Width = (int)(SystemParameters.PrimaryScreenWidth / 2);
+                    firstLeftImage.Height = (int)SystemParameters.PrimaryScreenHeight;
+                    firstRightImage.Width = (int)(SystemParameters.PrimaryScreenWidth / 2);
+                    firstRightImage.Height = (int)SystemParameters.PrimaryScreenHeight;
                     firstLeftImage.Source = image.LeftImage;
                     firstRightImage.Source = image.RightImage;
                     return;
@@ -331,7 +339,7 @@ namespace MPO_Editor.Utils.UserControls
                 Duration = new Duration(TimeSpan.FromMilliseconds(500)),
                 BeginTime = TimeSpan.FromSeconds(0)
             };
-            Storyboard.SetTargetName(fadeInImageA, "secondLeftImage");
+            Storyboard.SetTargetName(fadeInImageA, "secondGrid");
             Storyboard.SetTargetProperty(fadeInImageA, new PropertyPath(Image.OpacityProperty));
 
             var fadeOutImageA = new DoubleAnimation
@@ -341,7 +349,7 @@ namespace MPO_Editor.Utils.UserControls
                 Duration = new Duration(TimeSpan.FromMilliseconds(500)),
                 BeginTime = TimeSpan.FromSeconds(0)
             };
-            Storyboard.SetTargetName(fadeOutImageA, "firstLeftImage");
+            Storyboard.SetTargetName(fadeOutImageA, "firstGrid");
             Storyboard.SetTargetProperty(fadeOutImageA, new PropertyPath(Image.OpacityProperty));
 
             // The storyboard is shared; clearing it keeps animations from earlier switches from
@@ -370,7 +378,7 @@ namespace MPO_Editor.Utils.UserControls
                 Duration = new Duration(TimeSpan.FromMilliseconds(500)),
                 BeginTime = TimeSpan.FromSeconds(0)
             };
-            Storyboard.SetTargetName(fadeInImageB, "secondLeftImage");
+            Storyboard.SetTargetName(fadeInImageB, "secondGrid");
             Storyboard.SetTargetProperty(fadeInImageB, new PropertyPath(Image.OpacityProperty));
 
             var fadeOutImageB = new DoubleAnimation
@@ -380,7 +388,7 @@ namespace MPO_Editor.Utils.UserControls
                 Duration = new Duration(TimeSpan.FromMilliseconds(500)),
                 BeginTime = TimeSpan.FromSeconds(0)
             };
-            Storyboard.SetTargetName(fadeOutImageB, "firstLeftImage");
+            Storyboard.SetTargetName(fadeOutImageB, "firstGrid");
             Storyboard.SetTargetProperty(fadeOutImageB, new PropertyPath(Image.OpacityProperty));
 
             _storyboard.Children.Clear();
@@ -391,8 +399,8 @@ namespace MPO_Editor.Utils.UserControls
         }
 
         /// <summary>
-        /// The animations drive image opacity; this sets the revealed layer's grid to 1, which the
-        /// polling loop in ShowNextImage checks.
+        /// The animations fade whole layers (both eyes) by their grid's opacity, which the polling
+        /// loop in ShowNextImage checks; this sets the revealed layer's grid to 1.
         /// </summary>
         private void storyboard_Completed(Object sender, EventArgs args)
         {

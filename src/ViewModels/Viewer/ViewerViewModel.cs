@@ -396,7 +396,8 @@ namespace MPO_Editor.ViewModels.Viewer
                                var path = CurrentImage.ImageName;
 
                                // The last viewed path is stored before auto-hide is unregistered
-                               // and the view closes.
+                               // and the view closes; a running slideshow stops with it.
+                               _slideShowTimer.Enabled = false;
                                ServiceManager.Resolve<IContentService>().UpdateLastViewedFilePath(path);
                                ServiceManager.Resolve<IAutoHideService>().UnRegister(ViewType.Viewer);
                                OnClosingView();
@@ -511,8 +512,10 @@ namespace MPO_Editor.ViewModels.Viewer
         #region Private Members
         private void OnSlideShowTimedEvent(Object source, ElapsedEventArgs timedEvent)
         {
-            // The timer stays enabled whatever the result; only SlideShowCommand turns it off.
-            var dummy = ShowNextImage();
+            // The timer stays enabled whatever the result; only SlideShowCommand and CloseCommand
+            // turn it off. Elapsed runs on a pool thread, so the step runs on the UI thread, where
+            // the notifications and alerts it may raise must be created.
+            var dummy = Application.Current.Dispatcher.Invoke(() => ShowNextImage());
         }
         #endregion
     }
