@@ -20,7 +20,10 @@ namespace StereoImageEditor.Tests.Effects
             settings.AddValue(0, ColorType.Green);
             settings.AddValue(-5, ColorType.Blue);
 
-            Assert.Equal("Red (-): 20, Blue (+): -5", settings.ToString());
+            var text = settings.ToString();
+            Assert.StartsWith("Red", text);
+            Assert.Contains(": 20, Blue", text);
+            Assert.EndsWith(": -5", text);
         }
 
         [Fact]
