@@ -6,6 +6,7 @@ using MPO_Editor.Model.Editor.Effects.FilterEffects;
 using MPO_Editor.Model.Editor.Settings;
 using MPO_Editor.Model.Editor.Settings.ColorEffects;
 using MPO_Editor.Model.Editor.Settings.ColorEffects.Brightness;
+using MPO_Editor.Model.Editor.Settings.ColorEffects.RGBY;
 using Xunit;
 using static StereoImageEditor.Tests.Effects.EffectImages;
 
@@ -92,6 +93,20 @@ namespace StereoImageEditor.Tests.Effects
             Assert.Equal(EffectName.Vibrance, vibrance.EffectName);
             Assert.Equal((223, 92, 27), Pixel(image.LeftImageData, 0));
             Assert.Equal((47, 100, 206), Pixel(image.RightImageData, 0));
+        }
+
+        [Fact]
+        public void Rgby_AddsEachColoursOffset_YellowToRedAndGreen()
+        {
+            var settings = new CumulativeRGBYSettings(ApplyOptions.LeftOnly);
+            settings.AddValue(20, ColorType.Red);
+            settings.AddValue(-30, ColorType.Blue);
+            settings.AddValue(30, ColorType.Yellow);
+
+            var image = new RGBYAdjuster().ApplyEffect(Pair(Flat(2, 2, 100, 100, 100), Flat(2, 2, 100, 100, 100)), settings, Worker());
+
+            Assert.Equal((150, 130, 70), Pixel(image.LeftImageData, 2));
+            Assert.Equal((100, 100, 100), Pixel(image.RightImageData, 2));
         }
 
         [Fact]
