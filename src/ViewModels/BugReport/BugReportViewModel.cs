@@ -167,7 +167,7 @@ namespace MPO_Editor.ViewModels.BugReport
             mail.Subject = subject.ToString();
 
             StringBuilder body = new StringBuilder();
-            body.Append($"AssemblyVersion: {System.DateTime.Now}");
+            body.AppendLine($"AssemblyVersion: {System.DateTime.Now}");
             // The sender address goes into the body only when the user opted in and From is
             // non-empty. Otherwise the body says "NO SENDER".
             if (AddSenderAdress && !string.IsNullOrEmpty(From) && From != "")
