@@ -162,7 +162,7 @@ namespace MPO_Editor.Views.Home
                     var difference = readTime - currentTime;
                     var daysUsed = (int)difference.Days;
                     ServiceManager.Resolve<IAlerterService>()
-                        .ShowAlert($"MPO Editor free trial ended {daysUsed} days ago!", "MPO Editor", 
+                        .ShowAlert($"MPO Editor free trial ends in {daysUsed} days!", "MPO Editor", 
                         MessageBoxButton.OK, false, MessageBoxImage.None);
                 }
                 else
@@ -295,7 +295,8 @@ namespace MPO_Editor.Views.Home
                 .ShowAlert("Open a web browser?", "MPO Editor", MessageBoxButton.OKCancel,
                true, MessageBoxImage.None) == MessageBoxResult.OK)
             {
-                Process.Start("http://www.stereo-viewer.example");
+                // The shell opens the address in the default browser; without it Process.Start throws.
+                Process.Start(new ProcessStartInfo("http://www.stereo-viewer.example") { UseShellExecute = true });
             }
 
             Focus();
