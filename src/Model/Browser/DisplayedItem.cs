@@ -149,8 +149,10 @@ namespace MPO_Editor.Model.Browser
                         Extension = split[1].ToLower();
 
                         // The extension is already lower-cased, so "MPO" also matches; only these
-                        // four get metadata and thumbnails.
-                        if (Extension.Equals("mpo") || Extension.Equals("spo") || Extension.Equals("pns") || Extension.Equals("jps"))
+                        // get metadata and thumbnails. A .jpg or .jpeg may hold a side-by-side pair
+                        // (GenericIO.FileIsStereoscopicImage); the lists tell the pairs from single
+                        // pictures with ItemContainsJustSingleJpeg.
+                        if (Extension.Equals("mpo") || Extension.Equals("spo") || Extension.Equals("pns") || Extension.Equals("jps") || Extension.Equals("jpg") || Extension.Equals("jpeg"))
                         {
                             ItemIsKnown3DImage = true;
 

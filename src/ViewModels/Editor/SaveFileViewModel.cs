@@ -312,7 +312,8 @@ namespace MPO_Editor.ViewModels.Editor
                     if (displayedItem.ItemIsKnown3DImage)
                     {
                         //don't show _left and _right jpgs(these are displayed) as these are only hiding types
-                        if ((displayedItem.Extension.ToLower().Equals(".jpg") || displayedItem.Extension.ToLower().Equals(".jpeg")) &&
+                        // Extension is stored without its dot.
+                        if ((displayedItem.Extension.ToLower().Equals("jpg") || displayedItem.Extension.ToLower().Equals("jpeg")) &&
                             DisplayedItem.ItemContainsJustSingleJpeg(displayedItem.FullName)) continue;
                         ItemsToShow.Add(displayedItem);
                     }
