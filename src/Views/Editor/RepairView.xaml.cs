@@ -63,7 +63,7 @@ namespace MPO_Editor.Views.Editor
             // Cursor sizes above 32 get the large brush cursor, and anything else gets the small
             // one.
             if (SystemParameters.CursorWidth > 32)
-            { Cursor = ((FrameworkElement)Resources["BrushToggleOff"]).Cursor; }
+            { Cursor = ((FrameworkElement)Resources["BrushToggleOffCursor"]).Cursor; }
             else
             { Cursor = ((FrameworkElement)Resources["BrushToggleOffSmall"]).Cursor; }
             CursorImage.Source = StereoCursorService.ArrowCursor;
