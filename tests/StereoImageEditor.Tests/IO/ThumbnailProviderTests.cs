@@ -6,6 +6,7 @@ using Xunit;
 
 namespace StereoImageEditor.Tests.IO
 {
+    [Collection("ThumbnailProvider")]
     public class ThumbnailProviderTests
     {
         [Fact]
