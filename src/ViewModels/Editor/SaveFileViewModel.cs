@@ -230,10 +230,10 @@ namespace MPO_Editor.ViewModels.Editor
             LocalDrives = new List<string>(Environment.GetLogicalDrives().ToList());
             ItemsToShow = new ObservableCollection<DisplayedItem>();
             string imagePath = SavePath;
-            // Setting the index moves SavePath to the drive root and lists it. The image's folder,
-            // saved just above, is restored on the next line. The image name must start with a
-            // root that GetLogicalDrives returns, or the index is -1.
-            SelectedDriveIndex = LocalDrives.IndexOf(imagePath.Substring(0, imagePath.IndexOf('\\') + 1));
+            // Only the field is set, so SavePath stays the image's folder, which LoadContent lists
+            // below. It is -1, no drive selected, for a folder whose root is no logical drive, such
+            // as a network path "\\server\share\".
+            _selectedDriveIndex = LocalDrives.IndexOf(imagePath.Substring(0, imagePath.IndexOf('\\') + 1));
             SavePath = imagePath;
 
             //extract image name
@@ -475,12 +475,13 @@ namespace MPO_Editor.ViewModels.Editor
         {
             get { return _saveCommand ?? (_saveCommand = new RelayCommand(() =>
             {
-                // The name carries no extension here. previousPath, taken from this value, gets
-                // one appended only to report and record the save.
+                // ImageName may still carry the picture's extension ("a.mpo"). The exporters cut the
+                // name at its first dot and add their own extension, so previousPath, which reports
+                // and records the save, is cut the same way.
                 StereoImageToSave.ImageName = SavePath + ImageName;
                 // Stays false for a type with no case below, so the dialog then stays open.
                 SaveSuccesfull = false;
-                string previousPath = StereoImageToSave.ImageName;
+                string previousPath = SavePath + ImageName.Split('.').First();
 
                 //save depending on the user's choice
                 switch (_selectedType)
@@ -488,7 +489,7 @@ namespace MPO_Editor.ViewModels.Editor
                     case StereoImagetype.MultiplePictureObject:
                         MultiplePictureObjectExport mpoExport = new MultiplePictureObjectExport(StereoImageToSave);
                         SaveSuccesfull = mpoExport.SaveAsMPO(true);
-                        previousPath += ".mpo";
+                        previousPath += ".MPO";
                         break;
                     case StereoImagetype.JpegStereo:
                         StereoJpegImageExport jpegExport = new StereoJpegImageExport(StereoImageToSave);

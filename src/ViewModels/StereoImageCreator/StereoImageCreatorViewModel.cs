@@ -711,7 +711,8 @@ namespace MPO_Editor.ViewModels.StereoImageCreator
 						case SingleStereoFileType.MultiplePictureObject:
 							MultiplePictureObjectExport mpoExporter = new MultiplePictureObjectExport(StereoImageToSave);
 							res = mpoExporter.SaveAsMPO(true);
-							finalName = finalName + ".mpo";
+							// The exporter writes the extension upper-case.
+							finalName = finalName + ".MPO";
 							break;
 						case SingleStereoFileType.JpegStereo:
 							StereoJpegImageExport jpsExporter = new StereoJpegImageExport(StereoImageToSave);
