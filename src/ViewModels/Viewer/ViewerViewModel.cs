@@ -255,9 +255,9 @@ namespace MPO_Editor.ViewModels.Viewer
             {
                 if (!string.IsNullOrEmpty(CurrentImgPosition))
                 {
-                    // Only the first space-separated token is parsed. A text starting with "5 "
-                    // gives 5, which the decrement turns into the zero-based index 4.
-                    var posValue = CurrentImgPosition.Split(' ').First();
+                    // The text looks like " (5. / 12.)": 5 is parsed, which the decrement turns
+                    // into the zero-based index 4.
+                    var posValue = CurrentImgPosition.Trim(' ', '(').Split('.').First();
                     int result;
 
                     if (int.TryParse(posValue, out result))
@@ -268,7 +268,8 @@ namespace MPO_Editor.ViewModels.Viewer
                         }
 
                         StereoImage newImage;
-                        var imageInFolder = Directory.GetFiles(_imagePath);
+                        // The position counts the stereoscopic files only, so the index does too.
+                        var imageInFolder = new DirectoryInfo(_imagePath).EnumerateFiles().Where(GenericIO.FileIsStereoscopicImage).Select(file => file.FullName).ToArray();
                         if (imageInFolder.Length == 0)
                         {
                             newImage = null;
