@@ -196,8 +196,8 @@ namespace MPO_Editor.ViewModels.Browser
         }
 
         /// <summary>
-        /// The visible sub-folders and the known stereo pictures of the folder, which must end
-        /// with a backslash. Items get the context and scheduler their thumbnails are made on.
+        /// The visible sub-folders and the known stereo pictures of the folder. Items get the
+        /// context and scheduler their thumbnails are made on.
         /// </summary>
         public static List<DisplayedItem> ListFolder(string path, SynchronizationContext context, TaskScheduler scheduler)
         {
@@ -213,8 +213,12 @@ namespace MPO_Editor.ViewModels.Browser
             foreach (string file in Directory.GetFiles(path))
             {
                 DisplayedItem item = new DisplayedItem(file, false, context, scheduler);
-                if (item.ItemIsKnown3DImage)
-                    items.Add(item);
+                if (!item.ItemIsKnown3DImage)
+                    continue;
+                // A .jpg or .jpeg is listed when it holds a side-by-side pair, as in the save dialog.
+                if ((item.Extension.Equals("jpg") || item.Extension.Equals("jpeg")) && DisplayedItem.ItemContainsJustSingleJpeg(item.FullName))
+                    continue;
+                items.Add(item);
             }
 
             return items;

@@ -255,9 +255,9 @@ namespace MPO_Editor.ViewModels.Viewer
             {
                 if (!string.IsNullOrEmpty(CurrentImgPosition))
                 {
-                    // Only the first space-separated token is parsed. A text starting with "5 "
-                    // gives 5, which the decrement turns into the zero-based index 4.
-                    var posValue = CurrentImgPosition.Split(' ').First();
+                    // The text looks like " (5. / 12.)": 5 is parsed, which the decrement turns
+                    // into the zero-based index 4.
+                    var posValue = CurrentImgPosition.Trim(' ', '(').Split('.').First();
                     int result;
 
                     if (int.TryParse(posValue, out result))
@@ -268,7 +268,8 @@ namespace MPO_Editor.ViewModels.Viewer
                         }
 
                         StereoImage newImage;
-                        var imageInFolder = Directory.GetFiles(_imagePath);
+                        // The position counts the stereoscopic files only, so the index does too.
+                        var imageInFolder = new DirectoryInfo(_imagePath).EnumerateFiles().Where(GenericIO.FileIsStereoscopicImage).Select(file => file.FullName).ToArray();
                         if (imageInFolder.Length == 0)
                         {
                             newImage = null;
@@ -396,7 +397,8 @@ namespace MPO_Editor.ViewModels.Viewer
                                var path = CurrentImage.ImageName;
 
                                // The last viewed path is stored before auto-hide is unregistered
-                               // and the view closes.
+                               // and the view closes; a running slideshow stops with it.
+                               _slideShowTimer.Enabled = false;
                                ServiceManager.Resolve<IContentService>().UpdateLastViewedFilePath(path);
                                ServiceManager.Resolve<IAutoHideService>().UnRegister(ViewType.Viewer);
                                OnClosingView();
@@ -511,8 +513,10 @@ namespace MPO_Editor.ViewModels.Viewer
         #region Private Members
         private void OnSlideShowTimedEvent(Object source, ElapsedEventArgs timedEvent)
         {
-            // The timer stays enabled whatever the result; only SlideShowCommand turns it off.
-            var dummy = ShowNextImage();
+            // The timer stays enabled whatever the result; only SlideShowCommand and CloseCommand
+            // turn it off. Elapsed runs on a pool thread, so the step runs on the UI thread, where
+            // the notifications and alerts it may raise must be created.
+            var dummy = Application.Current.Dispatcher.Invoke(() => ShowNextImage());
         }
         #endregion
     }

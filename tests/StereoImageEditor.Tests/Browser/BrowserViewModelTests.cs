@@ -75,7 +75,8 @@ namespace StereoImageEditor.Tests.Browser
                 content.Favorites.Add(Path.Combine(folder, "trip"));
                 var hidden = Directory.CreateDirectory(Path.Combine(folder, ".hidden"));
                 hidden.Attributes |= FileAttributes.Hidden;
-                foreach (var name in new[] { "a.MPO", "b.jps", "c.jpg", "d.txt" })
+                // A .jpg is told apart by decoding it, which needs WPF: it is followed through the code.
+                foreach (var name in new[] { "a.MPO", "b.jps", "d.txt" })
                     File.WriteAllBytes(Path.Combine(folder, name), new byte[10]);
 
                 var viewModel = new BrowserViewModel();
