@@ -260,11 +260,13 @@ namespace MPO_Editor.Views.Browser
 
         /// <summary>
         /// ItemsChanged is detached before the load is aborted, so ShowItems no longer runs for
-        /// this view from here on.
+        /// this view from here on. The view model outlives the window, so CloseView is detached
+        /// too, or a later browser's close would close this one again.
         /// </summary>
         private void CloseWindow(object sender, EventArgs eventArgs)
         {
             vm.ItemsChanged -= ShowItems;
+            vm.CloseView -= CloseWindow;
 
             vm.AbortLoading();
 
