@@ -314,10 +314,18 @@ namespace MPO_Editor.ViewModels.Browser
                 if (File.Exists(file) && !ItemsToShow.Any(i => i.FullName.Equals(file)))
                 {
                     DisplayedItem item = new DisplayedItem(file, false, SynchronizationContext.Current, TaskScheduler.Default);
-                    ItemsToShow.Add(item);
-                    this._addNewItemToColumns(item);
+                    if (item.ItemIsKnown3DImage)
+                    {
+                        ItemsToShow.Add(item);
+                        this._addNewItemToColumns(item);
+                    }
                 }
             }
+
+            // As after an edit from the home window, the store is compacted once 20 or more
+            // pictures changed.
+            if (adjusted.ListAllModifiedItems().Count() >= 20)
+                ThumbnailProvider.Instance.RewriteLocalDB();
 
             adjusted.ClearAllValues();
         }
