@@ -225,10 +225,10 @@ namespace MPO_Editor.Utils.UserControls
         }
 
         /// <summary>
-        /// Maps the visible area to source pixels, assuming each image cell is half the primary
-        /// screen wide and the full screen high. LeftImage must be a BitmapSource. X and Y are also
-        /// divided by _scale to undo their zoomed units. For a 1920-pixel image on a 1920-wide
-        /// screen at scale 2, the X factor is 1 and the Width factor is 2.
+        /// Maps the visible area to source pixels through the size the image is shown at (the
+        /// picture fitted into its half of the window). LeftImage must be a BitmapSource. X and Y
+        /// are also divided by _scale to undo their zoomed units. For a 1920-pixel image shown
+        /// 960 wide at scale 2, the X factor is 1 and the Width factor is 2.
         /// </summary>
         public Int32Rect ComputeRealDimensions()
         {
@@ -237,16 +237,16 @@ namespace MPO_Editor.Utils.UserControls
 
             returnRect.X = Convert.ToInt32(tempRect.X *
                                            (((BitmapSource)LeftImage).PixelWidth /
-                                            (SystemParameters.PrimaryScreenWidth * _scale / 2)));
+                                            (leftImageControl.ActualWidth * _scale)));
             returnRect.Width = Convert.ToInt32(tempRect.Width *
                                                (((BitmapSource)LeftImage).PixelWidth /
-                                                (SystemParameters.PrimaryScreenWidth / 2)));
+                                                leftImageControl.ActualWidth));
             returnRect.Y = Convert.ToInt32(tempRect.Y *
                                            (((BitmapSource)LeftImage).PixelHeight /
-                                            (SystemParameters.PrimaryScreenHeight * _scale)));
+                                            (leftImageControl.ActualHeight * _scale)));
             returnRect.Height = Convert.ToInt32(tempRect.Height *
                                                 (((BitmapSource)LeftImage).PixelHeight /
-                                                 SystemParameters.PrimaryScreenHeight));
+                                                 leftImageControl.ActualHeight));
 
             return returnRect;
         }
