@@ -520,9 +520,12 @@ namespace MPO_Editor.ViewModels.Editor
             {
                 ellipse.Width = ellipse.Height = TotalMaskSize / _scale;
             }
+            // The view sets the inner ones CloneFeatherSize/16 further left than half the clone
+            // size, so they are that much wider on each side and stay centred.
             foreach (var ellipse in new[] { SourceInnerEllipse, SourceInnerEllipse2, DestinationInnerEllipse, DestinationInnerEllipse2 })
             {
-                ellipse.Width = ellipse.Height = CloneSize / _scale;
+                ellipse.Width = (CloneSize + CloneFeatherSize / 8) / _scale;
+                ellipse.Height = CloneSize / _scale;
             }
         }
 
