@@ -77,10 +77,17 @@ namespace MPO_Editor.Views.Viewer
             // movement.
             _viewModel.Init(current, path, ImageView, MouseWheelActionEnd, GetMousePosition, HandleMouseMove);
             DataContext = _viewModel;
-            _viewModel.CloseView += (sender, args) =>
-            {
-                Close();
-            };
+            _viewModel.CloseView += CloseWindow;
+        }
+
+        /// <summary>
+        /// The view model outlives the window, so CloseView is detached, or a later viewer's close
+        /// would close this one again.
+        /// </summary>
+        private void CloseWindow(object sender, EventArgs args)
+        {
+            _viewModel.CloseView -= CloseWindow;
+            Close();
         }
 
         private Point GetMousePosition(MouseEventArgs e) => e.GetPosition(RootGrid);
