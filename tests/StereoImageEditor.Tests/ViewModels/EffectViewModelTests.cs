@@ -3,8 +3,8 @@ using MPO_Editor.Model.Editor.Effects.ColorEffects;
 using MPO_Editor.Services.Effects.EffectsHistory;
 using MPO_Editor.Services.Effects.EffectsProvider;
 using MPO_Editor.Services.StereoCursor;
+using MPO_Editor.ViewModels.Editor;
 using MPO_Editor.ViewModels.Editor.Effects;
-using MPO_Editor.ViewModels.Editor.Effects.ColorEffects;
 using StereoImageEditor.Tests.Effects;
 using Xunit;
 
@@ -34,23 +34,23 @@ namespace StereoImageEditor.Tests.ViewModels
         }
 
         [Fact]
-        public void ColourPanel_Initiate_ActivatesItsAdjusterAndTellsTheEditorOnce()
+        public void ColourPanel_Initiate_StartsItsAdjusterInTheEditor()
         {
             var provider = Services();
-            int inits = 0, changes = 0, resets = 0;
-            var viewModel = new ContrastViewModel(() => inits++, options => { }, () => { }, () => resets++);
-            viewModel.EffectActiveChanged += (s, e) => changes++;
+            var editor = new EditorViewModel();
+            int inits = 0, resets = 0;
+            editor.InitContrastViewModel(() => inits++, () => { }, () => resets++);
 
-            viewModel.InitiateContrastEffectCommand.Execute(null);
-            viewModel.InitiateContrastEffectCommand.Execute(null);
+            editor.ContrastViewModel.InitiateContrastEffectCommand.Execute(null);
+            editor.ContrastViewModel.InitiateContrastEffectCommand.Execute(null);
 
             Assert.IsType<ContrastAdjuster>(provider.CurrentEffect);
-            Assert.True(viewModel.IsEffectActive);
-            // The editor toggles its flag on each change, so a second start must not raise it again.
-            Assert.Equal(1, changes);
+            Assert.True(editor.EffectIsInitialized());
+            // The editor toggles its flag on each change, so a second start must leave it set.
+            Assert.True(editor.EffectInProgress);
             Assert.Equal(2, inits);
 
-            viewModel.ResetEffect();
+            editor.ContrastViewModel.ResetEffect();
             Assert.Equal(1, resets);
         }
 
