@@ -1999,7 +1999,7 @@ namespace MPO_Editor.ViewModels.Editor
                             if (index == size)
                             {
                                 // A null AppliedEffect makes the latest state the one displayed,
-                                // so CurrentlyDisplayedEffectIndex is left as it was.
+                                // and the history service sets CurrentlyDisplayedEffectIndex back to it.
                                 _effectsHistoryService.AppliedEffect = null;
                             }
                             else
