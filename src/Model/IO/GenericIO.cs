@@ -76,8 +76,8 @@ namespace MPO_Editor.Model.IO
                 // Only IOException is reported here; other failures, such as denied access, reach
                 // the caller.
                 var alert = ServiceManager.Resolve<IAlerterService>();
-                alert.ShowAlert("Error moving file to safe folder", "An error occurred while trying to move file " + imageName.Split('\\').Last()
-                    + " to the safe folder.", MessageBoxButton.OK);
+                alert.ShowAlert("An error occurred while trying to move file " + imageName.Split('\\').Last()
+                    + " to the safe folder.", "Error moving file to safe folder", MessageBoxButton.OK);
             }
         }
 
@@ -294,8 +294,8 @@ namespace MPO_Editor.Model.IO
                     if (!supressExceptionMessages)
                     {
                         var alert = ServiceManager.Resolve<IAlerterService>();
-                        alert.ShowAlert("MPO file invalid or corrupted",
-                            "An error occurred while trying to load file " + fileName.Split('\\').Last(), MessageBoxButton.OK);
+                        alert.ShowAlert("An error occurred while trying to load file " + fileName.Split('\\').Last(),
+                            "MPO file invalid or corrupted", MessageBoxButton.OK);
                     }
                 }
                 // After the importer fails, the file is retried by scanning it for two embedded
@@ -313,8 +313,8 @@ namespace MPO_Editor.Model.IO
                     // This alert is shown whatever supressExceptionMessages holds; the method then
                     // returns null.
                     var alert = ServiceManager.Resolve<IAlerterService>();
-                    alert.ShowAlert("Invalid JPS format", "An error occurred while trying to load file " +
-                        fileName.Split('\\').Last(), MessageBoxButton.OK);
+                    alert.ShowAlert("An error occurred while trying to load file " +
+                        fileName.Split('\\').Last(), "Invalid JPS format", MessageBoxButton.OK);
                 }
             }
             else if (extension.Equals(".JPS"))
@@ -675,7 +675,7 @@ namespace MPO_Editor.Model.IO
                 // Every failure, including the incomplete-image check above, ends here: the user
                 // is alerted and the caller only sees false.
                 var alert = ServiceManager.Resolve<IAlerterService>();
-                alert.ShowAlert("Error while saving", "Image could not be saved.", MessageBoxButton.OK);
+                alert.ShowAlert("Image could not be saved.", "Error while saving", MessageBoxButton.OK);
                 return false;
             }
         }
@@ -791,7 +791,7 @@ namespace MPO_Editor.Model.IO
             catch (IOException)
             {
                 var alert = ServiceManager.Resolve<IAlerterService>();
-                alert.ShowAlert("Error while loading!", "An error occurred while trying to load file " + imgName.Split('\\').Last(), MessageBoxButton.OK);
+                alert.ShowAlert("An error occurred while trying to load file " + imgName.Split('\\').Last(), "Error while loading!", MessageBoxButton.OK);
                 return null;
             }
 
@@ -825,7 +825,7 @@ namespace MPO_Editor.Model.IO
             catch (IOException)
             {
                 var result = ServiceManager.Resolve<IAlerterService>().ShowAlert(
-                    "Error!", "Couldn't load images! MPO image not loaded!", MessageBoxButton.OK);
+                    "Couldn't load images! MPO image not loaded!", "Error!", MessageBoxButton.OK);
             }
 
             return loaded2JpgMpo;

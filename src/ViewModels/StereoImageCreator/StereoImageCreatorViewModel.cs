@@ -245,8 +245,8 @@ namespace MPO_Editor.ViewModels.StereoImageCreator
 					if (_rightSelectedImage.Equals(value))
 					{
 						IAlerterService alerter = ServiceManager.Resolve<IAlerterService>();
-						alerter.ShowAlert(Strings.StereoImageCreatorViewModel_errorTitle,
-							Strings.StereoImageCreatorViewModel_errorMessage, MessageBoxButton.OK);
+						alerter.ShowAlert(Strings.StereoImageCreatorViewModel_errorMessage,
+							Strings.StereoImageCreatorViewModel_errorTitle, MessageBoxButton.OK);
 					}
 				}
 
@@ -280,8 +280,8 @@ namespace MPO_Editor.ViewModels.StereoImageCreator
 					if (_leftSelectedImage.Equals(value))
 					{
 						IAlerterService alerter = ServiceManager.Resolve<IAlerterService>();
-						alerter.ShowAlert(Strings.StereoImageCreatorViewModel_errorTitle,
-							Strings.StereoImageCreatorViewModel_errorMessage, MessageBoxButton.OK);
+						alerter.ShowAlert(Strings.StereoImageCreatorViewModel_errorMessage,
+							Strings.StereoImageCreatorViewModel_errorTitle, MessageBoxButton.OK);
 					}
 				}
 
@@ -691,8 +691,8 @@ namespace MPO_Editor.ViewModels.StereoImageCreator
 					if (StereoImageToSave == null)
 					{
 						IAlerterService alerter = ServiceManager.Resolve<IAlerterService>();
-						var m = alerter.ShowAlert(Strings.StereoImageCreatorViewModel_logSave_nullStereoImageToSaveTitle,
-							Strings.StereoImageCreatorViewModel_logSave_nullStereoImageToSaveMessage,
+						var m = alerter.ShowAlert(Strings.StereoImageCreatorViewModel_logSave_nullStereoImageToSaveMessage,
+							Strings.StereoImageCreatorViewModel_logSave_nullStereoImageToSaveTitle,
 							MessageBoxButton.OK, true);
 						return;
 					}
