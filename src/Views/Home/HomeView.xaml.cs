@@ -95,14 +95,15 @@ namespace MPO_Editor.Views.Home
 
             CursorImage.Source = StereoCursorService.ArrowCursor;
 
-            // Close() here does not stop the constructor. The trial check and command-line
-            // handling below still run.
+            // Close() does not stop the constructor, so it returns here: without a trusted time
+            // the trial record below must be neither written nor read.
             if (!SecureStartupService.ConnectionAvaiable())
             {
                 ServiceManager.Resolve<IAlerterService>()
                     .ShowAlert("No internet connection detected. Make sure you are connected to the internet.", 
                     "No connectivity", MessageBoxButton.OK, false, MessageBoxImage.None);
                 Close();
+                return;
             }
 
             // The trial value is a ';'-separated string. Only field 1 is read back, and it holds
