@@ -30,34 +30,54 @@ namespace MPO_Editor.ViewModels.Editor
         private bool _applied;
 
         // View callbacks, in the order Init receives them.
-        private Action _cloneSizeChangedAction, _imgParalaxChangedAction, _cloneFeatherSizeChangedAction;
+        private Action _cloneSizeChangedAction;
+        private Action _imgParalaxChangedAction;
+        private Action _cloneFeatherSizeChangedAction;
         private Func<bool> _isPointerOverHistoryFunc;
         private Func<object, Point> _getPositionOnImageFunc;
         private Action<StereoImage, ApplyOptions> _setPreviewSourceAction;
-        private Action<bool> _showSourceCirclesAction, _totalMaskSizeChangedAction;
+        private Action<bool> _showSourceCirclesAction;
+        private Action<bool> _totalMaskSizeChangedAction;
         private Func<object, double> _wheelCloneSizeFunc;
-        private Action _sourcePickingOnAction, _sourcePickingOffAction;
+        private Action _sourcePickingOnAction;
+        private Action _sourcePickingOffAction;
 
         /// <summary>
         /// Image pixels per point on the canvases.
         /// </summary>
         private double _scale = 1;
 
-        private double _cloneSize = 21, _cloneFeatherSize = 10, _totalMaskSize = 41, _imgParalax;
-        private Point _imgDataSourcePoint, _pickedSource;
-        private bool _sourceIsSet, _pickSource, _showEffectsHistory;
+        private double _cloneSize = 21;
+        private double _cloneFeatherSize = 10;
+        private double _totalMaskSize = 41;
+        private double _imgParalax;
+        private Point _imgDataSourcePoint;
+        private Point _pickedSource;
+        private bool _sourceIsSet;
+        private bool _pickSource;
+        private bool _showEffectsHistory;
         private ApplyOptions _applyOptions = ApplyOptions.Both;
         private List<AppliedRepair> _appliedRepairs = new List<AppliedRepair>();
 
         // The stroke in progress: the image as it was when the button went down (read from) and the
         // one being painted (written to), the source-to-destination offset and the last dab.
-        private RawImageData _strokeLeft, _strokeRight, _paintedLeft, _paintedRight;
+        private RawImageData _strokeLeft;
+        private RawImageData _strokeRight;
+        private RawImageData _paintedLeft;
+        private RawImageData _paintedRight;
         private Vector _strokeOffset;
         private Point _lastDab;
         private string _imageName;
 
-        private ICommand _toggleSourcePickingCommand, _toggleHistoryCommand, _undoCommand, _applyCommand,
-            _revertToEffectCommand, _beginRepairCommand, _continueRepairCommand, _endRepairCommand, _wheelCommand;
+        private ICommand _toggleSourcePickingCommand;
+        private ICommand _toggleHistoryCommand;
+        private ICommand _undoCommand;
+        private ICommand _applyCommand;
+        private ICommand _revertToEffectCommand;
+        private ICommand _beginRepairCommand;
+        private ICommand _continueRepairCommand;
+        private ICommand _endRepairCommand;
+        private ICommand _wheelCommand;
 
         #endregion
 
@@ -157,9 +177,11 @@ namespace MPO_Editor.ViewModels.Editor
             get { return _showEffectsHistory; }
             set
             {
-                if (_showEffectsHistory == value) return;
-                _showEffectsHistory = value;
-                RaisePropertyChanged(() => ShowEffectsHistory);
+                if (_showEffectsHistory != value)
+                {
+                    _showEffectsHistory = value;
+                    RaisePropertyChanged(() => ShowEffectsHistory);
+                }
             }
         }
 
@@ -188,10 +210,12 @@ namespace MPO_Editor.ViewModels.Editor
             get { return _cloneSize; }
             set
             {
-                if (_cloneSize == value) return;
-                _cloneSize = value;
-                RaisePropertyChanged(() => CloneSize);
-                SizeChanged(_cloneSizeChangedAction);
+                if (_cloneSize != value)
+                {
+                    _cloneSize = value;
+                    RaisePropertyChanged(() => CloneSize);
+                    SizeChanged(_cloneSizeChangedAction);
+                }
             }
         }
 
@@ -204,10 +228,12 @@ namespace MPO_Editor.ViewModels.Editor
             get { return _cloneFeatherSize; }
             set
             {
-                if (_cloneFeatherSize == value) return;
-                _cloneFeatherSize = value;
-                RaisePropertyChanged(() => CloneFeatherSize);
-                SizeChanged(_cloneFeatherSizeChangedAction);
+                if (_cloneFeatherSize != value)
+                {
+                    _cloneFeatherSize = value;
+                    RaisePropertyChanged(() => CloneFeatherSize);
+                    SizeChanged(_cloneFeatherSizeChangedAction);
+                }
             }
         }
 
@@ -219,10 +245,12 @@ namespace MPO_Editor.ViewModels.Editor
             get { return _totalMaskSize; }
             set
             {
-                if (_totalMaskSize == value) return;
-                _totalMaskSize = value;
-                RaisePropertyChanged(() => TotalMaskSize);
-                SizeChanged(null);
+                if (_totalMaskSize != value)
+                {
+                    _totalMaskSize = value;
+                    RaisePropertyChanged(() => TotalMaskSize);
+                    SizeChanged(null);
+                }
             }
         }
 
@@ -235,11 +263,13 @@ namespace MPO_Editor.ViewModels.Editor
             get { return _imgParalax; }
             set
             {
-                if (_imgParalax == value) return;
-                _imgParalax = value;
-                RaisePropertyChanged(() => ImgParalax);
-                _imgParalaxChangedAction?.Invoke();
-                _showSourceCirclesAction?.Invoke(true);
+                if (_imgParalax != value)
+                {
+                    _imgParalax = value;
+                    RaisePropertyChanged(() => ImgParalax);
+                    _imgParalaxChangedAction?.Invoke();
+                    _showSourceCirclesAction?.Invoke(true);
+                }
             }
         }
 
@@ -440,8 +470,10 @@ namespace MPO_Editor.ViewModels.Editor
             _lastDab = destination;
             var source = destination + _strokeOffset;
             _imgDataSourcePoint = source;
-            int dx = (int)Math.Round(destination.X), dy = (int)Math.Round(destination.Y);
-            int sx = (int)Math.Round(source.X), sy = (int)Math.Round(source.Y);
+            int dx = (int)Math.Round(destination.X);
+            int dy = (int)Math.Round(destination.Y);
+            int sx = (int)Math.Round(source.X);
+            int sy = (int)Math.Round(source.Y);
             int shift = (int)Math.Round(ImgParalax);
             if (ApplyOptions != ApplyOptions.RightOnly)
             {
@@ -476,10 +508,14 @@ namespace MPO_Editor.ViewModels.Editor
                     var distance = Math.Sqrt(x * x + y * y);
                     var weight = distance <= core ? 1 : Math.Min(1, (rim - distance) / feather);
                     if (weight <= 0) continue;
-                    int tx = destinationX + x, ty = destinationY + y, fx = sourceX + x, fy = sourceY + y;
+                    int tx = destinationX + x;
+                    int ty = destinationY + y;
+                    int fx = sourceX + x;
+                    int fy = sourceY + y;
                     if (tx < 0 || ty < 0 || fx < 0 || fy < 0 || tx >= to.NumberOfColums || fx >= from.NumberOfColums
                         || ty >= to.NumberOfRows || fy >= from.NumberOfRows) continue;
-                    int target = ty * to.NumberOfColums + tx, origin = fy * from.NumberOfColums + fx;
+                    int target = ty * to.NumberOfColums + tx;
+                    int origin = fy * from.NumberOfColums + fx;
                     to.Red[target] = Blend(to.Red[target], from.Red[origin], weight);
                     to.Green[target] = Blend(to.Green[target], from.Green[origin], weight);
                     to.Blue[target] = Blend(to.Blue[target], from.Blue[origin], weight);
