@@ -110,7 +110,9 @@ namespace MPO_Editor.ViewModels.Browser
                     this._selectedDrive = value;
                     RaisePropertyChanged("SelectedDrive");
                     if (value != null)
+                    {
                         Navigate(value);
+                    }
                 }
             }
         }
@@ -165,13 +167,19 @@ namespace MPO_Editor.ViewModels.Browser
         public void ResolvePath(string path)
         {
             if (this._noStartPath && string.IsNullOrEmpty(path))
+            {
                 path = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
+            }
 
             if (string.IsNullOrEmpty(path))
+            {
                 return;
+            }
 
             if (!path.EndsWith("\\"))
+            {
                 path += "\\";
+            }
 
             if (path.Equals(this._shownPath))
             {
@@ -207,17 +215,23 @@ namespace MPO_Editor.ViewModels.Browser
             {
                 // Hidden folders are not listed.
                 if ((new DirectoryInfo(directory).Attributes & FileAttributes.Hidden) != FileAttributes.Hidden)
+                {
                     items.Add(new DisplayedItem(directory, true, context, scheduler));
+                }
             }
 
             foreach (string file in Directory.GetFiles(path))
             {
                 DisplayedItem item = new DisplayedItem(file, false, context, scheduler);
                 if (!item.ItemIsKnown3DImage)
+                {
                     continue;
+                }
                 // A .jpg or .jpeg is listed when it holds a side-by-side pair, as in the save dialog.
                 if ((item.Extension.Equals("jpg") || item.Extension.Equals("jpeg")) && DisplayedItem.ItemContainsJustSingleJpeg(item.FullName))
+                {
                     continue;
+                }
                 items.Add(item);
             }
 
@@ -227,10 +241,14 @@ namespace MPO_Editor.ViewModels.Browser
         private void Navigate(string path)
         {
             if (!path.EndsWith("\\"))
+            {
                 path += "\\";
+            }
 
             if (this._shownPath != null && !path.Equals(this._shownPath))
+            {
                 this._previousPaths.Push(this._shownPath);
+            }
 
             LoadFolder(path);
         }
@@ -256,13 +274,17 @@ namespace MPO_Editor.ViewModels.Browser
             }).ContinueWith(listing =>
             {
                 if (loading.IsCancellationRequested)
+                {
                     return;
+                }
 
                 this._loading = null;
                 ContentIsLoading = false;
 
                 if (listing.IsFaulted)
+                {
                     return;
+                }
 
                 this._shownPath = path;
                 CurrentPath = path;
@@ -325,7 +347,9 @@ namespace MPO_Editor.ViewModels.Browser
             // As after an edit from the home window, the store is compacted once 20 or more
             // pictures changed.
             if (adjusted.ListAllModifiedItems().Count() >= 20)
+            {
                 ThumbnailProvider.Instance.RewriteLocalDB();
+            }
 
             adjusted.ClearAllValues();
         }
@@ -399,12 +423,18 @@ namespace MPO_Editor.ViewModels.Browser
         private void SetFavorite(DisplayedItem item, bool favorite)
         {
             if (item == null || !item.ItemIsDirectory)
+            {
                 return;
+            }
 
             if (favorite)
+            {
                 ServiceManager.Resolve<IContentService>().AddFavoriteFolder(item.FullName);
+            }
             else
+            {
                 ServiceManager.Resolve<IContentService>().RemoveFavoriteFolder(item.FullName);
+            }
 
             // The item template shows the add or the remove button by this flag.
             item.ItemIsInFavoriteFolders = favorite;
@@ -442,7 +472,9 @@ namespace MPO_Editor.ViewModels.Browser
                 {
                     DisplayedItem item = this._getCurrentBtnPressed(list);
                     if (item != null && item.ItemIsDirectory && !ContentIsLoading)
+                    {
                         Navigate(item.FullName);
+                    }
                 }));
             }
         }
@@ -455,7 +487,9 @@ namespace MPO_Editor.ViewModels.Browser
                 {
                     DisplayedItem item = obj as DisplayedItem;
                     if (item != null && item.ItemIsKnown3DImage && !ContentIsLoading)
+                    {
                         LoadEditor(item);
+                    }
                 }));
             }
         }
@@ -468,7 +502,9 @@ namespace MPO_Editor.ViewModels.Browser
                 {
                     DisplayedItem item = obj as DisplayedItem;
                     if (item != null && item.ItemIsKnown3DImage && !ContentIsLoading)
+                    {
                         LoadViewer(item);
+                    }
                 }));
             }
         }
@@ -481,7 +517,9 @@ namespace MPO_Editor.ViewModels.Browser
                 {
                     DisplayedItem item = obj as DisplayedItem;
                     if (item != null && item.ItemIsKnown3DImage)
+                    {
                         Delete(item);
+                    }
                 }));
             }
         }
@@ -506,7 +544,9 @@ namespace MPO_Editor.ViewModels.Browser
                 return this._backCommand ?? (this._backCommand = new RelayCommand(() =>
                 {
                     if (this._previousPaths.Count > 0)
+                    {
                         LoadFolder(this._previousPaths.Pop());
+                    }
                 }));
             }
         }
@@ -521,7 +561,9 @@ namespace MPO_Editor.ViewModels.Browser
                 return this._refreshCommand ?? (this._refreshCommand = new RelayCommand(() =>
                 {
                     if (this._shownPath != null)
+                    {
                         LoadFolder(this._shownPath);
+                    }
                 }));
             }
         }
@@ -554,7 +596,9 @@ namespace MPO_Editor.ViewModels.Browser
                 return this._addAllToFavoriteFoldersCommand ?? (this._addAllToFavoriteFoldersCommand = new RelayCommand(() =>
                 {
                     foreach (DisplayedItem item in ItemsToShow.ToList())
+                    {
                         SetFavorite(item, true);
+                    }
                 }));
             }
         }
@@ -569,7 +613,9 @@ namespace MPO_Editor.ViewModels.Browser
                 return this._removeAllFromFavoriteFoldersCommand ?? (this._removeAllFromFavoriteFoldersCommand = new RelayCommand(() =>
                 {
                     foreach (DisplayedItem item in ItemsToShow.ToList())
+                    {
                         SetFavorite(item, false);
+                    }
                 }));
             }
         }
