@@ -221,43 +221,42 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
             // equals the destination offset. Each task writes only its own channel array, so the
             // three tasks share no output.
             // Band k starts at row k * NumberOfRows / 8, so the bands are copied back by whole rows.
-            int Offset(int band) => band * image.NumberOfRows / 8 * (image.Stride / 4);
             Parallel.Invoke(
                 () =>
                 {
-                    Array.Copy(fifteenth.Red, result0, Offset(1));
-                    Array.Copy(twelfth.Red, Offset(1), result0, Offset(1), Offset(2) - Offset(1));
-                    Array.Copy(thirteenth.Red, Offset(2), result0, Offset(2), Offset(3) - Offset(2));
-                    Array.Copy(tenth.Red, Offset(3), result0, Offset(3), Offset(4) - Offset(3));
-                    Array.Copy(eleventh.Red, Offset(4), result0, Offset(4), Offset(5) - Offset(4));
-                    Array.Copy(eighth.Red, Offset(5), result0, Offset(5), Offset(6) - Offset(5));
-                    Array.Copy(fourteenth.Red, Offset(6), result0, Offset(6), Offset(7) - Offset(6));
-                    Array.Copy(ninth.Red, Offset(7), result0, Offset(7), Offset(8) - Offset(7));
+                    Array.Copy(fifteenth.Red, result0, image.NumberOfRows / 8 * (image.Stride / 4));
+                    Array.Copy(twelfth.Red, image.NumberOfRows / 8 * (image.Stride / 4), result0, image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 4 - image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(thirteenth.Red, image.NumberOfRows / 4 * (image.Stride / 4), result0, image.NumberOfRows / 4 * (image.Stride / 4), (3 * image.NumberOfRows / 8 - image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(tenth.Red, 3 * image.NumberOfRows / 8 * (image.Stride / 4), result0, 3 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 2 - 3 * image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(eleventh.Red, image.NumberOfRows / 2 * (image.Stride / 4), result0, image.NumberOfRows / 2 * (image.Stride / 4), (5 * image.NumberOfRows / 8 - image.NumberOfRows / 2) * (image.Stride / 4));
+                    Array.Copy(eighth.Red, 5 * image.NumberOfRows / 8 * (image.Stride / 4), result0, 5 * image.NumberOfRows / 8 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - 5 * image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(fourteenth.Red, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result0, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (7 * image.NumberOfRows / 8 - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(ninth.Red, 7 * image.NumberOfRows / 8 * (image.Stride / 4), result0, 7 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows - 7 * image.NumberOfRows / 8) * (image.Stride / 4));
 
 
                 },
                 () =>
                 {
-                    Array.Copy(fifteenth.Green, result1, Offset(1));
-                    Array.Copy(twelfth.Green, Offset(1), result1, Offset(1), Offset(2) - Offset(1));
-                    Array.Copy(thirteenth.Green, Offset(2), result1, Offset(2), Offset(3) - Offset(2));
-                    Array.Copy(tenth.Green, Offset(3), result1, Offset(3), Offset(4) - Offset(3));
-                    Array.Copy(eleventh.Green, Offset(4), result1, Offset(4), Offset(5) - Offset(4));
-                    Array.Copy(eighth.Green, Offset(5), result1, Offset(5), Offset(6) - Offset(5));
-                    Array.Copy(fourteenth.Green, Offset(6), result1, Offset(6), Offset(7) - Offset(6));
-                    Array.Copy(ninth.Green, Offset(7), result1, Offset(7), Offset(8) - Offset(7));
+                    Array.Copy(fifteenth.Green, result1, image.NumberOfRows / 8 * (image.Stride / 4));
+                    Array.Copy(twelfth.Green, image.NumberOfRows / 8 * (image.Stride / 4), result1, image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 4 - image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(thirteenth.Green, image.NumberOfRows / 4 * (image.Stride / 4), result1, image.NumberOfRows / 4 * (image.Stride / 4), (3 * image.NumberOfRows / 8 - image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(tenth.Green, 3 * image.NumberOfRows / 8 * (image.Stride / 4), result1, 3 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 2 - 3 * image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(eleventh.Green, image.NumberOfRows / 2 * (image.Stride / 4), result1, image.NumberOfRows / 2 * (image.Stride / 4), (5 * image.NumberOfRows / 8 - image.NumberOfRows / 2) * (image.Stride / 4));
+                    Array.Copy(eighth.Green, 5 * image.NumberOfRows / 8 * (image.Stride / 4), result1, 5 * image.NumberOfRows / 8 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - 5 * image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(fourteenth.Green, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result1, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (7 * image.NumberOfRows / 8 - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(ninth.Green, 7 * image.NumberOfRows / 8 * (image.Stride / 4), result1, 7 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows - 7 * image.NumberOfRows / 8) * (image.Stride / 4));
 
                 },
                 () =>
                 {
-                    Array.Copy(fifteenth.Blue, result2, Offset(1));
-                    Array.Copy(twelfth.Blue, Offset(1), result2, Offset(1), Offset(2) - Offset(1));
-                    Array.Copy(thirteenth.Blue, Offset(2), result2, Offset(2), Offset(3) - Offset(2));
-                    Array.Copy(tenth.Blue, Offset(3), result2, Offset(3), Offset(4) - Offset(3));
-                    Array.Copy(eleventh.Blue, Offset(4), result2, Offset(4), Offset(5) - Offset(4));
-                    Array.Copy(eighth.Blue, Offset(5), result2, Offset(5), Offset(6) - Offset(5));
-                    Array.Copy(fourteenth.Blue, Offset(6), result2, Offset(6), Offset(7) - Offset(6));
-                    Array.Copy(ninth.Blue, Offset(7), result2, Offset(7), Offset(8) - Offset(7));
+                    Array.Copy(fifteenth.Blue, result2, image.NumberOfRows / 8 * (image.Stride / 4));
+                    Array.Copy(twelfth.Blue, image.NumberOfRows / 8 * (image.Stride / 4), result2, image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 4 - image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(thirteenth.Blue, image.NumberOfRows / 4 * (image.Stride / 4), result2, image.NumberOfRows / 4 * (image.Stride / 4), (3 * image.NumberOfRows / 8 - image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(tenth.Blue, 3 * image.NumberOfRows / 8 * (image.Stride / 4), result2, 3 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 2 - 3 * image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(eleventh.Blue, image.NumberOfRows / 2 * (image.Stride / 4), result2, image.NumberOfRows / 2 * (image.Stride / 4), (5 * image.NumberOfRows / 8 - image.NumberOfRows / 2) * (image.Stride / 4));
+                    Array.Copy(eighth.Blue, 5 * image.NumberOfRows / 8 * (image.Stride / 4), result2, 5 * image.NumberOfRows / 8 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - 5 * image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(fourteenth.Blue, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result2, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (7 * image.NumberOfRows / 8 - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(ninth.Blue, 7 * image.NumberOfRows / 8 * (image.Stride / 4), result2, 7 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows - 7 * image.NumberOfRows / 8) * (image.Stride / 4));
                 });
 
             // The stitched channels are wrapped with the source image's pixel size and dimensions.
@@ -321,29 +320,28 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
             // The offsets match on both sides because each band result is laid out like the full
             // image. There is one task per output channel array.
             // Band k starts at row k * NumberOfRows / 4, so the bands are copied back by whole rows.
-            int Offset(int band) => band * image.NumberOfRows / 4 * (image.Stride / 4);
             Parallel.Invoke(
                 () =>
                 {
-                    Array.Copy(fifth.Red, result0, Offset(1));
-                    Array.Copy(fourth.Red, Offset(1), result0, Offset(1), Offset(2) - Offset(1));
-                    Array.Copy(sixth.Red, Offset(2), result0, Offset(2), Offset(3) - Offset(2));
-                    Array.Copy(third.Red, Offset(3), result0, Offset(3), Offset(4) - Offset(3));
+                    Array.Copy(fifth.Red, result0, image.NumberOfRows / 4 * (image.Stride / 4));
+                    Array.Copy(fourth.Red, image.NumberOfRows / 4 * (image.Stride / 4), result0, image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows / 2 - image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(sixth.Red, image.NumberOfRows / 2 * (image.Stride / 4), result0, image.NumberOfRows / 2 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - image.NumberOfRows / 2) * (image.Stride / 4));
+                    Array.Copy(third.Red, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result0, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
                 },
                 () =>
                 {
-                    Array.Copy(fifth.Green, result1, Offset(1));
-                    Array.Copy(fourth.Green, Offset(1), result1, Offset(1), Offset(2) - Offset(1));
-                    Array.Copy(sixth.Green, Offset(2), result1, Offset(2), Offset(3) - Offset(2));
-                    Array.Copy(third.Green, Offset(3), result1, Offset(3), Offset(4) - Offset(3));
+                    Array.Copy(fifth.Green, result1, image.NumberOfRows / 4 * (image.Stride / 4));
+                    Array.Copy(fourth.Green, image.NumberOfRows / 4 * (image.Stride / 4), result1, image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows / 2 - image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(sixth.Green, image.NumberOfRows / 2 * (image.Stride / 4), result1, image.NumberOfRows / 2 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - image.NumberOfRows / 2) * (image.Stride / 4));
+                    Array.Copy(third.Green, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result1, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
 
                 },
                 () =>
                 {
-                    Array.Copy(fifth.Blue, result2, Offset(1));
-                    Array.Copy(fourth.Blue, Offset(1), result2, Offset(1), Offset(2) - Offset(1));
-                    Array.Copy(sixth.Blue, Offset(2), result2, Offset(2), Offset(3) - Offset(2));
-                    Array.Copy(third.Blue, Offset(3), result2, Offset(3), Offset(4) - Offset(3));
+                    Array.Copy(fifth.Blue, result2, image.NumberOfRows / 4 * (image.Stride / 4));
+                    Array.Copy(fourth.Blue, image.NumberOfRows / 4 * (image.Stride / 4), result2, image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows / 2 - image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(sixth.Blue, image.NumberOfRows / 2 * (image.Stride / 4), result2, image.NumberOfRows / 2 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - image.NumberOfRows / 2) * (image.Stride / 4));
+                    Array.Copy(third.Blue, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result2, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
                 });
 
             return new RawImageData(image.BytesPerPixel, image.NumberOfRows, image.NumberOfColums, result0, result1,
@@ -393,23 +391,22 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
             // Source and destination offsets are equal because each half result is laid out like
             // the full image.
             // Band k starts at row k * NumberOfRows / 2, so the bands are copied back by whole rows.
-            int Offset(int band) => band * image.NumberOfRows / 2 * (image.Stride / 4);
             Parallel.Invoke(
                 () =>
                 {
-                    Array.Copy(two.Red, result0, Offset(1));
-                    Array.Copy(one.Red, Offset(1), result0, Offset(1), Offset(2) - Offset(1));
+                    Array.Copy(two.Red, result0, image.NumberOfRows / 2 * (image.Stride / 4));
+                    Array.Copy(one.Red, image.NumberOfRows / 2 * (image.Stride / 4), result0, image.NumberOfRows / 2 * (image.Stride / 4), (image.NumberOfRows - image.NumberOfRows / 2) * (image.Stride / 4));
                 },
                 () =>
                 {
-                    Array.Copy(two.Green, result1, Offset(1));
-                    Array.Copy(one.Green, Offset(1), result1, Offset(1), Offset(2) - Offset(1));
+                    Array.Copy(two.Green, result1, image.NumberOfRows / 2 * (image.Stride / 4));
+                    Array.Copy(one.Green, image.NumberOfRows / 2 * (image.Stride / 4), result1, image.NumberOfRows / 2 * (image.Stride / 4), (image.NumberOfRows - image.NumberOfRows / 2) * (image.Stride / 4));
 
                 },
                 () =>
                 {
-                    Array.Copy(two.Blue, result2, Offset(1));
-                    Array.Copy(one.Blue, Offset(1), result2, Offset(1), Offset(2) - Offset(1));
+                    Array.Copy(two.Blue, result2, image.NumberOfRows / 2 * (image.Stride / 4));
+                    Array.Copy(one.Blue, image.NumberOfRows / 2 * (image.Stride / 4), result2, image.NumberOfRows / 2 * (image.Stride / 4), (image.NumberOfRows - image.NumberOfRows / 2) * (image.Stride / 4));
                 });
 
             return new RawImageData(image.BytesPerPixel, image.NumberOfRows, image.NumberOfColums, result0, result1,
