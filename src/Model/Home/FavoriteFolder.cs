@@ -18,9 +18,9 @@ namespace MPO_Editor.Model.Home
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public string FullName { get; }
+        public string FullName { get; private set; }
 
-        public bool IsUniqueAddIcon { get; }
+        public bool IsUniqueAddIcon { get; private set; }
 
         // Read from the settings on every access, so the item templates can bind it.
         public bool ShowReference

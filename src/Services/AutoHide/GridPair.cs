@@ -14,10 +14,10 @@ namespace MPO_Editor.Services.AutoHide
             Second = second;
         }
 
-        public ViewType Type { get; }
+        public ViewType Type { get; private set; }
 
-        public Grid First { get; }
+        public Grid First { get; private set; }
 
-        public Grid Second { get; }
+        public Grid Second { get; private set; }
     }
 }

@@ -177,7 +177,7 @@ namespace MPO_Editor.Model.IO.MPO
             // Everything from there to the end becomes imageData.
             var offsetToSOI = 2;
             var offsetToSOS = offsetToSOI;
-            while (buffer[offsetToSOS] == 0xFF && (buffer[offsetToSOS + 1] & 0xF0) == 0xE0)
+            while (buffer[offsetToSOS] == 0XFF && (buffer[offsetToSOS + 1] & 0XF0) == 0XE0)
             {
                 offsetToSOS += 2 + (buffer[offsetToSOS + 2] << 8 | buffer[offsetToSOS + 3]);
             }

@@ -95,7 +95,7 @@ namespace MPO_Editor.Model.IO.MPO
         {
             for (var i = startIndex; i + 8 <= file.Length; i++)
             {
-                if (file[i] == 0xFF && file[i + 1] == 0xE2 &&
+                if (file[i] == 0XFF && file[i + 1] == 0XE2 &&
                     file[i + 4] == 'M' && file[i + 5] == 'P' && file[i + 6] == 'F' && file[i + 7] == 0)
                 {
                     return i;
