@@ -6,8 +6,8 @@ namespace MPO_Editor.Model.Editor.Settings.FilterEffects
     {
         public NoiseCancelingSettings(double noiseCancelingChange, ApplyOptions applyOptions = ApplyOptions.Both) : base(noiseCancelingChange, applyOptions)
         {
-            // No kernel is given anywhere: the plainest smoothing one, the 3x3 mean, is used.
-            // FilterEffect divides by the weights' sum, so flat areas keep their level.
+            // The 3x3 mean: FilterEffect divides by the weights' sum (9), so flat areas keep
+            // their level and noise is smoothed out.
             FilterMatrix = new float[,]
                 {
                     {1, 1, 1},
