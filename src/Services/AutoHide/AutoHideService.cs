@@ -135,10 +135,8 @@ namespace MPO_Editor.Services.AutoHide
 
         private static void SetVisibility(GridPair pair, Visibility visibility)
         {
-            if (pair.First != null)
-                pair.First.Visibility = visibility;
-            if (pair.Second != null)
-                pair.Second.Visibility = visibility;
+            pair.First.Visibility = visibility;
+            pair.Second.Visibility = visibility;
         }
     }
 }

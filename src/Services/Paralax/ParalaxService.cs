@@ -35,7 +35,7 @@ namespace MPO_Editor.Services.Paralax
         /// </summary>
         public void AdjustWindowParalax(ref Grid grid, int leftColumn = 0, int rightColumn = 1)
         {
-            if (grid == null || grid.ColumnDefinitions.Count <= System.Math.Max(leftColumn, rightColumn))
+            if (grid.ColumnDefinitions.Count <= System.Math.Max(leftColumn, rightColumn))
                 return;
 
             var paralax = CurrentParalax;

@@ -20,13 +20,11 @@ namespace MPO_Editor.Utils.ViewSideUtils
         }
 
         /// <summary>
-        /// Brings the target to the vertical offset of the scroll that raised the event. A null
-        /// target is skipped.
+        /// Brings the target to the vertical offset of the scroll that raised the event.
         /// </summary>
         public static void ScrollIntoView(ScrollChangedEventArgs e, ScrollViewer target)
         {
-            if (target != null)
-                target.ScrollToVerticalOffset(e.VerticalOffset);
+            target.ScrollToVerticalOffset(e.VerticalOffset);
         }
 
         /// <summary>
@@ -67,9 +65,6 @@ namespace MPO_Editor.Utils.ViewSideUtils
 
         private static T FindDescendant<T>(DependencyObject parent, string name) where T : FrameworkElement
         {
-            if (parent == null)
-                return null;
-
             for (var i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
             {
                 var child = VisualTreeHelper.GetChild(parent, i);
