@@ -1,13 +1,12 @@
 namespace MPO_Editor.Model.Editor.History
 {
     /// <summary>
-    /// Original marks the unrepaired image at the bottom of the clone history; the others are the
-    /// clone and heal tools.
+    /// Original marks the unrepaired image at the bottom of the clone history; Clone marks a
+    /// stroke of the clone tool.
     /// </summary>
     public enum RepairType
     {
         Original,
-        Clone,
-        Heal
+        Clone
     }
 }

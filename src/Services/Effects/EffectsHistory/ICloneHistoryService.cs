@@ -10,21 +10,13 @@ namespace MPO_Editor.Services.Effects.EffectsHistory
     {
         ApplyOptions ApplyOptions { get; set; }
 
-        int CurrentlyDisplayedRepairIndex { get; set; }
-
         StereoImage GetCurrentImage();
-
-        StereoImage GetOriginalImage();
-
-        void UpdateCurrentImgName(string imgPath);
 
         void InitializeHistory(StereoImage img, Action<StereoImage, ApplyOptions> displayImgAction, Action updateImageEffectsHistoryAction);
 
         void DisplayImg(StereoImage img);
 
         void AddRepair(StereoImage img, RepairType type);
-
-        void AddRepair(AppliedRepair appliedRepair);
 
         List<AppliedRepair> ListAllAppliedEffects();
 
