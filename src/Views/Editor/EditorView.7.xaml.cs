@@ -144,7 +144,6 @@ namespace MPO_Editor.Views.Editor
             if (!(effectService.CurrentEffect is RotateEffect))
                 return;
             EighthSlider.Value = 0;
-            ThirtySecondSlider.Value = 0;
             FirstStepper.CurrentValue = 0;
             // Labels are rebuilt as prefix, number, suffix, e.g. prefix "", 0 and suffix "°" give
             // "0°".
@@ -159,8 +158,6 @@ namespace MPO_Editor.Views.Editor
         {
             FirstCheckBox.IsChecked = false;
             SecondCheckBox.IsChecked = false;
-            ThirdCheckBox.IsChecked = false;
-            FourthCheckBox.IsChecked = false;
         }
 
         private void ApplySharpness()
@@ -286,7 +283,6 @@ namespace MPO_Editor.Views.Editor
             if (!(effectService.CurrentEffect is DepthEffect))
                 return;
             NinthSlider.Value = 0;
-            ThirtyThirdSlider.Value = 0;
             // Refreshes the labels through the preview handler. That handler returns early when no
             // effect is initialized, so the labels then keep their old text.
             ColorCorrectionPreviewChanged();
@@ -309,7 +305,6 @@ namespace MPO_Editor.Views.Editor
             if (!(effectService.CurrentEffect is VerticalParalaxFixEffect))
                 return;
             TenthSlider.Value = 0;
-            ThirtyFifthSlider.Value = 0;
             DebayerPreviewChanged();
         }
 
