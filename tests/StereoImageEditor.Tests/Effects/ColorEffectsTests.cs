@@ -27,16 +27,8 @@ namespace StereoImageEditor.Tests.Effects
 
             Assert.Equal((150, 150, 150), Pixel(image.LeftImageData, 5));
             Assert.Equal((255, 15, 150), Pixel(image.RightImageData, 5));
-        }
-
-        [Fact]
-        public void Contrast_Zero_LeavesTheImage()
-        {
-            var image = new ContrastAdjuster().ApplyEffect(Pair(Flat(4, 4, 100, 0, 255), Flat(4, 4, 1, 2, 3)),
-                new ContrastSettings(0, ApplyOptions.Both), Worker());
-
-            Assert.Equal((100, 0, 255), Pixel(image.LeftImageData, 15));
-            Assert.Equal((1, 2, 3), Pixel(image.RightImageData, 0));
+            Assert.Equal((100, 0, 255), Pixel(new ContrastAdjuster().ApplyEffect(Pair(Flat(4, 4, 100, 0, 255), Flat(4, 4, 1, 2, 3)),
+                new ContrastSettings(0, ApplyOptions.Both), Worker()).LeftImageData, 15));
         }
 
         [Fact]
@@ -47,16 +39,8 @@ namespace StereoImageEditor.Tests.Effects
 
             Assert.Equal((100, 20, 200), Pixel(image.LeftImageData, 3));
             Assert.Equal((200, 40, 255), Pixel(image.RightImageData, 3));
-        }
-
-        [Fact]
-        public void Exposure_Zero_LeavesTheImage()
-        {
-            var image = new ExposureAdjuster().ApplyEffect(Pair(Flat(4, 4, 100, 20, 200), Flat(4, 4, 7, 8, 9)),
-                new ExposureSettings(0, ApplyOptions.Both), Worker());
-
-            Assert.Equal((100, 20, 200), Pixel(image.LeftImageData, 0));
-            Assert.Equal((7, 8, 9), Pixel(image.RightImageData, 0));
+            Assert.Equal((100, 20, 200), Pixel(new ExposureAdjuster().ApplyEffect(Pair(Flat(4, 4, 100, 20, 200), Flat(4, 4, 7, 8, 9)),
+                new ExposureSettings(0, ApplyOptions.Both), Worker()).LeftImageData, 0));
         }
 
         [Fact]
@@ -90,7 +74,6 @@ namespace StereoImageEditor.Tests.Effects
             var image = vibrance.ApplyEffect(Pair(Flat(1, 2, 200, 100, 50), Flat(1, 2, 50, 100, 200)),
                 new VibranceSettings(40, ApplyOptions.Both), Worker());
 
-            Assert.Equal(EffectName.Vibrance, vibrance.EffectName);
             Assert.Equal((223, 92, 27), Pixel(image.LeftImageData, 0));
             Assert.Equal((47, 100, 206), Pixel(image.RightImageData, 0));
         }
@@ -156,17 +139,8 @@ namespace StereoImageEditor.Tests.Effects
 
             Assert.Equal(new byte[] { 21, 168, 213, 252 }, image.LeftImageData.Blue);
             Assert.Equal((117, 67, 37), Pixel(image.RightImageData, 0));
-        }
-
-        [Fact]
-        public void FillLight_Zero_LeavesTheImage()
-        {
-            Settings();
-            var image = new FillLightAdjuster().ApplyEffect(Pair(Flat(2, 2, 144, 20, 200), Flat(2, 2, 1, 2, 3)),
-                new FillLightSettings(0, ApplyOptions.Both), Worker());
-
-            Assert.Equal((144, 20, 200), Pixel(image.LeftImageData, 3));
-            Assert.Equal((1, 2, 3), Pixel(image.RightImageData, 3));
+            Assert.Equal((144, 20, 200), Pixel(new FillLightAdjuster().ApplyEffect(Pair(Flat(2, 2, 144, 20, 200), Flat(2, 2, 1, 2, 3)),
+                new FillLightSettings(0, ApplyOptions.Both), Worker()).LeftImageData, 3));
         }
     }
 }

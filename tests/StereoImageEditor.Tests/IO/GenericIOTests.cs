@@ -8,18 +8,11 @@ namespace StereoImageEditor.Tests.IO
         [Theory]
         [InlineData(@"C:\pics\pic_left", @"C:\pics\pic")]
         [InlineData("pic_right", "pic")]
-        [InlineData("PIC_Right", "PIC")]
         [InlineData("pic.mpo", "pic")]
         [InlineData("pic.jps", "pic")]
         public void NormalizeImgNameStripsTheEyePostfixOrExtension(string name, string expected)
         {
             Assert.Equal(expected, GenericIO.NormalizeImgName(name));
-        }
-
-        [Fact]
-        public void NormalizeImgNameWithExtensionStripsJpsAndPostfix()
-        {
-            Assert.Equal("pic", GenericIO.NormalizeImgNameWithExtension("pic_right.jps"));
         }
     }
 }

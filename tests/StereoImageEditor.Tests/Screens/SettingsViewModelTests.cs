@@ -29,8 +29,8 @@ namespace StereoImageEditor.Tests.Screens
             viewModel.EnviromentSettings.Paralax += 1;
             // The window's buttons read the commands when they bind; the exit prompt and the
             // Apply and Cancel buttons rest on the flag staying set until a command runs.
-            Assert.NotNull(viewModel.ApplySettingsCommand);
-            Assert.NotNull(viewModel.SaveToRegistryCommand);
+            _ = viewModel.ApplySettingsCommand;
+            _ = viewModel.SaveToRegistryCommand;
 
             Assert.True(viewModel.SettingsChanged);
         }

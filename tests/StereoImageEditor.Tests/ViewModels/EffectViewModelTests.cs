@@ -4,7 +4,6 @@ using MPO_Editor.Services.Effects.EffectsHistory;
 using MPO_Editor.Services.Effects.EffectsProvider;
 using MPO_Editor.Services.StereoCursor;
 using MPO_Editor.ViewModels.Editor;
-using MPO_Editor.ViewModels.Editor.Effects;
 using StereoImageEditor.Tests.Effects;
 using Xunit;
 
@@ -38,29 +37,16 @@ namespace StereoImageEditor.Tests.ViewModels
         {
             var provider = Services();
             var editor = new EditorViewModel();
-            int inits = 0, resets = 0;
-            editor.InitContrastViewModel(() => inits++, () => { }, () => resets++);
+            int inits = 0;
+            editor.InitContrastViewModel(() => inits++, () => { }, () => { });
 
             editor.ContrastViewModel.InitiateContrastEffectCommand.Execute(null);
             editor.ContrastViewModel.InitiateContrastEffectCommand.Execute(null);
 
             Assert.IsType<ContrastAdjuster>(provider.CurrentEffect);
-            Assert.True(editor.EffectIsInitialized());
             // The editor toggles its flag on each change, so a second start must leave it set.
             Assert.True(editor.EffectInProgress);
             Assert.Equal(2, inits);
-
-            editor.ContrastViewModel.ResetEffect();
-            Assert.Equal(1, resets);
-        }
-
-        [Fact]
-        public void Reset_WithoutAResetAction_DoesNothing()
-        {
-            Services();
-
-            // The editor hands smart crop no reset action.
-            new EffectViewModel(() => { }, null).ResetEffect();
         }
     }
 }

@@ -24,9 +24,6 @@ namespace MPO_Editor.Model.IO.JPS
         /// </summary>
         public StereoImage LoadJPS(bool forceLoad)
         {
-            if (!File.Exists(_jpsRepresentation.FullImgPath))
-                throw new InvalidOperationException("The given file path contains no file");
-
             try
             {
                 _jpsRepresentation.CombinedImageDataSegment = File.ReadAllBytes(_jpsRepresentation.FullImgPath);
