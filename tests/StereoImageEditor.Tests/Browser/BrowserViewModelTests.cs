@@ -104,6 +104,48 @@ namespace StereoImageEditor.Tests.Browser
         }
 
         [Fact]
+        public void UpBackAndRefresh_ListTheParent_TheFolderBefore_AndTheShownFolderAgain()
+        {
+            Services();
+            // Entering a folder is a click, which needs Init; the window opens in the sub-folder.
+            var root = Path.Combine(Path.GetTempPath(), "browser-" + Guid.NewGuid().ToString("N"));
+            var folder = Path.Combine(root, "pics") + "\\";
+            var trip = folder + "trip\\";
+            Directory.CreateDirectory(folder);
+            Directory.CreateDirectory(trip);
+            try
+            {
+                var viewModel = new BrowserViewModel();
+                var changed = new ManualResetEventSlim();
+                viewModel.ItemsChanged += (s, e) => changed.Set();
+                SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+                viewModel.ResolvePath(trip);
+                Assert.True(changed.Wait(10000));
+
+                changed.Reset();
+                viewModel.ToUpperLevelCommand.Execute(null);
+                Assert.True(changed.Wait(10000));
+                Assert.Equal(folder, viewModel.CurrentPath);
+
+                changed.Reset();
+                viewModel.BackCommand.Execute(null);
+                Assert.True(changed.Wait(10000));
+                Assert.Equal(trip, viewModel.CurrentPath);
+
+                File.WriteAllBytes(Path.Combine(trip, "a.mpo"), new byte[10]);
+                changed.Reset();
+                viewModel.RefreshCommand.Execute(null);
+                Assert.True(changed.Wait(10000));
+                Assert.Equal("a.mpo", Path.GetFileName(viewModel.ItemsToShow.Single().FullName));
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(null);
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
         public void FavoriteCommands_ChangeTheContentServiceAndTheFolderFlag_AndPassOverPictures()
         {
             var content = Services();
