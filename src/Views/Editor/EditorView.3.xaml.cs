@@ -46,12 +46,12 @@ namespace MPO_Editor.Views.Editor
 				var brush = Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 				{
 					FirstImage.ImageBrush(currentImage.LeftImage, ratio2);
-				}), 0);
+				}));
 
 				var brush2 = Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 				{
 					SecondImage.ImageBrush(currentImage.RightImage, ratio2);
-				}), 0);
+				}));
 			}
 			else
 			{
@@ -60,12 +60,12 @@ namespace MPO_Editor.Views.Editor
 				var brush = Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 				{
 					FirstImage.ImageBrush(alteredImage.AlteredMpoImage.LeftImage, ratio2);
-				}), 0);
+				}));
 
 				var brush2 = Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 				{
 					SecondImage.ImageBrush(alteredImage.AlteredMpoImage.RightImage, ratio2);
-				}), 0);
+				}));
 			}
 
 			UpdateHistogramVisibility();
@@ -104,12 +104,12 @@ namespace MPO_Editor.Views.Editor
 				var brush = Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 				{
 					FirstImage.ImageBrush(alteredImage.AlteredMpoImage.LeftImage, ratio2);
-				}), 0);
+				}));
 
 				var brush2 = Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 				{
 					SecondImage.ImageBrush(alteredImage.AlteredMpoImage.RightImage, ratio2);
-				}), 0);
+				}));
 			}
 			else
 			{
@@ -120,12 +120,12 @@ namespace MPO_Editor.Views.Editor
 					// The image is fetched when the queued call runs, not when it is queued, so it
 					// reflects whatever is current at that moment.
 					FirstImage.ImageBrush(effectsHistoryService.GetCurrentImage().LeftImage, ratio2);
-				}), 0);
+				}));
 
 				var brush2 = Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 				{
 					SecondImage.ImageBrush(effectsHistoryService.GetCurrentImage().RightImage, ratio2);
-				}), 0);
+				}));
 			}
 
 			UpdateHistogramVisibility();
