@@ -55,6 +55,23 @@ namespace StereoImageEditor.Tests.ViewModels
         }
 
         [Fact]
+        public void SecondEffect_Initiate_EndsTheFirstPanel()
+        {
+            var provider = Services();
+            var editor = new EditorViewModel();
+            editor.InitContrastViewModel(() => { }, () => { }, () => { });
+            editor.InitExposureViewModel(() => { }, () => { }, () => { });
+
+            editor.ContrastViewModel.InitiateContrastEffectCommand.Execute(null);
+            editor.ExposureViewModel.InitiateExposureEffectCommand.Execute(null);
+
+            Assert.IsType<ExposureAdjuster>(provider.CurrentEffect);
+            Assert.False(editor.ContrastViewModel.IsEffectActive);
+            Assert.True(editor.ExposureViewModel.IsEffectActive);
+            Assert.True(editor.EffectInProgress);
+        }
+
+        [Fact]
         public void Reset_WithoutAResetAction_DoesNothing()
         {
             Services();

@@ -98,6 +98,9 @@ namespace MPO_Editor.Services.Effects.EffectsProvider
                 _effectsHistoryManager.RevertChangesToEffect(_effectsHistoryManager.CurrentlyDisplayedEffectIndex + 1);
                 _effectsHistoryManager.RevertCurrentEffect();
             }
+            // The replaced effect ends as on DeactivateCurrentEffect, so its panel goes inactive.
+            if (CurrentEffect != null)
+                OnEffectDeactivated();
             // Listeners see the progress reset to 0 before the new effect exists.
             OnProgressUpdated(0);
             //create a new instance of the current effect

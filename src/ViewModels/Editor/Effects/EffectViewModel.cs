@@ -22,7 +22,8 @@ namespace MPO_Editor.ViewModels.Editor.Effects
             _displayImageAction = displayImageAction;
             _resetEffectAction = resetEffectAction;
 
-            // Applying or undoing the effect deactivates it in the provider, which ends it here too.
+            // Applying, undoing or starting another effect deactivates it in the provider, which
+            // ends it here too.
             ServiceManager.Resolve<IEffectsProviderService>().EffectDeactivated += OnEffectDeactivated;
         }
 
