@@ -1956,9 +1956,10 @@ namespace MPO_Editor.ViewModels.Editor
                             }
                         }
 
-                        // Unlike UndoCommand, no redraw with ApplyOptions follows. InitializeImage
-                        // uses this command to finish automatic alignment.
+                        // Both eyes are redrawn, since a one-eye preview showed one eye in both.
+                        // InitializeImage uses this command to finish automatic alignment.
                         _effectsProviderService.DeactivateCurrentEffect();
+                        _updateImageAction();
                         _createHistogramAction();
 
                         _hideExpandersAction();
