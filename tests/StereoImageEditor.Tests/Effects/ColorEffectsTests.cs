@@ -62,11 +62,12 @@ namespace StereoImageEditor.Tests.Effects
         [Fact]
         public void Gamma_Brighten_RaisesTheLevelsOfTheChosenHalf()
         {
-            // Gamma +100 stores -100 and raises each level to the power 1.25: 16 becomes 32.
+            // Gamma +100 stores -100 and raises each level, taken as 0-1, to the power 0.8: 16
+            // becomes 27.
             var image = new GammaAdjuster().ApplyEffect(Pair(Flat(4, 4, 16, 16, 16), Flat(4, 4, 16, 16, 16)),
                 new GammaSettings(100, ApplyOptions.LeftOnly), Worker());
 
-            Assert.Equal((32, 32, 32), Pixel(image.LeftImageData, 10));
+            Assert.Equal((27, 27, 27), Pixel(image.LeftImageData, 10));
             Assert.Equal((16, 16, 16), Pixel(image.RightImageData, 10));
         }
 

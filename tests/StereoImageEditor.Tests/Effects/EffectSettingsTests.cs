@@ -8,7 +8,8 @@ using static StereoImageEditor.Tests.Effects.EffectImages;
 namespace StereoImageEditor.Tests.Effects
 {
     /// <summary>
-    /// The history shows each entry's settings through ToString (AppliedEffect).
+    /// The history shows each entry's settings through ToString (AppliedEffect); the colour
+    /// effects map each level through the settings' curve.
     /// </summary>
     public class EffectSettingsTests
     {
@@ -43,6 +44,18 @@ namespace StereoImageEditor.Tests.Effects
             settings.AddValue(50, SelectedSpectrum.Midtones);
 
             Assert.Equal("Brightness (+): Midtones\n - Change: 50", settings.ToString());
+        }
+
+        [Fact]
+        public void Gamma_Curve_KeepsTheEndsAndFollowsTheSlider()
+        {
+            var brighten = new GammaSettings(50, ApplyOptions.Both).PrecomputeValues();
+            var darken = new GammaSettings(-50, ApplyOptions.Both).PrecomputeValues();
+
+            Assert.Equal((0, 255), (brighten[0], brighten[255]));
+            Assert.Equal((0, 255), (darken[0], darken[255]));
+            Assert.True(brighten[128] > 128);
+            Assert.True(darken[128] < 128);
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace MPO_Editor.Model.Editor.Settings.ColorEffects
             double filterValue;
 
             // Values above 100 are shifted down by 100 first. For example, -100 gives exponent
-            // 1/0.8 = 1.25 and 100 gives 1/1.2 ≈ 0.83.
+            // 0.8 and 100 gives 1.2.
             if (ColorEffectChange > 100)
             {
                 filterValue = 1 / (((ColorEffectChange - 100) / 500.0) + 1);
@@ -32,9 +32,10 @@ namespace MPO_Editor.Model.Editor.Settings.ColorEffects
 
             for (var i = 0; i < 256; i++)
             {
-                // The exponent applies to the raw 0-255 level. The result is capped at 255 before
-                // the byte cast, which drops the fraction.
-                var temp = (byte)Math.Min(255, Math.Pow(i, filterValue));
+                // The exponent 1/filterValue applies to the level taken as 0-1, so 0 and 255 stay
+                // fixed and a positive slider value lifts the levels between. The result is capped
+                // at 255 before the byte cast, which drops the fraction.
+                var temp = (byte)Math.Min(255, 255 * Math.Pow(i / 255.0, 1 / filterValue));
                 curve.Add(i, temp);
             }
 
