@@ -332,6 +332,7 @@ namespace MPO_Editor.ViewModels.Editor
                 {
                     _showApplyBtn = value;
                     RaisePropertyChanged(() => ShowApplyBtn);
+                    RaisePropertyChanged(() => ShowEffectsReference);
                 }
             }
         }
@@ -586,7 +587,7 @@ namespace MPO_Editor.ViewModels.Editor
             get
             {
                 // True only when the apply button is shown and the base class ShowReference is
-                // set. It raises no change notification of its own.
+                // set. ShowApplyBtn's setter raises its change.
                 if (ShowApplyBtn && ShowReference)
                 {
                     return true;
