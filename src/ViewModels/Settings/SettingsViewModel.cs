@@ -305,6 +305,7 @@ namespace MPO_Editor.ViewModels.Settings
             // Serializes the service's content, not the working copies, so it must come after the
             // three assignments above or the registry would get the previous values.
             RegistryManager.SaveAppSettings(_settingsService.SaveContentToString());
+            _settingsService.PernamentlySaveContent();
             SettingsChanged = false;
         }
 
