@@ -9,7 +9,7 @@ namespace MPO_Editor.Services.SecureStartup
     /// <summary>
     /// Reads the time from the network time source whose address is the TimeSourceAddress entry
     /// of App.config's appSettings: the Date header of its HTTP answer. The local clock is never
-    /// used.
+    /// used. The reading ConnectionAvaiable makes is kept, so one start reads the time once.
     /// </summary>
     public class SecureStartupService : ISecureStartupService, IService
     {
@@ -19,23 +19,27 @@ namespace MPO_Editor.Services.SecureStartup
         // Bounded, so a start without a connection does not hang.
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
 
+        private static DateTime? _sourceTime;
+
         /// <summary>
         /// True only when the time source answers.
         /// </summary>
         public static bool ConnectionAvaiable()
         {
-            return ReadSourceTime().HasValue;
+            _sourceTime = ReadSourceTime();
+            return _sourceTime.HasValue;
         }
 
         /// <summary>
-        /// The time the source gives. When it can't be read there is no trusted time: a first start
-        /// (no trial record yet) gets the earliest time, so the expiry it writes has already
-        /// passed, and a later start gets the latest time, so the stored expiry reads as passed.
+        /// The time ConnectionAvaiable read, else a new reading from the source. When neither gives
+        /// one there is no trusted time: a first start (no trial record yet) gets the earliest
+        /// time, so the expiry it writes has already passed, and a later start gets the latest
+        /// time, so the stored expiry reads as passed.
         /// Neither starts nor extends a trial, and nothing is thrown into the caller.
         /// </summary>
         public DateTime GetUTCDateTime()
         {
-            var sourceTime = ReadSourceTime();
+            var sourceTime = _sourceTime ?? ReadSourceTime();
             if (sourceTime.HasValue)
                 return sourceTime.Value;
 
