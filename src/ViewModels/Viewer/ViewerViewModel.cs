@@ -410,10 +410,9 @@ namespace MPO_Editor.ViewModels.Viewer
         {
             get
             {
-                // The command captures _actionScroll the first time it is read and is then cached,
-                // so it must not be read before Init.
+                // The command reads _actionScroll when it runs, so it calls the handler of the latest Init.
                 return _scrollCommand
-                       ?? (_scrollCommand = new RelayCommand<EventArgs>(_actionScroll));
+                       ?? (_scrollCommand = new RelayCommand<EventArgs>(e => _actionScroll(e)));
             }
         }
 
