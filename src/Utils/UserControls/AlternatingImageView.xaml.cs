@@ -82,7 +82,7 @@ namespace MPO_Editor.Utils.UserControls
                         (int)(SystemParameters.PrimaryScreenWidth / 2);
                     secondRightImage.Height = (int)SystemParameters.PrimaryScreenHeight;
 
-                    if (_isImageAActive)
+                    if (!_isImageAActive)
                     {
                         secondLeftImage.Source = imageToShow.LeftImage;
                         secondRightImage.Source = imageToShow.RightImage;
