@@ -437,7 +437,9 @@ namespace MPO_Editor.Model.IO
                 var read = fs.Read(cachedValue, 0, cachedValue.Length);
                 var str = Encoding.UTF8.GetString(cachedValue);
 
-                var indOf = str.IndexOf(fileName, StringComparison.Ordinal);
+                // Only an entry named exactly fileName matches, as in ThumbnailIsAlreadyStored; the
+                // leading ';' shifts nothing, so indOf is where that entry starts in str.
+                var indOf = (";" + str).IndexOf(";" + fileName + ":", StringComparison.Ordinal);
                 if (indOf == -1)
                     return false;                                                                                           // No file contains this reference
 

@@ -12,6 +12,26 @@ namespace StereoImageEditor.Tests.IO
         [Fact]
         public void ThumbnailIndexFindsExactNamesInAFolderOfMpoFiles()
         {
+            WithLeftIndex("ba.mpo:128008:640x480x32bpp;", provider =>
+            {
+                Assert.True(provider.ThumbnailIsAlreadyStored("ba.mpo", true));
+                Assert.False(provider.ThumbnailIsAlreadyStored("a.mpo", true));
+            });
+        }
+
+        [Fact]
+        public void RemovingAThumbnailLeavesTheEntryWhoseNameEndsWithIt()
+        {
+            WithLeftIndex("ba.mpo:128008:640x480x32bpp;a.mpo:130000:640x480x32bpp;", provider =>
+            {
+                provider.RemoveThumbnail("a.mpo");
+                var stored = File.ReadAllBytes(provider.LeftThumbnailFilePath);
+                Assert.Equal("ba.mpo:128008:640x480x32bpp;", Encoding.UTF8.GetString(stored, 4, BitConverter.ToInt32(stored, 0) - 4));
+            });
+        }
+
+        private static void WithLeftIndex(string entries, Action<ThumbnailProvider> check)
+        {
             var folder = Path.Combine(Path.GetTempPath(), "thumbs-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(folder);
             try
@@ -22,17 +42,14 @@ namespace StereoImageEditor.Tests.IO
                 provider.InitializeThumbnailsDB(folder);
                 Assert.True(provider.isDBInitialialized);
 
-                var index = Encoding.UTF8.GetBytes("ba.mpo:128008:640x480x32bpp;a.mpo:130000:640x480x32bpp;");
+                var index = Encoding.UTF8.GetBytes(entries);
                 using (var fs = new FileStream(provider.LeftThumbnailFilePath, FileMode.Open, FileAccess.Write))
                 {
                     fs.Write(BitConverter.GetBytes(4 + index.Length), 0, 4);
                     fs.Write(index, 0, index.Length);
                 }
 
-                Assert.True(provider.ThumbnailIsAlreadyStored("a.mpo", true));
-                Assert.True(provider.ThumbnailIsAlreadyStored("ba.mpo", true));
-                Assert.False(provider.ThumbnailIsAlreadyStored("b.mpo", true));
-                Assert.False(provider.ThumbnailIsAlreadyStored("a.mpo", false));
+                check(provider);
             }
             finally
             {
