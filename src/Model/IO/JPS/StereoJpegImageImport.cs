@@ -39,13 +39,14 @@ namespace MPO_Editor.Model.IO.JPS
         }
 
         /// <summary>
-        /// Like LoadJPS(false), but returns null instead of throwing for an invalid file.
+        /// Like LoadJPS(true), as a .jps is a stereo picture by its type, but returns null
+        /// instead of throwing for an invalid file.
         /// </summary>
         public StereoImage TryLoadJPS()
         {
             try
             {
-                return LoadJPS(false);
+                return LoadJPS(true);
             }
             catch (InvalidOperationException)
             {
