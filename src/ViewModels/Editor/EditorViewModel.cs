@@ -332,6 +332,7 @@ namespace MPO_Editor.ViewModels.Editor
                 {
                     _showApplyBtn = value;
                     RaisePropertyChanged(() => ShowApplyBtn);
+                    RaisePropertyChanged(() => ShowEffectsReference);
                 }
             }
         }
@@ -586,7 +587,7 @@ namespace MPO_Editor.ViewModels.Editor
             get
             {
                 // True only when the apply button is shown and the base class ShowReference is
-                // set. It raises no change notification of its own.
+                // set. ShowApplyBtn's setter raises its change.
                 if (ShowApplyBtn && ShowReference)
                 {
                     return true;
@@ -1956,9 +1957,10 @@ namespace MPO_Editor.ViewModels.Editor
                             }
                         }
 
-                        // Unlike UndoCommand, no redraw with ApplyOptions follows. InitializeImage
-                        // uses this command to finish automatic alignment.
+                        // Both eyes are redrawn, since a one-eye preview showed one eye in both.
+                        // InitializeImage uses this command to finish automatic alignment.
                         _effectsProviderService.DeactivateCurrentEffect();
+                        _updateImageAction();
                         _createHistogramAction();
 
                         _hideExpandersAction();

@@ -24,9 +24,6 @@ namespace MPO_Editor.Model.IO.JPS
         /// </summary>
         public StereoImage LoadJPS(bool forceLoad)
         {
-            if (!File.Exists(_jpsRepresentation.FullImgPath))
-                throw new InvalidOperationException("The given file path contains no file");
-
             try
             {
                 _jpsRepresentation.CombinedImageDataSegment = File.ReadAllBytes(_jpsRepresentation.FullImgPath);
@@ -39,13 +36,14 @@ namespace MPO_Editor.Model.IO.JPS
         }
 
         /// <summary>
-        /// Like LoadJPS(false), but returns null instead of throwing for an invalid file.
+        /// Like LoadJPS(true), as a .jps is a stereo picture by its type, but returns null
+        /// instead of throwing for an invalid file.
         /// </summary>
         public StereoImage TryLoadJPS()
         {
             try
             {
-                return LoadJPS(false);
+                return LoadJPS(true);
             }
             catch (InvalidOperationException)
             {
