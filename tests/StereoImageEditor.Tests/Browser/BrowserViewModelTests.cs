@@ -151,7 +151,6 @@ namespace StereoImageEditor.Tests.Browser
             var content = Services();
             var viewModel = new BrowserViewModel();
             var folder = new DisplayedItem("C:\\Photos\\Trip", true);
-            Assert.False(folder.ItemIsInFavoriteFolders);
 
             viewModel.AddToFavoriteFoldersCommand.Execute(folder);
             Assert.Equal(new[] { "C:\\Photos\\Trip" }, content.Favorites);

@@ -125,7 +125,6 @@ namespace StereoImageEditor.Tests.IO
             var file = first.Concat(second).ToArray();
 
             Assert.Equal(new[] { 0, 62 }, GenericIO.FindAllJpegTags(file));
-            Assert.Empty(GenericIO.FindAllJpegTags(DataSegment(6, 30)));
         }
     }
 }

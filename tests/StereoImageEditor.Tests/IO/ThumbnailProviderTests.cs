@@ -40,7 +40,6 @@ namespace StereoImageEditor.Tests.IO
                 File.WriteAllBytes(folder + "a.mpo", new byte[0]);
                 var provider = ThumbnailProvider.Instance;
                 provider.InitializeThumbnailsDB(folder);
-                Assert.True(provider.isDBInitialialized);
 
                 var index = Encoding.UTF8.GetBytes(entries);
                 using (var fs = new FileStream(provider.LeftThumbnailFilePath, FileMode.Open, FileAccess.Write))

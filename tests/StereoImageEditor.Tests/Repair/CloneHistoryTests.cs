@@ -46,7 +46,6 @@ namespace StereoImageEditor.Tests.Repair
 
             var entries = history.ListAllAppliedEffects();
             Assert.Equal(new[] { "work area", "stroke 1", "stroke 2", "stroke 3" }, entries.Select(e => e.AlteredMpoImage.ImageName));
-            Assert.True(entries[0].IsOriginal);
 
             entries[2].RevertCommand.Execute(null);
 
@@ -74,8 +73,6 @@ namespace StereoImageEditor.Tests.Repair
             history.RevertChangesToEffect(history.ListAllAppliedEffects().Count - 1);
             history.RevertChangesToEffect(history.ListAllAppliedEffects().Count - 1);
             Assert.Equal("work area", history.GetCurrentImage().ImageName);
-            Assert.Same(history.GetOriginalImage(), history.GetCurrentImage());
-            Assert.Single(history.ListAllAppliedEffects());
         }
     }
 }

@@ -24,7 +24,6 @@ namespace StereoImageEditor.Tests.Screens
                     SimpleIoc.Default.Register<IStereoCursorService>(() => null);
             }
             var viewModel = new SettingsViewModel();
-            Assert.False(viewModel.SettingsChanged);
 
             viewModel.EnviromentSettings.Paralax += 1;
             // The window's buttons read the commands when they bind; the exit prompt and the

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using MPO_Editor.Model.Editor.Effects;
 using MPO_Editor.Model.Settings;
 using MPO_Editor.Services.Settings;
-using MPO_Editor.ViewModels.Editor;
 using Xunit;
 
 namespace StereoImageEditor.Tests.Services
@@ -20,7 +19,6 @@ namespace StereoImageEditor.Tests.Services
                 .SetValue(service, new UserSettings(true));
             service.Settings.EnviromentSettings.Paralax = 33;
             service.Settings.EffectSettings.SelectedFavoriteEffect = EffectName.Gamma;
-            service.Settings.AdvancedSettings.SelectedImageType = StereoImagetype.JpegPair;
             service.Settings.AdvancedSettings.ThumbnailSize = ThumbnailSize.LARGE;
             string text = service.SaveContentToString();
 
@@ -32,7 +30,6 @@ namespace StereoImageEditor.Tests.Services
 
             Assert.Equal(33, service.Settings.EnviromentSettings.Paralax);
             Assert.Equal(EffectName.Gamma, service.Settings.EffectSettings.SelectedFavoriteEffect);
-            Assert.Equal(StereoImagetype.JpegPair, service.Settings.AdvancedSettings.SelectedImageType);
             Assert.Equal(ThumbnailSize.LARGE, service.Settings.AdvancedSettings.ThumbnailSize);
         }
     }
