@@ -398,9 +398,9 @@ namespace MPO_Editor.Model.Editor.Effects.SelectionEffects
             if (this.selectedSide == SelectedSide.MIDDLE)
                 return Move(ref position, change_x, change_y);
 
-            // This bound applies to every side: the current right and bottom edges plus the delta
-            // must stay within the left half and the screen height.
-            if (this.initialPosition.X + this.crop.Width + change_x > System.Windows.SystemParameters.PrimaryScreenWidth / 2 || this.initialPosition.Y + this.crop.Height + change_y > System.Windows.SystemParameters.PrimaryScreenHeight)
+            // This bound applies to the right and lower sides: the current right and bottom edges
+            // plus the delta must stay within the left half and the screen height.
+            if ((selectedSide == SelectedSide.RIGHT || selectedSide == SelectedSide.LOWER) && (this.initialPosition.X + this.crop.Width + change_x > System.Windows.SystemParameters.PrimaryScreenWidth / 2 || this.initialPosition.Y + this.crop.Height + change_y > System.Windows.SystemParameters.PrimaryScreenHeight))
             {
                 return -1;
             }
@@ -428,7 +428,7 @@ namespace MPO_Editor.Model.Editor.Effects.SelectionEffects
             }
             if (this.ratio.Equals("4:5"))
             {
-                this.crop.Height = this.crop.Width * 10.0 / 8.0;
+                this.crop.Height = this.crop.Width * (10.0 * System.Windows.SystemParameters.PrimaryScreenHeight) / (8.0 * (System.Windows.SystemParameters.PrimaryScreenWidth / 2));
                 return true;
             }
             if (this.ratio.Equals("16:9"))
@@ -755,8 +755,8 @@ namespace MPO_Editor.Model.Editor.Effects.SelectionEffects
                 selectedSide = SelectedSide.NONE;
                 StereoImage result = new StereoImage(currentImage.ImageName,currentImage.LeftImage,currentImage.RightImage);
 
-                // If either crop throws, the catch leaves that half as it was in result, and the
-                // history entry below is still written.
+                // If either crop throws, nothing is returned and no history entry is written, so
+                // the image stays as it was.
                 try
                 {
                     ParallelOptions po = new ParallelOptions();
@@ -775,7 +775,7 @@ namespace MPO_Editor.Model.Editor.Effects.SelectionEffects
                 }
                 catch (Exception)
                 {
-                    
+                    return null;
                 }
 
 
