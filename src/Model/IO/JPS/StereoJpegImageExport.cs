@@ -39,12 +39,12 @@ namespace MPO_Editor.Model.IO.JPS
 
             if (fileName.Contains('.'))
             {
-                // Cuts at the first dot, so "a.b.jpg" becomes "a" and ".x" becomes an empty name.
+                // Cuts at the last dot, so "a.b.jpg" becomes "a.b" and ".x" becomes an empty name.
                 // A name that is just "." is kept.
                 if (fileName.Length > 1)
                 {
                     //Remove the file type info for adding .jps in any case
-                    fileName = fileName.Substring(0, fileName.IndexOf('.'));
+                    fileName = fileName.Substring(0, fileName.LastIndexOf('.'));
                 }
             }
 
@@ -105,10 +105,6 @@ namespace MPO_Editor.Model.IO.JPS
         /// <returns></returns>
         public bool SaveAsSSI(bool checkOverwrite = true)
         {
-            // Runs before the extension is appended, so the preview is written as base + ".jpg".
-            // It is written before the overwrite check, with no prompt of its own.
-            this.CreateRepresentativeImage();
-
             this._jpsRepresentation.FileName += ".ssi";
             this._jpsRepresentation.FullImgPath += ".ssi";
 
@@ -116,6 +112,12 @@ namespace MPO_Editor.Model.IO.JPS
             {
                 return false;
             }
+
+            // The extension is taken off the name while the preview runs, so it is written as base + ".jpg".
+            // It is written after the overwrite check, with no prompt of its own.
+            this._jpsRepresentation.FileName = this._jpsRepresentation.FileName.Remove(this._jpsRepresentation.FileName.Length - ".ssi".Length);
+            this.CreateRepresentativeImage();
+            this._jpsRepresentation.FileName += ".ssi";
 
             this.WriteStereoLayout(false);
 
