@@ -47,9 +47,9 @@ namespace MPO_Editor.Model.StereoImages
             NumberOfColums = imageData.NumberOfColums;
             if (makeDeepCopy)
             {
-                Red = imageData.Red;
-                Green = imageData.Green;
-                Blue = imageData.Blue;
+                Red = (byte[])imageData.Red.Clone();
+                Green = (byte[])imageData.Green.Clone();
+                Blue = (byte[])imageData.Blue.Clone();
             }
             else
             {
