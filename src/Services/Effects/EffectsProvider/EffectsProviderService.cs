@@ -184,6 +184,9 @@ namespace MPO_Editor.Services.Effects.EffectsProvider
                         return;
                     }
                 }
+                var imgUnderRender = new RawStereoImage(_effectsHistoryManager.GetCurrentImage(), false);
+                var alteredMpoImage = ((INonSelectionEffect)CurrentEffect).ApplyEffect(imgUnderRender, settings, new BackgroundWorker { WorkerReportsProgress = true });
+                SaveEffectToCache(settings, alteredMpoImage.GetStereoImage(), saveToEffectsHistory);
             }
             else
             {
