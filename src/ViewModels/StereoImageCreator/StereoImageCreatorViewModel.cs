@@ -54,6 +54,8 @@ namespace MPO_Editor.ViewModels.StereoImageCreator
 
 		private string _leftSelectedImage;
 		private string _rightSelectedImage;
+		private string _leftSelectedFolder;
+		private string _rightSelectedFolder;
 
 		private ICommand _toggleCreateFolderModeCommand;
 		private ICommand _createFolderCommand;
@@ -253,6 +255,7 @@ namespace MPO_Editor.ViewModels.StereoImageCreator
 				if (_leftSelectedImage == null)
 				{
 					_leftSelectedImage = value;
+					_leftSelectedFolder = SavePath;
 					RaisePropertyChanged("LeftSelectedImage");
 					LoadPreview(ApplyOptions.LeftOnly);
 					// This runs after LoadPreview, so it overrides the name LoadLeft may have set.
@@ -260,9 +263,10 @@ namespace MPO_Editor.ViewModels.StereoImageCreator
 					// "trip".
 					ImageName = GenericIO.NormalizeImgNameWithExtension(value.Split('.').First());
 				}
-				else if (!_leftSelectedImage.Equals(value))
+				else if (!_leftSelectedImage.Equals(value) || !Equals(_leftSelectedFolder, SavePath))
 				{
 					_leftSelectedImage = value;
+					_leftSelectedFolder = SavePath;
 					RaisePropertyChanged("LeftSelectedImage");
 					LoadPreview(ApplyOptions.LeftOnly);
 					ImageName = GenericIO.NormalizeImgNameWithExtension(value.Split('.').First());
@@ -288,12 +292,14 @@ namespace MPO_Editor.ViewModels.StereoImageCreator
 				if (_rightSelectedImage == null)
 				{
 					_rightSelectedImage = value;
+					_rightSelectedFolder = SavePath;
 					RaisePropertyChanged("RightSelectedImage");
 					LoadPreview(ApplyOptions.RightOnly);
 				}
-				else if (!_rightSelectedImage.Equals(value))
+				else if (!_rightSelectedImage.Equals(value) || !Equals(_rightSelectedFolder, SavePath))
 				{
 					_rightSelectedImage = value;
+					_rightSelectedFolder = SavePath;
 					RaisePropertyChanged("RightSelectedImage");
 					LoadPreview(ApplyOptions.RightOnly);
 				}
