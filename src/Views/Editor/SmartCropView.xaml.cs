@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
@@ -66,7 +67,7 @@ namespace MPO_Editor.Views.Editor
             var automaticCursorHideService = ServiceManager.Resolve<IAutoHideService>();
 
             automaticCursorHideService.Register(new GridPair(ViewType.SmartCrop, ref PanelGrid, ref OverlayGrid));
-            automaticCursorHideService.Hide += (sender, args) =>
+            void OnHide(object sender, EventArgs args)
             {
                 // Hide may be raised off the UI thread, so the cursor and image changes are
                 // marshalled through the dispatcher.
@@ -79,7 +80,10 @@ namespace MPO_Editor.Views.Editor
                     // later receives the current position.
                     automaticCursorHideService.PreviousMousePosition = Mouse.GetPosition(RootGrid);
                 });
-            };
+            }
+
+            automaticCursorHideService.Hide += OnHide;
+            Closed += (sender, args) => automaticCursorHideService.Hide -= OnHide;
 
 
         }
