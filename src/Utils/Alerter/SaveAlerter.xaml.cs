@@ -72,8 +72,8 @@ namespace MPO_Editor.Utils.Alerter
 
 		/// <summary>
 		/// Writes the image in the format chosen in settings, with no prompt. ImageName is read as
-		/// a full path: "C:\pics\a.b.mpo" gives the folder "C:\pics\" and the base name "a", cut at
-		/// the first dot. With MPO chosen, the result is "a_Edited.MPO". With no backslash, the
+		/// a full path: "C:\pics\a.b.mpo" gives the folder "C:\pics\" and the base name "a.b", cut at
+		/// the last dot. With MPO chosen, the result is "a.b_Edited.MPO". With no backslash, the
 		/// folder is "" and the extension is kept, so "a.mpo" gives "a.mpo_Edited.MPO".
 		/// </summary>
 		public static void SaveImg(StereoImage stereoImage)
@@ -85,7 +85,7 @@ namespace MPO_Editor.Utils.Alerter
 				longFileName = longFileName.Split('\\').Last<string>();
 				if (longFileName.Contains("."))
 				{
-					longFileName = longFileName.Substring(0, longFileName.IndexOf('.'));
+					longFileName = longFileName.Substring(0, longFileName.LastIndexOf('.'));
 				}
 			}
 			StereoImagetype selectedImageType = Services.ServiceManager.ServiceManager.Resolve<ISettingsService>().Settings.AdvancedSettings.SelectedImageType;

@@ -476,12 +476,12 @@ namespace MPO_Editor.ViewModels.Editor
             get { return _saveCommand ?? (_saveCommand = new RelayCommand(() =>
             {
                 // ImageName may still carry the picture's extension ("a.mpo"). The exporters cut the
-                // name at its first dot and add their own extension, so previousPath, which reports
+                // name at its last dot and add their own extension, so previousPath, which reports
                 // and records the save, is cut the same way.
                 StereoImageToSave.ImageName = SavePath + ImageName;
                 // Stays false for a type with no case below, so the dialog then stays open.
                 SaveSuccesfull = false;
-                string previousPath = SavePath + ImageName.Split('.').First();
+                string previousPath = SavePath + (ImageName.Contains('.') ? ImageName.Remove(ImageName.LastIndexOf('.')) : ImageName);
 
                 //save depending on the user's choice
                 switch (_selectedType)

@@ -39,13 +39,13 @@ namespace MPO_Editor.Model.IO.MPO
             // later shot.MPO.
             var directory = _stereoImage.ImageName.Substring(0, _stereoImage.ImageName.LastIndexOf('\\') + 1);
             var imageName = _stereoImage.ImageName.Split(new[] { '\\' }).Last();
-            // Cuts at the first dot, so shot.v2.jpg becomes shot. A name that is a single '.' is
+            // Cuts at the last dot, so shot.v2.jpg becomes shot.v2. A name that is a single '.' is
             // left as it is.
             if (imageName.Contains('.'))
             {
                 if (imageName.Length > 1)
                 {
-                    imageName = imageName.Substring(0, imageName.IndexOf('.'));
+                    imageName = imageName.Substring(0, imageName.LastIndexOf('.'));
                 }
             }
 
