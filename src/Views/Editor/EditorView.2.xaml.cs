@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
@@ -98,7 +99,9 @@ namespace MPO_Editor.Views.Editor
             // Registered under ViewType.Editor; CloseEditor unregisters the same key.
             autoHideService.Register(new GridPair(ViewType.Editor, ref OptionsGrid, ref SummaryGrid));
 
-            autoHideService.Hide += CreateCursorHideHandler(autoHideService);
+            EventHandler onHide = CreateCursorHideHandler(autoHideService);
+            autoHideService.Hide += onHide;
+            Closed += (sender, args) => autoHideService.Hide -= onHide;
         }
 
         /// <summary>

@@ -70,7 +70,7 @@ namespace MPO_Editor.Views.Editor
             autoHideService.Register(new GridPair(ViewType.Examine, ref autoHideGridFirst, ref autoHideGridSecond));
             
             // register for the message indicating AutoHide has timed out
-            autoHideService.Hide += delegate
+            EventHandler onHide = delegate
             {
                 // Invoke runs this on the application's UI thread, where WPF elements must be
                 // touched, whatever thread raises Hide.
@@ -83,6 +83,8 @@ namespace MPO_Editor.Views.Editor
                     autoHideService.PreviousMousePosition = Mouse.GetPosition(contentGrid);
                 });
             };
+            autoHideService.Hide += onHide;
+            Closed += (sender, args) => autoHideService.Hide -= onHide;
             
             // see if we need to hide the Reference Library 
             var settingsService = ServiceManager.Resolve<ISettingsService>();

@@ -72,7 +72,9 @@ namespace MPO_Editor.Views.Editor
             autoHideService.Register(new GridPair(ViewType.Repair, ref ToolbarGrid, ref FooterGrid));
             // Hide can be raised off the UI thread, and Mouse.GetPosition needs the dispatcher
             // thread. The pointer position at hide time is therefore recorded through Invoke.
-            autoHideService.Hide += (sender, args) => Application.Current.Dispatcher.Invoke(() => { autoHideService.PreviousMousePosition = new Point?(Mouse.GetPosition(ViewportGrid)); });
+            EventHandler onHide = (sender, args) => Application.Current.Dispatcher.Invoke(() => { autoHideService.PreviousMousePosition = new Point?(Mouse.GetPosition(ViewportGrid)); });
+            autoHideService.Hide += onHide;
+            Closed += (sender, args) => autoHideService.Hide -= onHide;
             SetPreviewSource(img, ApplyOptions.Both);
         }
 

@@ -40,7 +40,7 @@ namespace MPO_Editor.Views.Viewer
 			// Registered under ViewType.Examine. BackBtn_OnClick unregisters the same key before
 			// closing.
 			tempAutoHide.Register(new GridPair(ViewType.Examine, ref this.examineGrid, ref this.toolbarGrid));
-			tempAutoHide.Hide += (sender, args) =>
+			EventHandler onHide = (sender, args) =>
 			{
 				// Runs on the application dispatcher, so these element changes happen on the UI
 				// thread whichever thread raises Hide.
@@ -55,6 +55,8 @@ namespace MPO_Editor.Views.Viewer
 					tempAutoHide.PreviousMousePosition = Mouse.GetPosition(this.contentGrid);
 				});
 			};
+			tempAutoHide.Hide += onHide;
+			this.Closed += (sender, args) => tempAutoHide.Hide -= onHide;
 		}
 		/// <summary> Method which resizes the image viewer depending on the settings and the image's aspect ratio, and assigns the images to it. </summary>
 		private void SetImageSize()

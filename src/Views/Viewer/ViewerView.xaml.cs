@@ -50,12 +50,14 @@ namespace MPO_Editor.Views.Viewer
             var autoHide = ServiceManager.Resolve<IAutoHideService>();
             
             autoHide.Register(new GridPair(ViewType.Viewer,ref ViewerGrid, ref BottomGrid));
-            autoHide.Hide += (sender, args) =>
+            EventHandler onHide = (sender, args) =>
             {
                 // Invoke runs the handler on the UI thread so it can touch Cursor and CursorImage.
                 // When already on that thread it runs inline.
                 Application.Current.Dispatcher.Invoke(() => CanvasOnHide(autoHide));
             };
+            autoHide.Hide += onHide;
+            Closed += (sender, args) => autoHide.Hide -= onHide;
         }
 
         /// <summary>
