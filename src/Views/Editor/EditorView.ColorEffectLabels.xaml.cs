@@ -1,5 +1,6 @@
 using System.Windows;
 using App.Casting;
+using MPO_Editor.Model.Editor.Effects.ColorEffects;
 using MPO_Editor.Services.ServiceManager;
 using MPO_Editor.Utils.UserControls;
 
@@ -15,9 +16,9 @@ namespace MPO_Editor.Views.Editor
         private void ResetAllEffectLabels()
         {
             // The effects service is resolved on every call. If the current effect is not a
-            // brightness adjuster, the cast yields null and nothing is reset, so calling this
+            // brightness adjuster, nothing is reset, so calling this
             // while another effect is active does nothing.
-            if (BrightnessAdjusterAs.AsBrightnessAdjuster(ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect) != null)
+            if (ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect is BrightnesAdjuster)
             {/*Brightness*/
                 // WPF coerces Value into the slider's Minimum..Maximum range. If 0 lies outside
                 // that range, the slider keeps the nearest bound and the label shows that bound,
@@ -45,7 +46,7 @@ namespace MPO_Editor.Views.Editor
                 BrightnessSlider.Value = 0;
                 // Only the two Brightness value labels get the prefix from resource 8564. The
                 // other brightness labels show the bare number.
-                BrightnessValueLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8564), BrightnessSlider.Value.ToString(ResourceStrings.ReadResourceString(7274)));
+                BrightnessValueLabel.Content = ResourceStrings.ReadResourceString(8564) + BrightnessSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 FortyFifthSlider.Value = 0;
                 FortyThirdLabel.Content = FortyFifthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
@@ -67,7 +68,7 @@ namespace MPO_Editor.Views.Editor
                 ThirtyEighthSlider.Value = 0;
                 // Uses the same prefix as BrightnessValueLabel so both brightness readouts are
                 // built the same way.
-                BrightnessSecondaryLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8564), ThirtyEighthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274)));
+                BrightnessSecondaryLabel.Content = ResourceStrings.ReadResourceString(8564) + ThirtyEighthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 // This must stay after every slider above is zeroed, so the effect is re-applied
                 // from the reset values. The sender is null, so the handler must not depend on it.
@@ -106,8 +107,8 @@ namespace MPO_Editor.Views.Editor
                 // The slider is read once and written to both labels, so both show FirstSlider's
                 // value. TwentySixthSlider is not read here.
                 double value = FirstSlider.Value;
-                FirstLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8592), value.ToString(ResourceStrings.ReadResourceString(7274)));
-                TwentyFifthLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8592), value.ToString(ResourceStrings.ReadResourceString(7274)));
+                FirstLabel.Content = ResourceStrings.ReadResourceString(8592) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                TwentyFifthLabel.Content = ResourceStrings.ReadResourceString(8592) + value.ToString(ResourceStrings.ReadResourceString(7274));
             }
         }
 
@@ -117,15 +118,15 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void ResetGammaAndApply()
         {
-            if (GammaAdjusterAs.AsGammaAdjuster(ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect) != null)
+            if (ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect is GammaAdjuster)
             {/*Gamma*/
 
                 // The label is built after the assignment, so it reflects the stored value,
                 // including any coercion.
                 FirstSlider.Value = 0;
-                FirstLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8592), FirstSlider.Value.ToString(ResourceStrings.ReadResourceString(7274)));
+                FirstLabel.Content = ResourceStrings.ReadResourceString(8592) + FirstSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
                 TwentySixthSlider.Value = 0;
-                TwentyFifthLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8592), TwentySixthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274)));
+                TwentyFifthLabel.Content = ResourceStrings.ReadResourceString(8592) + TwentySixthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 // Must stay after both sliders are zeroed so the re-apply sees the reset values.
                 GammaSelector_OnApplyOptionsChanged(null, new ApplyOptionsEventArgs()
@@ -152,8 +153,8 @@ namespace MPO_Editor.Views.Editor
             {
                 // Both labels are filled from SecondSlider alone.
                 double value = SecondSlider.Value;
-                SecondLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8607), value.ToString(ResourceStrings.ReadResourceString(7274)));
-                TwentySixthLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8607), value.ToString(ResourceStrings.ReadResourceString(7274)));
+                SecondLabel.Content = ResourceStrings.ReadResourceString(8607) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                TwentySixthLabel.Content = ResourceStrings.ReadResourceString(8607) + value.ToString(ResourceStrings.ReadResourceString(7274));
             }
         }
 
@@ -163,13 +164,13 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void ResetContrastAndApply()
         {
-            if (ContrastAdjusterCaster.AsContrastAdjuster(ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect) != null)
+            if (ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect is ContrastAdjuster)
             {/*Contrast*/
 
                 SecondSlider.Value = 0;
-                SecondLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8607), SecondSlider.Value.ToString(ResourceStrings.ReadResourceString(7274)));
+                SecondLabel.Content = ResourceStrings.ReadResourceString(8607) + SecondSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
                 TwentySeventhSlider.Value = 0;
-                TwentySixthLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8607), TwentySeventhSlider.Value.ToString(ResourceStrings.ReadResourceString(7274)));
+                TwentySixthLabel.Content = ResourceStrings.ReadResourceString(8607) + TwentySeventhSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 ContrastSelector_OnApplyOptionsChanged(null, new ApplyOptionsEventArgs()
                 {
@@ -195,8 +196,8 @@ namespace MPO_Editor.Views.Editor
             {
                 // Both labels are filled from SixthSlider alone.
                 double value = SixthSlider.Value;
-                SixthLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8628), value.ToString(ResourceStrings.ReadResourceString(7274)));
-                ThirtiethLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8628), value.ToString(ResourceStrings.ReadResourceString(7274)));
+                SixthLabel.Content = ResourceStrings.ReadResourceString(8628) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                ThirtiethLabel.Content = ResourceStrings.ReadResourceString(8628) + value.ToString(ResourceStrings.ReadResourceString(7274));
             }
         }
 
@@ -205,13 +206,13 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void ResetFillLightAndApply()
         {
-            if (FillLightAdjusterCaster.AsFillLightAdjuster(ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect) != null)
+            if (ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect is FillLightAdjuster)
             {/*Fill Light*/
 
                 SixthSlider.Value = 0;
-                SixthLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8628), SixthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274)));
+                SixthLabel.Content = ResourceStrings.ReadResourceString(8628) + SixthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
                 ThirtyFirstSlider.Value = 0;
-                ThirtiethLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8628), ThirtyFirstSlider.Value.ToString(ResourceStrings.ReadResourceString(7274)));
+                ThirtiethLabel.Content = ResourceStrings.ReadResourceString(8628) + ThirtyFirstSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 FillLightSelector_OnApplyOptionsChanged(null, new ApplyOptionsEventArgs()
                 {
@@ -237,8 +238,8 @@ namespace MPO_Editor.Views.Editor
             {
                 // Both labels are filled from ThirdSlider alone.
                 double value = ThirdSlider.Value;
-                ThirdLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8653), value.ToString(ResourceStrings.ReadResourceString(7274)));
-                TwentySeventhLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8653), value.ToString(ResourceStrings.ReadResourceString(7274)));
+                ThirdLabel.Content = ResourceStrings.ReadResourceString(8653) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                TwentySeventhLabel.Content = ResourceStrings.ReadResourceString(8653) + value.ToString(ResourceStrings.ReadResourceString(7274));
             }
         }
 
@@ -247,13 +248,13 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void ResetExposureAndApply()
         {
-            if (ExposureAdjusterAs.AsExposureAdjuster(ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect) != null)
+            if (ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect is ExposureAdjuster)
             {/*Exposure*/
 
                 ThirdSlider.Value = 0;
-                ThirdLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8653), ThirdSlider.Value.ToString(ResourceStrings.ReadResourceString(7274)));
+                ThirdLabel.Content = ResourceStrings.ReadResourceString(8653) + ThirdSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
                 TwentyEighthSlider.Value = 0;
-                TwentySeventhLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8653), TwentyEighthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274)));
+                TwentySeventhLabel.Content = ResourceStrings.ReadResourceString(8653) + TwentyEighthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 ExposureSelector_OnApplyOptionsChanged(null, new ApplyOptionsEventArgs()
                 {
@@ -279,8 +280,8 @@ namespace MPO_Editor.Views.Editor
             {
                 // Both labels are filled from FourthSlider alone.
                 double value = FourthSlider.Value;
-                FourthLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8674), value.ToString(ResourceStrings.ReadResourceString(7274)));
-                TwentyEighthLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8674), value.ToString(ResourceStrings.ReadResourceString(7274)));
+                FourthLabel.Content = ResourceStrings.ReadResourceString(8674) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                TwentyEighthLabel.Content = ResourceStrings.ReadResourceString(8674) + value.ToString(ResourceStrings.ReadResourceString(7274));
             }
         }
 
@@ -289,13 +290,13 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void ResetSaturationAndApply()
         {
-            if (SaturationAdjusterCaster.AsSaturationAdjuster(ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect) != null)
+            if (ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect is SaturationAdjuster)
             {/*Saturation*/
 
                 FourthSlider.Value = 0;
-                FourthLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8674), FourthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274)));
+                FourthLabel.Content = ResourceStrings.ReadResourceString(8674) + FourthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
                 TwentyNinthSlider.Value = 0;
-                TwentyEighthLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8674), TwentyNinthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274)));
+                TwentyEighthLabel.Content = ResourceStrings.ReadResourceString(8674) + TwentyNinthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 SaturationSelector_OnApplyOptionsChanged(null, new ApplyOptionsEventArgs()
                 {
@@ -321,22 +322,22 @@ namespace MPO_Editor.Views.Editor
             {
                 // Both labels are filled from FifthSlider alone.
                 double value = FifthSlider.Value;
-                FifthLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8699), value.ToString(ResourceStrings.ReadResourceString(7274)));
-                TwentyNinthLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8699), value.ToString(ResourceStrings.ReadResourceString(7274)));
+                FifthLabel.Content = ResourceStrings.ReadResourceString(8699) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                TwentyNinthLabel.Content = ResourceStrings.ReadResourceString(8699) + value.ToString(ResourceStrings.ReadResourceString(7274));
             }
         }
 
         private void ResetVibranceAndApply()
         {
-            // A null result from CastTargetAsCaster means the current effect is not the type this
-            // reset handles, so nothing changes.
-            if (CastTargetAsCaster.AsCastTarget(ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect) != null)
+            // When the current effect is not the vibrance adjuster this reset handles, nothing
+            // changes.
+            if (ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect is VibranceAdjuster)
             {/*Vibrance*/
 
                 FifthSlider.Value = 0;
-                FifthLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8699), FifthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274)));
+                FifthLabel.Content = ResourceStrings.ReadResourceString(8699) + FifthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
                 ThirtiethSlider.Value = 0;
-                TwentyNinthLabel.Content = StringPairConcatenator.ConcatenateStringPair(ResourceStrings.ReadResourceString(8699), ThirtiethSlider.Value.ToString(ResourceStrings.ReadResourceString(7274)));
+                TwentyNinthLabel.Content = ResourceStrings.ReadResourceString(8699) + ThirtiethSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 // Must stay after both sliders are zeroed, as in the other resets.
                 VibranceSelector_OnApplyOptionsChanged(null, new ApplyOptionsEventArgs()

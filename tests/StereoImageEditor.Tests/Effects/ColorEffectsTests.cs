@@ -70,7 +70,7 @@ namespace StereoImageEditor.Tests.Effects
         {
             // The adjuster is internal to the program; it is created the way the provider creates
             // it, by its parameterless constructor, and used through the public interface.
-            var type = typeof(ColorEffect).Assembly.GetType("App.Casting.VibranceAdjuster");
+            var type = typeof(ColorEffect).Assembly.GetType("MPO_Editor.Model.Editor.Effects.ColorEffects.VibranceAdjuster");
             var vibrance = (INonSelectionEffect)Activator.CreateInstance(type, true);
             var image = vibrance.ApplyEffect(Pair(Flat(1, 2, 200, 100, 50), Flat(1, 2, 50, 100, 200)),
                 new VibranceSettings(40, ApplyOptions.Both), Worker());

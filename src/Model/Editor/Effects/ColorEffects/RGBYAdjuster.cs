@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using App.Casting;
 using MPO_Editor.Model.Editor.Effects.FilterEffects;
 using MPO_Editor.Model.Editor.Settings;
 using MPO_Editor.Model.Editor.Settings.ColorEffects.RGBY;
@@ -39,7 +38,7 @@ namespace MPO_Editor.Model.Editor.Effects.ColorEffects
         public override RawStereoImage ApplyEffect(RawStereoImage currentImage, IEffectSettings settings, BackgroundWorker instance)
         {
             // Settings of any other type cast to null, and the image comes back untouched.
-            var rgbSettings = CumulativeRGBYSettingsCaster.CastToCumulativeRGBYSettings(settings);
+            var rgbSettings = settings as CumulativeRGBYSettings;
             if (rgbSettings == null) return currentImage;
 
             // An option other than the three below leaves both halves unchanged but still returns
@@ -144,7 +143,7 @@ namespace MPO_Editor.Model.Editor.Effects.ColorEffects
         private RawImageData OtherAdditiveColorLeft(RawImageData imageData, IEffectSettings settings)
         {
             // Settings that do not cast return the image unchanged.
-            var rgbSettings = CumulativeRGBYSettingsCaster.CastToCumulativeRGBYSettings(settings);
+            var rgbSettings = settings as CumulativeRGBYSettings;
             if (rgbSettings == null) return imageData;
 
             var precomputedValues = rgbSettings.PrecomputeValues();
@@ -157,7 +156,7 @@ namespace MPO_Editor.Model.Editor.Effects.ColorEffects
         {
             // Only settings that cast to the single-value RGBY type are handled. Anything else
             // returns the image unchanged.
-            var rgbSettigs = RgbySettingsCaster.CastToRgbySettings(settings);
+            var rgbSettigs = settings as RGBYSettings;
             if (rgbSettigs == null)
                 return imageData;
 
@@ -193,7 +192,7 @@ namespace MPO_Editor.Model.Editor.Effects.ColorEffects
         [Obsolete]
         private RawImageData ResolveMultiplicativeColor(RawImageData imageData, IEffectSettings settings)
         {
-            var rgbSettigs = RgbySettingsCaster.CastToRgbySettings(settings);
+            var rgbSettigs = settings as RGBYSettings;
             if (rgbSettigs == null)
                 return imageData;
 
@@ -226,7 +225,7 @@ namespace MPO_Editor.Model.Editor.Effects.ColorEffects
         [Obsolete]
         private RawImageData FinalResolution(RawImageData imageData, IEffectSettings settings)
         {
-            var rgbSettigs = RgbySettingsCaster.CastToRgbySettings(settings);
+            var rgbSettigs = settings as RGBYSettings;
             if (rgbSettigs == null)
                 return imageData;
 
@@ -259,7 +258,7 @@ namespace MPO_Editor.Model.Editor.Effects.ColorEffects
         [Obsolete]
         private RawImageData ResolveYellow(RawImageData imageData, IEffectSettings settings)
         {
-            var rgbSettings = RgbySettingsCaster.CastToRgbySettings(settings);
+            var rgbSettings = settings as RGBYSettings;
             if (rgbSettings == null)
                 return imageData;
 

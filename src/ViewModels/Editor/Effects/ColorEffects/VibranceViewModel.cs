@@ -1,6 +1,6 @@
 namespace MPO_Editor.ViewModels.Editor.Effects.ColorEffects
 {
-    using global::App.Casting;
+    using Model.Editor.Effects.ColorEffects;
     using GalaSoft.MvvmLight.Command;
     using Model;
     using Model.Editor.Effects.FilterEffects;

@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 
-namespace App.Casting
+namespace MPO_Editor.Model.Editor.Effects.ColorEffects
 {
     /// <summary>
     /// Vibrance boosts saturation more on pixels whose red outweighs green and blue.

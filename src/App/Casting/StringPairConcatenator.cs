@@ -1,7 +1,0 @@
-namespace App.Casting
-{
-    static class StringPairConcatenator
-    {
-        public static string ConcatenateStringPair(string first, string second) => first + second;
-    }
-}
