@@ -302,7 +302,7 @@ namespace MPO_Editor.Model.Browser
                 {
                     // For a known 3D image, taskScheduler must be non-null, because StartNew
                     // rejects a null scheduler.
-                    Task cont = Task.Factory.StartNew(CreateLeftThumbAsync, CancellationToken.None, TaskCreationOptions.PreferFairness, taskScheduler);
+                    Task.Factory.StartNew(CreateLeftThumbAsync, CancellationToken.None, TaskCreationOptions.PreferFairness, taskScheduler);
                 }
                 return defaultLeftThumbnail.Target;
             }
@@ -314,7 +314,7 @@ namespace MPO_Editor.Model.Browser
             {
                 if (defaultRightThumbnail.Target == null && ItemIsKnown3DImage)
                 {
-                    Task cont = Task.Factory.StartNew(CreateRightThumbAsync, CancellationToken.None, TaskCreationOptions.PreferFairness, taskScheduler);
+                    Task.Factory.StartNew(CreateRightThumbAsync, CancellationToken.None, TaskCreationOptions.PreferFairness, taskScheduler);
                 }
                 return defaultRightThumbnail.Target;
             }
@@ -436,7 +436,7 @@ namespace MPO_Editor.Model.Browser
                 {
                     displayedItemShowOverviewReferenceCommand = new RelayCommand(
                         () => { ReferenceView referenceView = new ReferenceView(ReferenceSection.Browser, 0);
-                            bool? result = referenceView.ShowDialog(); });
+                            referenceView.ShowDialog(); });
                 }
                 return displayedItemShowOverviewReferenceCommand;
             }
@@ -450,7 +450,7 @@ namespace MPO_Editor.Model.Browser
                 {
                     displayedItemShowFavoriteFoldersReferenceCommand = new RelayCommand(
                         () => { ReferenceView referenceView = new ReferenceView(ReferenceSection.Browser, 1);
-                            bool? result = referenceView.ShowDialog(); });
+                            referenceView.ShowDialog(); });
                 }
                 return displayedItemShowFavoriteFoldersReferenceCommand;
             }

@@ -109,7 +109,7 @@ namespace MPO_Editor.Model.IO
             using (var sourceStream = new FileStream(Path.Combine(path, imageNames[0]), FileMode.Open, FileAccess.Read))
             {
                 buffer = new byte[(int)sourceStream.Length];
-                var bytesRead = sourceStream.Read(buffer, 0, buffer.Length);
+                sourceStream.Read(buffer, 0, buffer.Length);
             }
             using (var destinationStream = new FileStream(Path.Combine(newDirPath, imageNames[0]), FileMode.Create, FileAccess.Write))
             {
@@ -119,7 +119,7 @@ namespace MPO_Editor.Model.IO
             using (var sourceStream = new FileStream(Path.Combine(path, imageNames[1]), FileMode.Open, FileAccess.Read))
             {
                 buffer = new byte[(int)sourceStream.Length];
-                var bytesRead = sourceStream.Read(buffer, 0, buffer.Length);
+                sourceStream.Read(buffer, 0, buffer.Length);
             }
             using (var destinationStream = new FileStream(Path.Combine(newDirPath, imageNames[1]), FileMode.Create, FileAccess.Write))
             {
@@ -139,7 +139,7 @@ namespace MPO_Editor.Model.IO
             {
                 fs = new FileStream(mpoName, FileMode.Open, FileAccess.Read);
                 data = new byte[(int)fs.Length];
-                var count = fs.Read(data, 0, data.Length);
+                fs.Read(data, 0, data.Length);
 
                 // The file must hold exactly two JPEG starts, one per eye; any other count yields
                 // null.
@@ -174,9 +174,9 @@ namespace MPO_Editor.Model.IO
                         leftImageData[0].Freeze();
                         leftImageData[1].Freeze();
 
-                        long pos = fs.Seek(0, SeekOrigin.Begin);
+                        fs.Seek(0, SeekOrigin.Begin);
                         var jpgStream = new byte[(int)fs.Length];
-                        int bytesRead = fs.Read(jpgStream, 0, (int)fs.Length);
+                        fs.Read(jpgStream, 0, (int)fs.Length);
 
                         ret = new StereoImage(mpoName, leftImageData[0], leftImageData[1]);
                         fs.Dispose();
@@ -824,7 +824,7 @@ namespace MPO_Editor.Model.IO
             }
             catch (IOException)
             {
-                var result = ServiceManager.Resolve<IAlerterService>().ShowAlert(
+                ServiceManager.Resolve<IAlerterService>().ShowAlert(
                     "Couldn't load images! MPO image not loaded!", "Error!", MessageBoxButton.OK);
             }
 

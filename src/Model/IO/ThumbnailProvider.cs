@@ -89,7 +89,7 @@ namespace MPO_Editor.Model.IO
                     fs = File.Open(RightThumbnailFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
                 fs.Seek(0, SeekOrigin.Begin);
-                var read = fs.Read(returnValue, 0, returnValue.Length);
+                fs.Read(returnValue, 0, returnValue.Length);
             }
             catch (IOException ex)
             {
@@ -171,7 +171,7 @@ namespace MPO_Editor.Model.IO
                     fs = new FileStream(RightThumbnailFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
                 fs.Seek(DBSizeInfoLength, SeekOrigin.Begin);
-                var read = fs.Read(cachedValue, 0, cachedValue.Length);
+                fs.Read(cachedValue, 0, cachedValue.Length);
             }
             catch (IOException ex)
             {
@@ -253,7 +253,7 @@ namespace MPO_Editor.Model.IO
                 using (var fs = new FileStream(leftOne ? LeftThumbnailFilePath : RightThumbnailFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     fs.Seek(DBSizeInfoLength, SeekOrigin.Begin);
-                    var read = fs.Read(cachedValue, 0, cachedValue.Length);
+                    fs.Read(cachedValue, 0, cachedValue.Length);
                 }
             }
             catch (IOException)
@@ -303,7 +303,7 @@ namespace MPO_Editor.Model.IO
                     fs = new FileStream(RightThumbnailFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 
                 fs.Seek(DBSizeInfoLength, SeekOrigin.Begin);
-                var read = fs.Read(cachedValue, 0, cachedValue.Length);
+                fs.Read(cachedValue, 0, cachedValue.Length);
                 var str = Encoding.UTF8.GetString(cachedValue);
                 var parsedResults = str.Split(';');
 
@@ -434,7 +434,7 @@ namespace MPO_Editor.Model.IO
                     fs = new FileStream(RightThumbnailFilePath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
 
                 fs.Seek(DBSizeInfoLength, SeekOrigin.Begin);
-                var read = fs.Read(cachedValue, 0, cachedValue.Length);
+                fs.Read(cachedValue, 0, cachedValue.Length);
                 var str = Encoding.UTF8.GetString(cachedValue);
 
                 // Only an entry named exactly fileName matches, as in ThumbnailIsAlreadyStored; the
@@ -490,8 +490,8 @@ namespace MPO_Editor.Model.IO
                 // image data.
                 if(fs.Length < DefaultDBFileSize)                                                                               // Reserve the index area first
                 {
-                    var dummy = fs.Seek(DBSizeInfoLength, SeekOrigin.Begin);
-                    var dummy1 = fs.Seek(DBSizeInfoLength, SeekOrigin.End);
+                    fs.Seek(DBSizeInfoLength, SeekOrigin.Begin);
+                    fs.Seek(DBSizeInfoLength, SeekOrigin.End);
                     fs.Write(new byte[DefaultDBFileSize], 0, DefaultDBFileSize);
                 }
 
@@ -501,13 +501,13 @@ namespace MPO_Editor.Model.IO
                 var formatString = string.Format("{0}:{1}:{2};", fileName, fs.Length, imageInfo);                               // Create an index entry string, which will be added to end of index
                 var utf8Value = Encoding.UTF8.GetBytes(formatString);
 
-                var dummy2 = fs.Seek(0, SeekOrigin.End);
+                fs.Seek(0, SeekOrigin.End);
                 fs.Write(outData, 0, outData.Length);                                                                           // Write image data at the end - SEEK at the end of file        
                 var dbByteSize = GetCachedLengthFromBeginingOfHeader(leftOne);
                 // The index entry is written only after the image bytes are appended, and the
                 // header length is raised last. A reader limits itself to the cached length, so
                 // any entry it can see already has its image data in the file.
-                var dummy3 = fs.Seek(dbByteSize, SeekOrigin.Begin);                                                             // Write string also at the end - judging by written value
+                fs.Seek(dbByteSize, SeekOrigin.Begin);                                                                          // Write string also at the end - judging by written value
                 fs.Write(utf8Value, 0, utf8Value.Length);
 
                 WriteCachedLengthToBeginingOfHeader(leftOne, dbByteSize + utf8Value.Length);                                    // Update mem cache of file writer           

@@ -55,7 +55,7 @@ namespace MPO_Editor.Services.Notification
             if (_notifierCollection[source].LeftNotifier.Parent != null)
                 ((Canvas)_notifierCollection[source].LeftNotifier.Parent).Children.Remove(_notifierCollection[source].LeftNotifier);
 
-            int iLeft = notifierFrameLeft.Children.Add(_notifierCollection[source].LeftNotifier);
+            notifierFrameLeft.Children.Add(_notifierCollection[source].LeftNotifier);
             Canvas.SetLeft(_notifierCollection[source].LeftNotifier, CONST_Paralax);
 
             Canvas notifierFrameRight = new Canvas {
@@ -67,20 +67,20 @@ namespace MPO_Editor.Services.Notification
             if(_notifierCollection[source].RightNotifier.Parent !=null)
                 ((Canvas)_notifierCollection[source].RightNotifier.Parent).Children.Remove(_notifierCollection[source].RightNotifier);
 
-            int iRight = notifierFrameRight.Children.Add(_notifierCollection[source].RightNotifier);
+            notifierFrameRight.Children.Add(_notifierCollection[source].RightNotifier);
             // The right banner sits further right by the current parallax. For example, a parallax
             // of 10 puts the left banner at 75 and the right at 85. The parallax is read only
             // here, so later changes take effect only on the next InitNotifiers.
             Canvas.SetLeft(_notifierCollection[source].RightNotifier, CONST_Paralax + ServiceManager.ServiceManager.Resolve<IParalaxService>().CurrentParalax);
 
-            int iCRight = gridNotificationContainer.Children.Add(notifierFrameLeft);
-            int iCLeft = gridNotificationContainer.Children.Add(notifierFrameRight);
+            gridNotificationContainer.Children.Add(notifierFrameLeft);
+            gridNotificationContainer.Children.Add(notifierFrameRight);
 
             // The left eye banner goes in column 0 and the right eye banner in column 1.
             Grid.SetColumn(notifierFrameLeft, 0);
             Grid.SetColumn(notifierFrameRight, 1);
 
-            int iWindowPage = pageGrid.Children.Add(gridNotificationContainer);
+            pageGrid.Children.Add(gridNotificationContainer);
 
             Grid.SetColumn(gridNotificationContainer, 0);
             // Spans two page columns so each frame lines up with its half of the page.

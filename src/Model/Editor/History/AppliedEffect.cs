@@ -67,7 +67,7 @@ namespace MPO_Editor.Model.Editor.History
                                         // The reference dialog is modal and blocks until it is
                                         // closed.
                                         ReferenceView referenceView = new ReferenceView(ReferenceSection.Editor, 2);
-                                        var result = referenceView.ShowDialog();
+                                        referenceView.ShowDialog();
                                     }));
 
         private void DoRevertChanges()

@@ -41,7 +41,7 @@ namespace MPO_Editor.Model.Editor.History
         public ICommand ShowEffectHistoryReferenceCommand =>
             _showEffectHistoryReferenceCommand ?? (_showEffectHistoryReferenceCommand = new RelayCommand(() => {
                 ReferenceView referenceView = new ReferenceView(ReferenceSection.Editor, 2);
-                var result = referenceView.ShowDialog();
+                referenceView.ShowDialog();
             }));
 
         private void DoRevertChanges()

@@ -301,7 +301,7 @@ namespace MPO_Editor.Model.IO.JPS
             BitmapSource combImg = this.CombineStereoImages();
             if (combImg == null)
             {
-                var result = ServiceManager.Resolve<IAlerterService>().ShowAlert(String.Format("Could not save image {0} with different left and right image resolutions (pixel width and/or height are different).\nPlease adjust image size.", _jpsRepresentation.FileName),
+                ServiceManager.Resolve<IAlerterService>().ShowAlert(String.Format("Could not save image {0} with different left and right image resolutions (pixel width and/or height are different).\nPlease adjust image size.", _jpsRepresentation.FileName),
                                              "Wrong resolutions", MessageBoxButton.OK, false);
 
                 return false;

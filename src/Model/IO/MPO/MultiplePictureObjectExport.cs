@@ -168,7 +168,7 @@ namespace MPO_Editor.Model.IO.MPO
             using (var fileStream = new FileStream(tempFilename, FileMode.Open, FileAccess.Read))
             {
                 buffer = new byte[fileStream.Length];
-                var result = fileStream.Read(buffer, 0, (int)fileStream.Length);
+                fileStream.Read(buffer, 0, (int)fileStream.Length);
                 memoryStream = new MemoryStream(buffer);
             }
             // The APPn segments that follow the file's own leading FFD8 start at offsetToSOI and
@@ -188,12 +188,12 @@ namespace MPO_Editor.Model.IO.MPO
             var imageApp1Segment = new byte[2 + offsetToSOS - offsetToSOI];
             var imageData = new byte[(int)memoryStream.Length - offsetToFollowingAppMarker];
 
-            var position0 = memoryStream.Seek(0, SeekOrigin.Begin);
-            var readWrite0 = memoryStream.Read(imageApp1Segment, 0, 2);
-            var position1 = memoryStream.Seek(offsetToSOI, SeekOrigin.Begin);
-            var readWrite1 = memoryStream.Read(imageApp1Segment, 2, offsetToSOS - offsetToSOI);
-            var position2 = memoryStream.Seek(offsetToFollowingAppMarker, SeekOrigin.Begin);
-            var readWrite2 = memoryStream.Read(imageData, 0, (int)memoryStream.Length - offsetToFollowingAppMarker);
+            memoryStream.Seek(0, SeekOrigin.Begin);
+            memoryStream.Read(imageApp1Segment, 0, 2);
+            memoryStream.Seek(offsetToSOI, SeekOrigin.Begin);
+            memoryStream.Read(imageApp1Segment, 2, offsetToSOS - offsetToSOI);
+            memoryStream.Seek(offsetToFollowingAppMarker, SeekOrigin.Begin);
+            memoryStream.Read(imageData, 0, (int)memoryStream.Length - offsetToFollowingAppMarker);
             memoryStream.Dispose();
 
 
@@ -220,8 +220,8 @@ namespace MPO_Editor.Model.IO.MPO
             var buffer = new byte[2];
             while (true)
             {
-                var position = memoryStream.Seek(currentOffset, SeekOrigin.Begin);
-                var readWrite = memoryStream.Read(buffer, 0, 2);
+                memoryStream.Seek(currentOffset, SeekOrigin.Begin);
+                memoryStream.Read(buffer, 0, 2);
                 var currentMarker = BitConverter.ToString(buffer).Replace("-", "");
                 if (currentMarker.Equals(marker))
                 {
@@ -247,7 +247,7 @@ namespace MPO_Editor.Model.IO.MPO
             // The adapter saves over the temp file before its bytes are cut into segments, so the
             // segments come from the re-saved file.
             var jpegMetadataAdapter = new JpegMetadataAdapter(tempFilename);
-            var successSave = jpegMetadataAdapter.Save();
+            jpegMetadataAdapter.Save();
             CreateImageDataSegments(tempFilename, leftImage);
             if (File.Exists(tempFilename))
             {

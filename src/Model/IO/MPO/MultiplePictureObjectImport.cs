@@ -111,7 +111,7 @@ namespace MPO_Editor.Model.IO.MPO
             using (var fileStream = new FileStream(_multiplePictureObject.FullImgPath, FileMode.Open, FileAccess.Read))
             {
                 file = new byte[fileStream.Length];
-                var result = fileStream.Read(file, 0, (int)fileStream.Length);
+                fileStream.Read(file, 0, (int)fileStream.Length);
             }
             return file;
         }

@@ -179,7 +179,7 @@ namespace MPO_Editor.Services.Effects.EffectsHistory
                 // Pops every entry at index effectIndex and above, but stops at index 1, so the
                 // original is never removed. Example: 4 entries and effectIndex 2 pops 3 and 2. An
                 // effectIndex of 0 acts like 1.
-                AppliedRepair ar = _appliedRepairsToCurrentImage.Pop();
+                _appliedRepairsToCurrentImage.Pop();
             }
             
             // The history listener runs before the redraw, so it sees the shortened stack.

@@ -180,7 +180,7 @@ namespace MPO_Editor.Services.Effects.EffectsHistory
             {
                 // Pops entries at index effectIndex and above, stopping at 1, so the original
                 // always remains. Example: 3 entries and effectIndex 1 leaves only the original.
-                AppliedEffect ae = _appliedEffectsToCurrentImage.Pop();
+                _appliedEffectsToCurrentImage.Pop();
             }
             AppliedEffect = null; //effect that is waiting to confirmation should be called off
             // The caller must display the returned image. This service has no display callback.

@@ -146,7 +146,7 @@ namespace MPO_Editor.Model.Editor.Effects.ColorEffects
             var rgbSettings = settings as CumulativeRGBYSettings;
             if (rgbSettings == null) return imageData;
 
-            var precomputedValues = rgbSettings.PrecomputeValues();
+            rgbSettings.PrecomputeValues();
 
             return imageData;
         }

@@ -56,7 +56,7 @@ namespace MPO_Editor.Model.Editor.Effects.RepairEffects
                 // Stopped before the modal ShowDialog so the overlay does not stay up while the
                 // user edits.
                 ServiceManager.Resolve<ILoadingOverlayService>().Stop();
-                var dialogResult = resetRepairView.ShowDialog();
+                resetRepairView.ShowDialog();
             }
 
             Instance.ShowZoomMessage = false;

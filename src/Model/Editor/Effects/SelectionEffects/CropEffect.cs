@@ -141,7 +141,7 @@ namespace MPO_Editor.Model.Editor.Effects.SelectionEffects
         {
             this.crop.Width = 100;
             this.ratio = ratio;
-            var adjust = Adjust(0.0);
+            Adjust(0.0);
         }
         
         //if no effects was being adjusted, turn on selection creation mode
