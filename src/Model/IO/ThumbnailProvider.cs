@@ -362,7 +362,7 @@ namespace MPO_Editor.Model.IO
                         // An image ends where the next entry's image starts. With
                         // "a.mpo:128008:x;b.mpo:140000:y;", a.mpo reads 140000 - 128008 = 11992
                         // bytes.
-                        var outData = new byte[(int)(byteEnd - byteStart)];                                                                 // This needs to be copied till the start of next entry
+                        var outData = new byte[byteEnd - byteStart];                                                                       // This needs to be copied till the start of next entry
                         fs.Seek(byteStart, SeekOrigin.Begin);
                         fs.Read(outData, 0, outData.Length);
 

@@ -69,7 +69,7 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
                 // Filtered values can leave 0..255, so they are clamped, and then rounded, so float
                 // noise doesn't cost a level (254.9 becomes 255). originalData must be at least as
                 // long as adjustedData.
-                returnData[i] = (byte)Math.Round(Math.Min(255, Math.Max(0, (float)adjustedData[i] * strength + (float)originalData[i] * reverseStrength)));
+                returnData[i] = (byte)Math.Round(Math.Min(255, Math.Max(0, adjustedData[i] * strength + (float)originalData[i] * reverseStrength)));
             }
 
             return returnData;
