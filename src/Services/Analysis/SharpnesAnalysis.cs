@@ -258,7 +258,7 @@ namespace MPO_Editor.Services.Analysis
             byte[] rightImagePixels, byte[] leftImagePixels, byte[] greyImagePixels)
         {
             Dictionary<int, LocationResult> offsetResultDict = new Dictionary<int, LocationResult>();
-            for (int offsetRange = -10; offsetRange <= MaxOffset; offsetRange++)
+            for (int offsetRange = -MaxOffset; offsetRange <= MaxOffset; offsetRange++)
                 {
                     offsetResultDict.Add(offsetRange,
                         CalculateEmphesizedDifferences(rightImageBitmap, nullOffset, sampleRadius, stride,

@@ -105,8 +105,8 @@ namespace MPO_Editor.Model.IO.JPS
         /// <returns></returns>
         public bool SaveAsSSI(bool checkOverwrite = true)
         {
-            this._jpsRepresentation.FileName += ".ssi";
-            this._jpsRepresentation.FullImgPath += ".ssi";
+            this._jpsRepresentation.FileName += StereoFileTypesExtensions.SSIExtension;
+            this._jpsRepresentation.FullImgPath += StereoFileTypesExtensions.SSIExtension;
 
             if (!this.CheckOverwrite(checkOverwrite))
             {
@@ -115,9 +115,9 @@ namespace MPO_Editor.Model.IO.JPS
 
             // The extension is taken off the name while the preview runs, so it is written as base + ".jpg".
             // It is written after the overwrite check, with no prompt of its own.
-            this._jpsRepresentation.FileName = this._jpsRepresentation.FileName.Remove(this._jpsRepresentation.FileName.Length - ".ssi".Length);
+            this._jpsRepresentation.FileName = this._jpsRepresentation.FileName.Remove(this._jpsRepresentation.FileName.Length - StereoFileTypesExtensions.SSIExtension.Length);
             this.CreateRepresentativeImage();
-            this._jpsRepresentation.FileName += ".ssi";
+            this._jpsRepresentation.FileName += StereoFileTypesExtensions.SSIExtension;
 
             this.WriteStereoLayout(false);
 

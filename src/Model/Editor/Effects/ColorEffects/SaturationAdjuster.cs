@@ -65,7 +65,7 @@ namespace MPO_Editor.Model.Editor.Effects.ColorEffects
 
                 // The intensity is the square root of the weighted squares, truncated to int. For
                 // (200, 100, 50) it is sqrt(18115), so 134.
-                int intensity = (int)Math.Sqrt(oldRed * oldRed * 0.299 + oldGreen * oldGreen * 0.587 + oldBlue * oldBlue * 0.114);
+                int intensity = (int)Math.Sqrt(oldRed * oldRed * SaturationSettings.RedPerception + oldGreen * oldGreen * SaturationSettings.GreenPerception + oldBlue * oldBlue * SaturationSettings.BluePerception);
 
                 // At 50 percent, (200, 100, 50) becomes (233, 83, 8). Overshoot past 0 or 255 is
                 // clamped.

@@ -74,9 +74,9 @@ namespace MPO_Editor.Model.Editor.Effects.ColorEffects
                 double inverseVariation = (1 - variation);
                 // The weights sum to 1, so a grey pixel (equal channels) keeps its value. Each
                 // channel moves away from the weighted mean by the variation.
-                double redC = 0.299 * inverseVariation;
-                double greenC = 0.587 * inverseVariation;
-                double blueC = 0.114 * inverseVariation;
+                double redC = SaturationSettings.RedPerception * inverseVariation;
+                double greenC = SaturationSettings.GreenPerception * inverseVariation;
+                double blueC = SaturationSettings.BluePerception * inverseVariation;
 
                 double newRed = oldRed * (redC + variation) + oldGreen * greenC + oldBlue * blueC;
                 double newGreen = oldRed * redC + oldGreen * (greenC + variation) + oldBlue * blueC;
