@@ -152,14 +152,14 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
             }
 
             // These placeholders are replaced by the band results when Parallel.Invoke returns.
-            RawImageData fifteenth = new RawImageData(image, false);
-            RawImageData twelfth = new RawImageData(image, false);
-            RawImageData thirteenth = new RawImageData(image, false);
-            RawImageData fourteenth = new RawImageData(image, false);
-            RawImageData tenth = new RawImageData(image, false);
-            RawImageData eleventh = new RawImageData(image, false);
-            RawImageData eighth = new RawImageData(image, false);
-            RawImageData ninth = new RawImageData(image, false);
+            RawImageData band0 = new RawImageData(image, false);
+            RawImageData band1 = new RawImageData(image, false);
+            RawImageData band2 = new RawImageData(image, false);
+            RawImageData band6 = new RawImageData(image, false);
+            RawImageData band3 = new RawImageData(image, false);
+            RawImageData band4 = new RawImageData(image, false);
+            RawImageData band5 = new RawImageData(image, false);
+            RawImageData band7 = new RawImageData(image, false);
 
 
 
@@ -171,41 +171,41 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
             Parallel.Invoke(
                 () =>
                 {
-                    fifteenth = FilterPart(image, settings, 0, (image.NumberOfRows / 8), instance, firstImage, true);
+                    band0 = FilterPart(image, settings, 0, (image.NumberOfRows / 8), instance, firstImage, true);
                 },
                 () =>
                 {
 
-                    twelfth = FilterPart(image, settings, (image.NumberOfRows / 8), (image.NumberOfRows / 4), instance, firstImage);
+                    band1 = FilterPart(image, settings, (image.NumberOfRows / 8), (image.NumberOfRows / 4), instance, firstImage);
                 },
                 () =>
                 {
 
-                    thirteenth = FilterPart(image, settings, (image.NumberOfRows / 4), (3 * image.NumberOfRows / 8), instance, firstImage);
+                    band2 = FilterPart(image, settings, (image.NumberOfRows / 4), (3 * image.NumberOfRows / 8), instance, firstImage);
                 },
                 () =>
                 {
 
-                    tenth = FilterPart(image, settings, (3 * image.NumberOfRows / 8), (image.NumberOfRows / 2), instance, firstImage);
+                    band3 = FilterPart(image, settings, (3 * image.NumberOfRows / 8), (image.NumberOfRows / 2), instance, firstImage);
                 },
                 () =>
                 {
-                    eleventh = FilterPart(image, settings, (image.NumberOfRows / 2), (5 * image.NumberOfRows / 8), instance, firstImage);
-                },
-                () =>
-                {
-
-                    eighth = FilterPart(image, settings, (5 * image.NumberOfRows / 8), (3 * image.NumberOfRows / 4), instance, firstImage);
+                    band4 = FilterPart(image, settings, (image.NumberOfRows / 2), (5 * image.NumberOfRows / 8), instance, firstImage);
                 },
                 () =>
                 {
 
-                    fourteenth = FilterPart(image, settings, (3 * image.NumberOfRows / 4), (7 * image.NumberOfRows / 8), instance, firstImage);
+                    band5 = FilterPart(image, settings, (5 * image.NumberOfRows / 8), (3 * image.NumberOfRows / 4), instance, firstImage);
+                },
+                () =>
+                {
+
+                    band6 = FilterPart(image, settings, (3 * image.NumberOfRows / 4), (7 * image.NumberOfRows / 8), instance, firstImage);
 
                 },
                 () =>
                 {
-                    ninth = FilterPart(image, settings, (7 * image.NumberOfRows / 8), image.NumberOfRows, instance, firstImage);
+                    band7 = FilterPart(image, settings, (7 * image.NumberOfRows / 8), image.NumberOfRows, instance, firstImage);
                 });
 
             // Some bands may have returned the unfiltered source after a cancellation, so they are
@@ -224,39 +224,39 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
             Parallel.Invoke(
                 () =>
                 {
-                    Array.Copy(fifteenth.Red, result0, image.NumberOfRows / 8 * (image.Stride / 4));
-                    Array.Copy(twelfth.Red, image.NumberOfRows / 8 * (image.Stride / 4), result0, image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 4 - image.NumberOfRows / 8) * (image.Stride / 4));
-                    Array.Copy(thirteenth.Red, image.NumberOfRows / 4 * (image.Stride / 4), result0, image.NumberOfRows / 4 * (image.Stride / 4), (3 * image.NumberOfRows / 8 - image.NumberOfRows / 4) * (image.Stride / 4));
-                    Array.Copy(tenth.Red, 3 * image.NumberOfRows / 8 * (image.Stride / 4), result0, 3 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 2 - 3 * image.NumberOfRows / 8) * (image.Stride / 4));
-                    Array.Copy(eleventh.Red, image.NumberOfRows / 2 * (image.Stride / 4), result0, image.NumberOfRows / 2 * (image.Stride / 4), (5 * image.NumberOfRows / 8 - image.NumberOfRows / 2) * (image.Stride / 4));
-                    Array.Copy(eighth.Red, 5 * image.NumberOfRows / 8 * (image.Stride / 4), result0, 5 * image.NumberOfRows / 8 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - 5 * image.NumberOfRows / 8) * (image.Stride / 4));
-                    Array.Copy(fourteenth.Red, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result0, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (7 * image.NumberOfRows / 8 - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
-                    Array.Copy(ninth.Red, 7 * image.NumberOfRows / 8 * (image.Stride / 4), result0, 7 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows - 7 * image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(band0.Red, result0, image.NumberOfRows / 8 * (image.Stride / 4));
+                    Array.Copy(band1.Red, image.NumberOfRows / 8 * (image.Stride / 4), result0, image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 4 - image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(band2.Red, image.NumberOfRows / 4 * (image.Stride / 4), result0, image.NumberOfRows / 4 * (image.Stride / 4), (3 * image.NumberOfRows / 8 - image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(band3.Red, 3 * image.NumberOfRows / 8 * (image.Stride / 4), result0, 3 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 2 - 3 * image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(band4.Red, image.NumberOfRows / 2 * (image.Stride / 4), result0, image.NumberOfRows / 2 * (image.Stride / 4), (5 * image.NumberOfRows / 8 - image.NumberOfRows / 2) * (image.Stride / 4));
+                    Array.Copy(band5.Red, 5 * image.NumberOfRows / 8 * (image.Stride / 4), result0, 5 * image.NumberOfRows / 8 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - 5 * image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(band6.Red, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result0, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (7 * image.NumberOfRows / 8 - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(band7.Red, 7 * image.NumberOfRows / 8 * (image.Stride / 4), result0, 7 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows - 7 * image.NumberOfRows / 8) * (image.Stride / 4));
 
 
                 },
                 () =>
                 {
-                    Array.Copy(fifteenth.Green, result1, image.NumberOfRows / 8 * (image.Stride / 4));
-                    Array.Copy(twelfth.Green, image.NumberOfRows / 8 * (image.Stride / 4), result1, image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 4 - image.NumberOfRows / 8) * (image.Stride / 4));
-                    Array.Copy(thirteenth.Green, image.NumberOfRows / 4 * (image.Stride / 4), result1, image.NumberOfRows / 4 * (image.Stride / 4), (3 * image.NumberOfRows / 8 - image.NumberOfRows / 4) * (image.Stride / 4));
-                    Array.Copy(tenth.Green, 3 * image.NumberOfRows / 8 * (image.Stride / 4), result1, 3 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 2 - 3 * image.NumberOfRows / 8) * (image.Stride / 4));
-                    Array.Copy(eleventh.Green, image.NumberOfRows / 2 * (image.Stride / 4), result1, image.NumberOfRows / 2 * (image.Stride / 4), (5 * image.NumberOfRows / 8 - image.NumberOfRows / 2) * (image.Stride / 4));
-                    Array.Copy(eighth.Green, 5 * image.NumberOfRows / 8 * (image.Stride / 4), result1, 5 * image.NumberOfRows / 8 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - 5 * image.NumberOfRows / 8) * (image.Stride / 4));
-                    Array.Copy(fourteenth.Green, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result1, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (7 * image.NumberOfRows / 8 - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
-                    Array.Copy(ninth.Green, 7 * image.NumberOfRows / 8 * (image.Stride / 4), result1, 7 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows - 7 * image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(band0.Green, result1, image.NumberOfRows / 8 * (image.Stride / 4));
+                    Array.Copy(band1.Green, image.NumberOfRows / 8 * (image.Stride / 4), result1, image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 4 - image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(band2.Green, image.NumberOfRows / 4 * (image.Stride / 4), result1, image.NumberOfRows / 4 * (image.Stride / 4), (3 * image.NumberOfRows / 8 - image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(band3.Green, 3 * image.NumberOfRows / 8 * (image.Stride / 4), result1, 3 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 2 - 3 * image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(band4.Green, image.NumberOfRows / 2 * (image.Stride / 4), result1, image.NumberOfRows / 2 * (image.Stride / 4), (5 * image.NumberOfRows / 8 - image.NumberOfRows / 2) * (image.Stride / 4));
+                    Array.Copy(band5.Green, 5 * image.NumberOfRows / 8 * (image.Stride / 4), result1, 5 * image.NumberOfRows / 8 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - 5 * image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(band6.Green, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result1, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (7 * image.NumberOfRows / 8 - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(band7.Green, 7 * image.NumberOfRows / 8 * (image.Stride / 4), result1, 7 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows - 7 * image.NumberOfRows / 8) * (image.Stride / 4));
 
                 },
                 () =>
                 {
-                    Array.Copy(fifteenth.Blue, result2, image.NumberOfRows / 8 * (image.Stride / 4));
-                    Array.Copy(twelfth.Blue, image.NumberOfRows / 8 * (image.Stride / 4), result2, image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 4 - image.NumberOfRows / 8) * (image.Stride / 4));
-                    Array.Copy(thirteenth.Blue, image.NumberOfRows / 4 * (image.Stride / 4), result2, image.NumberOfRows / 4 * (image.Stride / 4), (3 * image.NumberOfRows / 8 - image.NumberOfRows / 4) * (image.Stride / 4));
-                    Array.Copy(tenth.Blue, 3 * image.NumberOfRows / 8 * (image.Stride / 4), result2, 3 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 2 - 3 * image.NumberOfRows / 8) * (image.Stride / 4));
-                    Array.Copy(eleventh.Blue, image.NumberOfRows / 2 * (image.Stride / 4), result2, image.NumberOfRows / 2 * (image.Stride / 4), (5 * image.NumberOfRows / 8 - image.NumberOfRows / 2) * (image.Stride / 4));
-                    Array.Copy(eighth.Blue, 5 * image.NumberOfRows / 8 * (image.Stride / 4), result2, 5 * image.NumberOfRows / 8 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - 5 * image.NumberOfRows / 8) * (image.Stride / 4));
-                    Array.Copy(fourteenth.Blue, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result2, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (7 * image.NumberOfRows / 8 - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
-                    Array.Copy(ninth.Blue, 7 * image.NumberOfRows / 8 * (image.Stride / 4), result2, 7 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows - 7 * image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(band0.Blue, result2, image.NumberOfRows / 8 * (image.Stride / 4));
+                    Array.Copy(band1.Blue, image.NumberOfRows / 8 * (image.Stride / 4), result2, image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 4 - image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(band2.Blue, image.NumberOfRows / 4 * (image.Stride / 4), result2, image.NumberOfRows / 4 * (image.Stride / 4), (3 * image.NumberOfRows / 8 - image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(band3.Blue, 3 * image.NumberOfRows / 8 * (image.Stride / 4), result2, 3 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows / 2 - 3 * image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(band4.Blue, image.NumberOfRows / 2 * (image.Stride / 4), result2, image.NumberOfRows / 2 * (image.Stride / 4), (5 * image.NumberOfRows / 8 - image.NumberOfRows / 2) * (image.Stride / 4));
+                    Array.Copy(band5.Blue, 5 * image.NumberOfRows / 8 * (image.Stride / 4), result2, 5 * image.NumberOfRows / 8 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - 5 * image.NumberOfRows / 8) * (image.Stride / 4));
+                    Array.Copy(band6.Blue, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result2, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (7 * image.NumberOfRows / 8 - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(band7.Blue, 7 * image.NumberOfRows / 8 * (image.Stride / 4), result2, 7 * image.NumberOfRows / 8 * (image.Stride / 4), (image.NumberOfRows - 7 * image.NumberOfRows / 8) * (image.Stride / 4));
                 });
 
             // The stitched channels are wrapped with the source image's pixel size and dimensions.
@@ -283,29 +283,29 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
             }
 
             // These placeholders are replaced by the band results when Parallel.Invoke returns.
-            RawImageData fifth = new RawImageData(image, false);
-            RawImageData fourth = new RawImageData(image, false);
-            RawImageData sixth = new RawImageData(image, false);
-            RawImageData third = new RawImageData(image, false);
+            RawImageData band0 = new RawImageData(image, false);
+            RawImageData band1 = new RawImageData(image, false);
+            RawImageData band2 = new RawImageData(image, false);
+            RawImageData band3 = new RawImageData(image, false);
 
             // Band k covers rows k*N/4 up to (k+1)*N/4, and the last band ends at NumberOfRows.
             // Only the first band reports progress.
             Parallel.Invoke(
                 () =>
                 {
-                    fifth = FilterPart(image, settings, 0, (image.NumberOfRows / 4), instance, firstImage, true);
+                    band0 = FilterPart(image, settings, 0, (image.NumberOfRows / 4), instance, firstImage, true);
                 },
                 () =>
                 {
-                    fourth = FilterPart(image, settings, (image.NumberOfRows / 4), (image.NumberOfRows / 2), instance, firstImage);
+                    band1 = FilterPart(image, settings, (image.NumberOfRows / 4), (image.NumberOfRows / 2), instance, firstImage);
                 },
                 () =>
                 {
-                    sixth = FilterPart(image, settings, (image.NumberOfRows / 2), (3 * image.NumberOfRows / 4), instance, firstImage);
+                    band2 = FilterPart(image, settings, (image.NumberOfRows / 2), (3 * image.NumberOfRows / 4), instance, firstImage);
                 },
                 () =>
                 {
-                    third = FilterPart(image, settings, (3 * image.NumberOfRows / 4), image.NumberOfRows, instance, firstImage);
+                    band3 = FilterPart(image, settings, (3 * image.NumberOfRows / 4), image.NumberOfRows, instance, firstImage);
                 });
 
             // Some bands may have returned the unfiltered source after a cancellation, so they are
@@ -323,25 +323,25 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
             Parallel.Invoke(
                 () =>
                 {
-                    Array.Copy(fifth.Red, result0, image.NumberOfRows / 4 * (image.Stride / 4));
-                    Array.Copy(fourth.Red, image.NumberOfRows / 4 * (image.Stride / 4), result0, image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows / 2 - image.NumberOfRows / 4) * (image.Stride / 4));
-                    Array.Copy(sixth.Red, image.NumberOfRows / 2 * (image.Stride / 4), result0, image.NumberOfRows / 2 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - image.NumberOfRows / 2) * (image.Stride / 4));
-                    Array.Copy(third.Red, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result0, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(band0.Red, result0, image.NumberOfRows / 4 * (image.Stride / 4));
+                    Array.Copy(band1.Red, image.NumberOfRows / 4 * (image.Stride / 4), result0, image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows / 2 - image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(band2.Red, image.NumberOfRows / 2 * (image.Stride / 4), result0, image.NumberOfRows / 2 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - image.NumberOfRows / 2) * (image.Stride / 4));
+                    Array.Copy(band3.Red, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result0, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
                 },
                 () =>
                 {
-                    Array.Copy(fifth.Green, result1, image.NumberOfRows / 4 * (image.Stride / 4));
-                    Array.Copy(fourth.Green, image.NumberOfRows / 4 * (image.Stride / 4), result1, image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows / 2 - image.NumberOfRows / 4) * (image.Stride / 4));
-                    Array.Copy(sixth.Green, image.NumberOfRows / 2 * (image.Stride / 4), result1, image.NumberOfRows / 2 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - image.NumberOfRows / 2) * (image.Stride / 4));
-                    Array.Copy(third.Green, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result1, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(band0.Green, result1, image.NumberOfRows / 4 * (image.Stride / 4));
+                    Array.Copy(band1.Green, image.NumberOfRows / 4 * (image.Stride / 4), result1, image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows / 2 - image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(band2.Green, image.NumberOfRows / 2 * (image.Stride / 4), result1, image.NumberOfRows / 2 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - image.NumberOfRows / 2) * (image.Stride / 4));
+                    Array.Copy(band3.Green, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result1, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
 
                 },
                 () =>
                 {
-                    Array.Copy(fifth.Blue, result2, image.NumberOfRows / 4 * (image.Stride / 4));
-                    Array.Copy(fourth.Blue, image.NumberOfRows / 4 * (image.Stride / 4), result2, image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows / 2 - image.NumberOfRows / 4) * (image.Stride / 4));
-                    Array.Copy(sixth.Blue, image.NumberOfRows / 2 * (image.Stride / 4), result2, image.NumberOfRows / 2 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - image.NumberOfRows / 2) * (image.Stride / 4));
-                    Array.Copy(third.Blue, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result2, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(band0.Blue, result2, image.NumberOfRows / 4 * (image.Stride / 4));
+                    Array.Copy(band1.Blue, image.NumberOfRows / 4 * (image.Stride / 4), result2, image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows / 2 - image.NumberOfRows / 4) * (image.Stride / 4));
+                    Array.Copy(band2.Blue, image.NumberOfRows / 2 * (image.Stride / 4), result2, image.NumberOfRows / 2 * (image.Stride / 4), (3 * image.NumberOfRows / 4 - image.NumberOfRows / 2) * (image.Stride / 4));
+                    Array.Copy(band3.Blue, 3 * image.NumberOfRows / 4 * (image.Stride / 4), result2, 3 * image.NumberOfRows / 4 * (image.Stride / 4), (image.NumberOfRows - 3 * image.NumberOfRows / 4) * (image.Stride / 4));
                 });
 
             return new RawImageData(image.BytesPerPixel, image.NumberOfRows, image.NumberOfColums, result0, result1,
@@ -361,8 +361,8 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
                                                                byte[] result0, byte[] result1, byte[] result2,
                                                                BackgroundWorker instance, bool firstImage)
         {
-            RawImageData two = new RawImageData(image, false);
-            RawImageData one = new RawImageData(image, false);
+            RawImageData band0 = new RawImageData(image, false);
+            RawImageData band1 = new RawImageData(image, false);
 
             if (instance.CancellationPending)
             {
@@ -374,11 +374,11 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
             Parallel.Invoke(
                 () =>
                 {
-                    two = FilterPart(image, settings, 0, (image.NumberOfRows / 2), instance, firstImage, true);
+                    band0 = FilterPart(image, settings, 0, (image.NumberOfRows / 2), instance, firstImage, true);
                 },
                 () =>
                 {
-                    one = FilterPart(image, settings, (image.NumberOfRows / 2), image.NumberOfRows, instance, firstImage);
+                    band1 = FilterPart(image, settings, (image.NumberOfRows / 2), image.NumberOfRows, instance, firstImage);
                 });
 
             // A band cancelled part way returned the unfiltered source, so the halves are not
@@ -394,19 +394,19 @@ namespace MPO_Editor.Model.Editor.Effects.FilterEffects
             Parallel.Invoke(
                 () =>
                 {
-                    Array.Copy(two.Red, result0, image.NumberOfRows / 2 * (image.Stride / 4));
-                    Array.Copy(one.Red, image.NumberOfRows / 2 * (image.Stride / 4), result0, image.NumberOfRows / 2 * (image.Stride / 4), (image.NumberOfRows - image.NumberOfRows / 2) * (image.Stride / 4));
+                    Array.Copy(band0.Red, result0, image.NumberOfRows / 2 * (image.Stride / 4));
+                    Array.Copy(band1.Red, image.NumberOfRows / 2 * (image.Stride / 4), result0, image.NumberOfRows / 2 * (image.Stride / 4), (image.NumberOfRows - image.NumberOfRows / 2) * (image.Stride / 4));
                 },
                 () =>
                 {
-                    Array.Copy(two.Green, result1, image.NumberOfRows / 2 * (image.Stride / 4));
-                    Array.Copy(one.Green, image.NumberOfRows / 2 * (image.Stride / 4), result1, image.NumberOfRows / 2 * (image.Stride / 4), (image.NumberOfRows - image.NumberOfRows / 2) * (image.Stride / 4));
+                    Array.Copy(band0.Green, result1, image.NumberOfRows / 2 * (image.Stride / 4));
+                    Array.Copy(band1.Green, image.NumberOfRows / 2 * (image.Stride / 4), result1, image.NumberOfRows / 2 * (image.Stride / 4), (image.NumberOfRows - image.NumberOfRows / 2) * (image.Stride / 4));
 
                 },
                 () =>
                 {
-                    Array.Copy(two.Blue, result2, image.NumberOfRows / 2 * (image.Stride / 4));
-                    Array.Copy(one.Blue, image.NumberOfRows / 2 * (image.Stride / 4), result2, image.NumberOfRows / 2 * (image.Stride / 4), (image.NumberOfRows - image.NumberOfRows / 2) * (image.Stride / 4));
+                    Array.Copy(band0.Blue, result2, image.NumberOfRows / 2 * (image.Stride / 4));
+                    Array.Copy(band1.Blue, image.NumberOfRows / 2 * (image.Stride / 4), result2, image.NumberOfRows / 2 * (image.Stride / 4), (image.NumberOfRows - image.NumberOfRows / 2) * (image.Stride / 4));
                 });
 
             return new RawImageData(image.BytesPerPixel, image.NumberOfRows, image.NumberOfColums, result0, result1,
