@@ -201,7 +201,7 @@ namespace MPO_Editor.ViewModels.BugReport
                 // checked.
                 if (String.IsNullOrEmpty(Description))
                 {
-                    var result = ServiceManager.Resolve<IAlerterService>().ShowAlert("Please provide a description.", "Description is empty.", MessageBoxButton.OK, true, null);
+                    ServiceManager.Resolve<IAlerterService>().ShowAlert("Please provide a description.", "Description is empty.", MessageBoxButton.OK, true, null);
                 }
                 else
                 {
@@ -224,7 +224,7 @@ namespace MPO_Editor.ViewModels.BugReport
                         // throws.
                         client.Send(mail);
                         ServiceManager.Resolve<ILoadingOverlayService>().Stop();
-                        var result = ServiceManager.Resolve<IAlerterService>().ShowAlert("Email has been sent succesfully. Thank You for being part of 3D Photo Suite.", "Success", MessageBoxButton.OK, true, null);
+                        ServiceManager.Resolve<IAlerterService>().ShowAlert("Email has been sent succesfully. Thank You for being part of 3D Photo Suite.", "Success", MessageBoxButton.OK, true, null);
                         // The view closes only after a successful send. After a failure the form
                         // stays open with its contents so the user can try again.
                         OnClosingView();
@@ -234,7 +234,7 @@ namespace MPO_Editor.ViewModels.BugReport
                         // Any exception from resolving, building or sending ends up here. The
                         // overlay is stopped so the window can be used again.
                         ServiceManager.Resolve<ILoadingOverlayService>().Stop();
-                        var result = ServiceManager.Resolve<IAlerterService>().ShowAlert("There was a problem when sending the Email. Please make sure you have accent to the internet and that the selected SMTP Server in the Email Setting menu can be accessed.", "Sending Email Error", MessageBoxButton.OK, false, null);
+                        ServiceManager.Resolve<IAlerterService>().ShowAlert("There was a problem when sending the Email. Please make sure you have accent to the internet and that the selected SMTP Server in the Email Setting menu can be accessed.", "Sending Email Error", MessageBoxButton.OK, false, null);
                     }
                 }
             })); }

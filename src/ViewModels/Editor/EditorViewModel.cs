@@ -1591,7 +1591,7 @@ namespace MPO_Editor.ViewModels.Editor
                         // Entry 0 is the one UpdateImageEffectsHistory does not count as a change,
                         // so ChangesWereMade ends up false afterwards if the revert leaves one
                         // entry.
-                        var img = _effectsHistoryService.RevertChangesToEffect(0);
+                        _effectsHistoryService.RevertChangesToEffect(0);
 
                         UpdateImageEffectsHistory();
 
@@ -2063,7 +2063,7 @@ namespace MPO_Editor.ViewModels.Editor
                                 // The parameter must be an AppliedEffect from this history. The
                                 // list is reloaded afterwards so the panel matches the reverted
                                 // state.
-                                var img = _effectsHistoryService.RevertChangesToEffect(_effectsHistoryService.ListAllAppliedEffects().IndexOf((AppliedEffect)i));
+                                _effectsHistoryService.RevertChangesToEffect(_effectsHistoryService.ListAllAppliedEffects().IndexOf((AppliedEffect)i));
 
                                 UpdateImageEffectsHistory();
 

@@ -391,7 +391,7 @@ namespace MPO_Editor.ViewModels.Editor
                 try
                 {
                     //try creating directory
-                    DirectoryInfo dir = Directory.CreateDirectory(SavePath + NewFolderName);
+                    Directory.CreateDirectory(SavePath + NewFolderName);
                 }
                 catch (NotSupportedException)
                 {

@@ -241,7 +241,7 @@ namespace MPO_Editor.ViewModels.Home
             foreach (string path in AdjustedContentProvider.Instance.ListAllModifiedItems())
             {
                 // Needs to recreate thumbnail
-                bool success = ThumbnailProvider.Instance.RemoveThumbnail(path);
+                ThumbnailProvider.Instance.RemoveThumbnail(path);
             }
             // The local DB is rewritten only when 20 or more items were modified; smaller batches
             // only drop their cached thumbnails.
@@ -452,7 +452,7 @@ namespace MPO_Editor.ViewModels.Home
             {
                 errorMessage = Language.msgHomeLastEditedNotSet;
             }
-            MessageBoxResult alertResult = ServiceManager.Resolve<IAlerterService>().ShowAlert(errorMessage, Language.titleHomeLastEditedError, MessageBoxButton.OK, true, MessageBoxImage.Warning);
+            ServiceManager.Resolve<IAlerterService>().ShowAlert(errorMessage, Language.titleHomeLastEditedError, MessageBoxButton.OK, true, MessageBoxImage.Warning);
         }
         private void GoToLastViewed()
         {
@@ -478,7 +478,7 @@ namespace MPO_Editor.ViewModels.Home
             {
                 errorMessage = Language.msgHomeLastViewedNotSet;
             }
-            MessageBoxResult alertResult = ServiceManager.Resolve<IAlerterService>().ShowAlert(errorMessage, Language.titleHomeLastViewedError, MessageBoxButton.OK, true, MessageBoxImage.Warning);
+            ServiceManager.Resolve<IAlerterService>().ShowAlert(errorMessage, Language.titleHomeLastViewedError, MessageBoxButton.OK, true, MessageBoxImage.Warning);
         }
 
         private void FavoriteFolderSelected()
@@ -493,7 +493,7 @@ namespace MPO_Editor.ViewModels.Home
         {
             ReferenceView reference = new ReferenceView(ReferenceSection.Menu, 0);
             // Blocks until the reference window is closed.
-            bool? refVal = reference.ShowDialog();
+            reference.ShowDialog();
         }
 
 

@@ -597,13 +597,13 @@ namespace MPO_Editor.ViewModels.StereoImageCreator
 					}
 					catch (NotSupportedException)
 					{
-						var m = ServiceManager.Resolve<IAlerterService>().ShowAlert(
+						ServiceManager.Resolve<IAlerterService>().ShowAlert(
 							string.Format(Strings.StereoImageCreatorViewModel_LogCommand_creationFailed, NewFolderName),
 							Strings.StereoImageCreatorViewModel_LogCommand_alertTitle, MessageBoxButton.OK);
 					}
 					catch (ArgumentException)
 					{
-						var m = ServiceManager.Resolve<IAlerterService>().ShowAlert(string.Format(
+						ServiceManager.Resolve<IAlerterService>().ShowAlert(string.Format(
 							Strings.StereoImageCreatorViewModel_LogCommand_creationErroneousCharacters, NewFolderName),
 							Strings.StereoImageCreatorViewModel_LogCommand_alertTitle, MessageBoxButton.OK);
 					}
@@ -697,7 +697,7 @@ namespace MPO_Editor.ViewModels.StereoImageCreator
 					if (StereoImageToSave == null)
 					{
 						IAlerterService alerter = ServiceManager.Resolve<IAlerterService>();
-						var m = alerter.ShowAlert(Strings.StereoImageCreatorViewModel_logSave_nullStereoImageToSaveMessage,
+						alerter.ShowAlert(Strings.StereoImageCreatorViewModel_logSave_nullStereoImageToSaveMessage,
 							Strings.StereoImageCreatorViewModel_logSave_nullStereoImageToSaveTitle,
 							MessageBoxButton.OK, true);
 						return;
@@ -755,7 +755,7 @@ namespace MPO_Editor.ViewModels.StereoImageCreator
 				return _showOverviewReferenceCommand ?? (_showOverviewReferenceCommand = new RelayCommand(() =>
 				{
 					var view = new ReferenceView(ReferenceSection.Merger);
-					bool? result = view.ShowDialog();
+					view.ShowDialog();
 				}));
 			}
 		}

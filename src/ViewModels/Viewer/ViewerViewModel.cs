@@ -314,7 +314,7 @@ namespace MPO_Editor.ViewModels.Viewer
                        ?? (_showNextImageCommand = new RelayCommand(
                            () =>
                            {
-                               var result = ShowNextImage();
+                               ShowNextImage();
                            }));
             }
         }
@@ -327,7 +327,7 @@ namespace MPO_Editor.ViewModels.Viewer
                        ?? (_showPreviousImageCommand = new RelayCommand(
                            () =>
                            {
-                               var result = ShowPreviousImage();
+                               ShowPreviousImage();
                            }));
             }
         }
@@ -443,7 +443,7 @@ namespace MPO_Editor.ViewModels.Viewer
                                    // the editor closes; the else branch stops it too, so it never
                                    // stays up.
                                    ServiceManager.Resolve<ILoadingOverlayService>().Stop();
-                                   var dialogResult = editorView.ShowDialog();
+                                   editorView.ShowDialog();
 
                                    // Runs whatever the dialog result was, since the file may have
                                    // changed or vanished.
@@ -466,7 +466,7 @@ namespace MPO_Editor.ViewModels.Viewer
                            () =>
                            {
                                var examineView = new ViewerExamineView(CurrentImage);
-                               var dialogResult = examineView.ShowDialog();
+                               examineView.ShowDialog();
                            }));
             }
         }
@@ -503,7 +503,7 @@ namespace MPO_Editor.ViewModels.Viewer
                            () =>
                            {
                                var referenceView = new ReferenceView(ReferenceSection.Viewer, 0);
-                               var dialogResult = referenceView.ShowDialog();
+                               referenceView.ShowDialog();
                            }));
             }
         }
@@ -515,7 +515,7 @@ namespace MPO_Editor.ViewModels.Viewer
             // The timer stays enabled whatever the result; only SlideShowCommand and CloseCommand
             // turn it off. Elapsed runs on a pool thread, so the step runs on the UI thread, where
             // the notifications and alerts it may raise must be created.
-            var dummy = Application.Current.Dispatcher.Invoke(() => ShowNextImage());
+            Application.Current.Dispatcher.Invoke(() => ShowNextImage());
         }
         #endregion
     }

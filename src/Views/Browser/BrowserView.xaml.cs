@@ -110,7 +110,7 @@ namespace MPO_Editor.Views.Browser
             // Dispatcher.Invoke with an async lambda hands back the Task from the first await, so
             // ShowItems returns while items are still being added. The loop then goes on through
             // the dispatcher in 5 ms steps, and ShowItems does not wait for it.
-            Task bla = Dispatcher.Invoke(async () =>
+            Dispatcher.Invoke(async () =>
             {                
                 foreach (DisplayedItem displayedItem in sorted)
                 {
@@ -122,8 +122,8 @@ namespace MPO_Editor.Views.Browser
                     // The same instance goes into both lists at the same index. Every left/right
                     // lookup below depends on index i in LeftList naming the same item as index i
                     // in RightList.
-                    int index = LeftList.Items.Add(displayedItem);
-                    int index1 = RightList.Items.Add(displayedItem);
+                    LeftList.Items.Add(displayedItem);
+                    RightList.Items.Add(displayedItem);
                     // Each pause yields to the dispatcher, so the rows appear gradually while the
                     // loading overlay is shown.
                     await Task.Delay(5);
@@ -239,8 +239,8 @@ namespace MPO_Editor.Views.Browser
                         }
                     }
 
-                    int index = LeftList.Items.Add(item);
-                    int index1 = RightList.Items.Add(item);
+                    LeftList.Items.Add(item);
+                    RightList.Items.Add(item);
                 }
             }
         }

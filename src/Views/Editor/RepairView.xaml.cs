@@ -105,14 +105,14 @@ namespace MPO_Editor.Views.Editor
             // are always the source outer and inner ellipses, and 2 and 3 are the destination
             // pair. The visibility code in this method and in ShowEffectsHistory relies on that,
             // so adding or reordering children here shifts what those indices hide and show.
-            var _ = LeftCanvas.Children.Add(_mViewModel.SourceOuterEllipse);
-            var __ = LeftCanvas.Children.Add(_mViewModel.SourceInnerEllipse);
-            var ___ = RightCanvas.Children.Add(_mViewModel.SourceOuterEllipse2);
-            var ____ = RightCanvas.Children.Add(_mViewModel.SourceInnerEllipse2);
-            var _____ = LeftCanvas.Children.Add(_mViewModel.DestinationOuterEllipse);
-            var ______ = LeftCanvas.Children.Add(_mViewModel.DestinationInnerEllipse);
-            var _______ = RightCanvas.Children.Add(_mViewModel.DestinationOuterEllipse2);
-            var ________ = RightCanvas.Children.Add(_mViewModel.DestinationInnerEllipse2);
+            LeftCanvas.Children.Add(_mViewModel.SourceOuterEllipse);
+            LeftCanvas.Children.Add(_mViewModel.SourceInnerEllipse);
+            RightCanvas.Children.Add(_mViewModel.SourceOuterEllipse2);
+            RightCanvas.Children.Add(_mViewModel.SourceInnerEllipse2);
+            LeftCanvas.Children.Add(_mViewModel.DestinationOuterEllipse);
+            LeftCanvas.Children.Add(_mViewModel.DestinationInnerEllipse);
+            RightCanvas.Children.Add(_mViewModel.DestinationOuterEllipse2);
+            RightCanvas.Children.Add(_mViewModel.DestinationInnerEllipse2);
             // With the default false argument this runs the full placement, which positions and
             // colours the source circles once. The lines below then hide the source pair again
             // until it is needed.
@@ -449,7 +449,7 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void SetPreviewSource(StereoImage img, ApplyOptions applyOption = ApplyOptions.Both)
         {
-            var __ = Dispatcher.BeginInvoke((Action)(() =>
+            Dispatcher.BeginInvoke((Action)(() =>
             {
                 if (ServiceManager.Resolve<ISettingsService>().Settings.EffectSettings.LoadIndividualImages)
                 {
@@ -476,7 +476,7 @@ namespace MPO_Editor.Views.Editor
                 LeftImage.Source = img.LeftImage;
             }), DispatcherPriority.Render);
 
-            var ___ = Dispatcher.BeginInvoke((Action)(() =>
+            Dispatcher.BeginInvoke((Action)(() =>
             {
 
                 if (ServiceManager.Resolve<ISettingsService>().Settings.EffectSettings.LoadIndividualImages)

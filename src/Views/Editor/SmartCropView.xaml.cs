@@ -114,7 +114,7 @@ namespace MPO_Editor.Views.Editor
             Canvas.SetLeft(CursorImage, point.X);
             Canvas.SetTop(CursorImage, point.Y);
 
-            var wasShown = ServiceManager.Resolve<IAutoHideService>().Show(mouseEventArgs.GetPosition(RootGrid));
+            ServiceManager.Resolve<IAutoHideService>().Show(mouseEventArgs.GetPosition(RootGrid));
         }
 
         private string OnCropCommand()

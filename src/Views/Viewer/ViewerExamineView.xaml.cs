@@ -146,7 +146,7 @@ namespace MPO_Editor.Views.Viewer
 			Canvas.SetTop(this.cursorImage, tempCursorPoint.Y);
 			// Gets the same contentGrid coordinates that the Hide handler stores as
 			// PreviousMousePosition.
-			bool displayButtonsAndTabs = ServiceManager.Resolve<IAutoHideService>().Show(e.GetPosition(this.contentGrid));
+			ServiceManager.Resolve<IAutoHideService>().Show(e.GetPosition(this.contentGrid));
 		}
 
 		/// <summary> Method which runs when the user hovers the apply buttons, where it modifies the mouse to a "Handle". </summary>
