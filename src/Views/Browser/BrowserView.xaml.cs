@@ -329,8 +329,8 @@ namespace MPO_Editor.Views.Browser
             // Linking scrolling between two box collection - whenever we scroll in one, the other is aligning
             // both are same size collections
 
-            ScrollViewer sLeft =(ScrollViewer) ViewSideUtilities.GetScrollViewer(LeftList);
-            ScrollViewer sRight = (ScrollViewer) ViewSideUtilities.GetScrollViewer(RightList);
+            ScrollViewer sLeft = ViewSideUtilities.GetScrollViewer(LeftList);
+            ScrollViewer sRight = ViewSideUtilities.GetScrollViewer(RightList);
 
             if (sLeft == null)
                 return;
@@ -364,11 +364,11 @@ namespace MPO_Editor.Views.Browser
             if(e == null)
                 return;
 
-            ScrollViewer sLeft = (ScrollViewer)ViewSideUtilities.GetScrollViewer(LeftList);
+            ScrollViewer sLeft = ViewSideUtilities.GetScrollViewer(LeftList);
             if (sLeft != null)
                 sLeft.ScrollToVerticalOffset(e.VerticalOffset);
 
-            ScrollViewer sRight = (ScrollViewer)ViewSideUtilities.GetScrollViewer(RightList);
+            ScrollViewer sRight = ViewSideUtilities.GetScrollViewer(RightList);
             if (sRight != null)
                 sRight.ScrollToVerticalOffset(e.VerticalOffset);
         }
@@ -567,7 +567,7 @@ namespace MPO_Editor.Views.Browser
                 if (listBoxItem != null)
                 {
                     Button rightBtn =
-                        ViewSideUtilities.GetButton("EditBtn", (ListBoxItem) listBoxItem);
+                        ViewSideUtilities.GetButton("EditBtn", listBoxItem);
 
                     if (rightBtn != null)
                         rightBtn.ContentTemplate = ((DataTemplate)Resources["EditBtnContentTemplateImg"]);
@@ -606,7 +606,7 @@ namespace MPO_Editor.Views.Browser
                 if (listBoxItem != null)
                 {
                     Button rightBtn =
-                        ViewSideUtilities.GetButton("EditBtn", (ListBoxItem)listBoxItem);
+                        ViewSideUtilities.GetButton("EditBtn", listBoxItem);
 
                     if (rightBtn != null)
                         rightBtn.ContentTemplate = ((DataTemplate)Resources["EditBtnContentTemplate"]);
@@ -635,7 +635,7 @@ namespace MPO_Editor.Views.Browser
                 if (listBoxItem != null)
                 {
                     Button rightBtn =
-                        ViewSideUtilities.GetButton("ViewBtn", (ListBoxItem)listBoxItem);
+                        ViewSideUtilities.GetButton("ViewBtn", listBoxItem);
 
                     if (rightBtn != null)
                         rightBtn.ContentTemplate = ((DataTemplate)Resources["ViewBtnContentTemplateImg"]);
@@ -671,7 +671,7 @@ namespace MPO_Editor.Views.Browser
                 {
                     Button rightBtn =
                         ViewSideUtilities.GetButton(
-                            "ViewBtn", (ListBoxItem)listBoxItem);
+                            "ViewBtn", listBoxItem);
 
                     if (rightBtn != null)
                         rightBtn.ContentTemplate = ((DataTemplate)Resources["ViewBtnContentTemplate"]);
@@ -700,7 +700,7 @@ namespace MPO_Editor.Views.Browser
                 {
                     Button rightBtn =
                         ViewSideUtilities.GetButton(
-                            "DeleteBtn", (ListBoxItem)listBoxItem);
+                            "DeleteBtn", listBoxItem);
 
                     if (rightBtn != null)
                         rightBtn.ContentTemplate = ((DataTemplate)Resources["DeleteBtnContentTemplateImg"]);
@@ -736,7 +736,7 @@ namespace MPO_Editor.Views.Browser
                 {
                     Button rightBtn =
                         ViewSideUtilities.GetButton(
-                            "DeleteBtn", (ListBoxItem)listBoxItem);
+                            "DeleteBtn", listBoxItem);
 
                     if (rightBtn != null)
                         rightBtn.ContentTemplate = ((DataTemplate)Resources["DeleteBtnContentTemplate"]);
@@ -769,7 +769,7 @@ namespace MPO_Editor.Views.Browser
                 {
                     Button rightBtn =
                         ViewSideUtilities.GetButton(
-                            "RemoveFromFavsBtn", (ListBoxItem)listBoxItem);
+                            "RemoveFromFavsBtn", listBoxItem);
 
                     if (rightBtn != null)
                         rightBtn.ContentTemplate = ((DataTemplate)Resources["FavBtnContentTemplateImg"]);
@@ -798,7 +798,7 @@ namespace MPO_Editor.Views.Browser
                 {
                     Button rightBtn =
                         ViewSideUtilities.GetButton(
-                            "RemoveFromFavsBtn", (ListBoxItem)listBoxItem);
+                            "RemoveFromFavsBtn", listBoxItem);
 
                     if (rightBtn != null)
                         rightBtn.ContentTemplate = ((DataTemplate)Resources["FavBtnContentTemplate"]);
@@ -831,7 +831,7 @@ namespace MPO_Editor.Views.Browser
                 {
                     Button rightBtn =
                         ViewSideUtilities.GetButton(
-                            "AddToFavsBtn", (ListBoxItem)listBoxItem);
+                            "AddToFavsBtn", listBoxItem);
 
                     if (rightBtn != null)
                         rightBtn.ContentTemplate = ((DataTemplate)Resources["RemoveFavBtnContentTemplateImg"]);
@@ -860,7 +860,7 @@ namespace MPO_Editor.Views.Browser
                 {
                     Button rightBtn =
                         ViewSideUtilities.GetButton(
-                            "AddToFavsBtn", (ListBoxItem)listBoxItem);
+                            "AddToFavsBtn", listBoxItem);
 
                     if (rightBtn != null)
                         rightBtn.ContentTemplate = ((DataTemplate)Resources["RemoveFavBtnContentTemplate"]);
@@ -891,35 +891,35 @@ namespace MPO_Editor.Views.Browser
             {
                 Button rightBtn =
                     ViewSideUtilities.GetButton(
-                        "EditBtn", (ListBoxItem)listBoxItem);
+                        "EditBtn", listBoxItem);
 
                 if (rightBtn != null)
                     rightBtn.ContentTemplate = ((DataTemplate)Resources["EditBtnContentTemplate"]);
 
                 rightBtn =
                     ViewSideUtilities.GetButton(
-                        "ViewBtn", (ListBoxItem)listBoxItem);
+                        "ViewBtn", listBoxItem);
 
                 if (rightBtn != null)
                     rightBtn.ContentTemplate = ((DataTemplate)Resources["ViewBtnContentTemplate"]);
 
                 rightBtn =
                     ViewSideUtilities.GetButton(
-                        "DeleteBtn", (ListBoxItem)listBoxItem);
+                        "DeleteBtn", listBoxItem);
 
                 if (rightBtn != null)
                     rightBtn.ContentTemplate = ((DataTemplate)Resources["DeleteBtnContentTemplate"]);
 
                 rightBtn =
                     ViewSideUtilities.GetButton(
-                        "AddToFavsBtn", (ListBoxItem)listBoxItem);
+                        "AddToFavsBtn", listBoxItem);
 
                 if (rightBtn != null)
                     rightBtn.ContentTemplate = ((DataTemplate)Resources["RemoveFavBtnContentTemplate"]);
 
                 rightBtn =
                     ViewSideUtilities.GetButton(
-                        "RemoveFromFavsBtn", (ListBoxItem)listBoxItem);
+                        "RemoveFromFavsBtn", listBoxItem);
 
                 if (rightBtn != null)
                     rightBtn.ContentTemplate = ((DataTemplate)Resources["FavBtnContentTemplate"]);
