@@ -39,13 +39,11 @@ namespace MPO_Editor.Views.Editor
         public RepairView(StereoImage img, RepairEffect repairEffect)
         {
             _mViewModel = new RepairViewModel();
-            // ToggleRepairView and ShowBrushCombo each have two overloads. The delegate type of
-            // each Init parameter decides which overload is bound at each position.
-            _mViewModel.Init(img, repairEffect, ZoomInHandle,
-                ShowControlPositioningHandle, ToggleApplyView,
-                PositionTheControlsHandle, ToggleRepairView,
-                RepairMouseEventHandle, ShowBrushCombo, SetPreviewSource, ShowEffectsHistory,
-                ToggleHistory, ToggleRepairView, ToggleBrushCombo, ShowBrushCombo);
+            _mViewModel.Init(img, repairEffect, GetCursorPosition,
+                MoveCursorImage, ShowCloneSize,
+                ShowImgParalax, ShowCloneFeatherSize,
+                IsPointerOverHistory, GetPositionOnImage, SetPreviewSource, ShowSourceCircles,
+                ShowTotalMaskSize, WheelCloneSize, ShowSourcePickingOn, ShowSourcePickingOff);
             _mViewModel.CloseView += (sender, args) =>
             {
                 // The view is unregistered from auto-hide before the window closes, so the service
@@ -95,15 +93,15 @@ namespace MPO_Editor.Views.Editor
         {
             LeftApplySelector.OnApplyOptionsChanged += CloneSelector_OnApplyOptionsChanged;
             RightApplySelector.OnApplyOptionsChanged += CloneSelector_OnApplyOptionsChanged;
-            ToggleHistory(false);
-            // These must run after ToggleHistory(false). That call sets both overlays to opacity 1
+            ShowTotalMaskSize(false);
+            // These must run after ShowTotalMaskSize(false). That call sets both overlays to opacity 1
             // through a synchronous Invoke on the UI thread, and these lines bring them back to 0
             // so the overlays start hidden.
             LeftOverlay.Opacity = 0;
             RightOverlay.Opacity = 0;
             // The order of these Add calls fixes the child indices. Indices 0 and 1 on each canvas
             // are always the source outer and inner ellipses, and 2 and 3 are the destination
-            // pair. The visibility code in this method and in ShowEffectsHistory relies on that,
+            // pair. The visibility code in this method and in ShowSourceCircles relies on that,
             // so adding or reordering children here shifts what those indices hide and show.
             LeftCanvas.Children.Add(_mViewModel.SourceOuterEllipse);
             LeftCanvas.Children.Add(_mViewModel.SourceInnerEllipse);
@@ -116,7 +114,7 @@ namespace MPO_Editor.Views.Editor
             // With the default false argument this runs the full placement, which positions and
             // colours the source circles once. The lines below then hide the source pair again
             // until it is needed.
-            ShowEffectsHistory(false);
+            ShowSourceCircles(false);
             LeftCanvas.Children[0].Visibility = Visibility.Hidden;
             LeftCanvas.Children[1].Visibility = Visibility.Hidden;
             RightCanvas.Children[0].Visibility = Visibility.Hidden;
@@ -159,13 +157,13 @@ namespace MPO_Editor.Views.Editor
         /// panel. When the history is shown and the list is hovered, it first refreshes the
         /// destination circles.
         /// </summary>
-        private bool RepairMouseEventHandle()
+        private bool IsPointerOverHistory()
         {
             try
             {
                 if (_mViewModel.ShowEffectsHistory)
                 {
-                    if (HistoryListBox.IsMouseOver) ShowEffectsHistory(true);
+                    if (HistoryListBox.IsMouseOver) ShowSourceCircles(true);
                 }
                 // With more than 12 entries, only the list and panel themselves are tested, and
                 // the per-item container walk below is skipped.
@@ -191,7 +189,7 @@ namespace MPO_Editor.Views.Editor
             return HistoryPanel.IsMouseOver;
         }
 
-        private Point ZoomInHandle(MouseEventArgs e)
+        private Point GetCursorPosition(MouseEventArgs e)
         {
             return e.GetPosition(ViewportGrid);
         }
@@ -201,7 +199,7 @@ namespace MPO_Editor.Views.Editor
         /// to points. Y is taken as passed. The arrow is restored when the pixel X is below a third
         /// of the primary screen width, for example 640 on a 1920-wide screen.
         /// </summary>
-        private void ShowControlPositioningHandle(Point pixelCoordinates)
+        private void MoveCursorImage(Point pixelCoordinates)
         {
             var pos = _mViewModel.GetPositionInPixels(Mouse.GetPosition(LeftCanvas));
             var deltaPos = _mViewModel.GetPositionInPoints(new Point(pos.X + _mViewModel.ImgParalax, 0));
@@ -218,10 +216,10 @@ namespace MPO_Editor.Views.Editor
         /// TotalMaskSize 80, CloneSize 40, CloneFeatherSize 32 gives an outer top-left of (160,110)
         /// and an inner top-left of (178,130) in pixels, before conversion to points.
         /// </summary>
-        private void ShowEffectsHistory(bool vbnm = false)
+        private void ShowSourceCircles(bool destinationOnly = false)
         {
             SetPreviewCircles();
-            if (vbnm) return;
+            if (destinationOnly) return;
             if (LeftCanvas.Children.Count > 1)
             {
                 LeftCanvas.Children[0].Visibility = Visibility.Visible;
@@ -310,7 +308,7 @@ namespace MPO_Editor.Views.Editor
             Canvas.SetTop(_mViewModel.DestinationInnerEllipse2, location2.Y);
         }
 
-        private Point ShowBrushCombo(object o)
+        private Point GetPositionOnImage(object o)
         {
             // Any argument that is not a MouseEventArgs yields the origin.
             return o as MouseEventArgs == null ? new Point(0, 0) : ((MouseEventArgs)o).GetPosition(LeftImage);
@@ -320,7 +318,7 @@ namespace MPO_Editor.Views.Editor
         /// A non-wheel argument returns 0 and leaves the slider unchanged. Each notch moves the
         /// value by 2, kept within 5 to 99. Example: 98 up gives 99, and 6 down gives 5.
         /// </summary>
-        private double ToggleRepairView(object e)
+        private double WheelCloneSize(object e)
         {
             if (e as MouseWheelEventArgs == null)
             { return 0; }
@@ -335,7 +333,7 @@ namespace MPO_Editor.Views.Editor
             return FeatherSliderRight.Value;
         }
 
-        private void PositionTheControlsHandle()
+        private void ShowImgParalax()
         {
             var sizeToDouble = OffsetSlider.Value;
             // The "0" format rounds to a whole number. Top and bottom labels are always written
@@ -344,14 +342,14 @@ namespace MPO_Editor.Views.Editor
             OffsetLabelRight.Content = "BlurRadiusFormat1: " + sizeToDouble.ToString("0");
         }
 
-        private void ToggleApplyView()
+        private void ShowCloneSize()
         {
             var sizeToDouble = FeatherSlider.Value;
             FeatherLabel.Content = "CloneSizeFormat1: " + sizeToDouble.ToString("0");
             FeatherLabelRight.Content = "CloneSizeFormat1: " + sizeToDouble.ToString("0");
         }
 
-        private void ToggleRepairView()
+        private void ShowCloneFeatherSize()
         {
             var sizeToDouble = StrengthSlider.Value;
             StrengthLabel.Content = "CloneFeatherSizeFormat1: " + sizeToDouble.ToString("0");
@@ -363,7 +361,7 @@ namespace MPO_Editor.Views.Editor
         /// at 60, so a value of 10 places them at 70, 150 and so on up to 470. A true argument also
         /// starts the fade.
         /// </summary>
-        private void ToggleHistory(bool b)
+        private void ShowTotalMaskSize(bool b)
         {
             var blurRadius = ShiftSlider.Value;
             ShiftLabel.Content = "TotalMaskSizeFormat1: " + blurRadius.ToString("0");
@@ -511,13 +509,13 @@ namespace MPO_Editor.Views.Editor
                 CursorImage.Source = StereoCursorService.HandCursor;
         }
 
-        private void ShowBrushCombo()
+        private void ShowSourcePickingOff()
         {
             ToggleButton.ContentTemplate = (DataTemplate)this.Resources["BrushToggleOff"];
             ToggleButtonBottom.ContentTemplate = (DataTemplate)this.Resources["BrushToggleOff"];
         }
 
-        private void ToggleBrushCombo()
+        private void ShowSourcePickingOn()
         {
             HistoryButton.ContentTemplate = (DataTemplate)this.Resources["OffRepair"];
             HistoryButtonBottom.ContentTemplate = (DataTemplate)this.Resources["OffRepair"];
