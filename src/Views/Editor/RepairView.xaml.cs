@@ -294,15 +294,15 @@ namespace MPO_Editor.Views.Editor
         private void SetPreviewCircles()
         {
             var pos = _mViewModel.GetPositionInPixels(Mouse.GetPosition(LeftCanvas));
-            var sourceOuterEllipse = _mViewModel.GetPositionInPoints(new Point(pos.X - _mViewModel.TotalMaskSize / 2, pos.Y - _mViewModel.TotalMaskSize / 2));
-            Canvas.SetLeft(_mViewModel.DestinationOuterEllipse, sourceOuterEllipse.X);
-            Canvas.SetTop(_mViewModel.DestinationOuterEllipse, sourceOuterEllipse.Y);
-            var pixelData21 = _mViewModel.GetPositionInPoints(new Point(pos.X - _mViewModel.CloneSize / 2 - _mViewModel.CloneFeatherSize / 16, pos.Y - _mViewModel.CloneSize / 2));
-            Canvas.SetLeft(_mViewModel.DestinationInnerEllipse, pixelData21.X);
-            Canvas.SetTop(_mViewModel.DestinationInnerEllipse, pixelData21.Y);
-            var sourceOuterEllipse2 = _mViewModel.GetPositionInPoints(new Point(pos.X - _mViewModel.TotalMaskSize / 2 + _mViewModel.ImgParalax, pos.Y - _mViewModel.TotalMaskSize / 2));
-            Canvas.SetLeft(_mViewModel.DestinationOuterEllipse2, sourceOuterEllipse2.X);
-            Canvas.SetTop(_mViewModel.DestinationOuterEllipse2, sourceOuterEllipse2.Y);
+            var outerPosition = _mViewModel.GetPositionInPoints(new Point(pos.X - _mViewModel.TotalMaskSize / 2, pos.Y - _mViewModel.TotalMaskSize / 2));
+            Canvas.SetLeft(_mViewModel.DestinationOuterEllipse, outerPosition.X);
+            Canvas.SetTop(_mViewModel.DestinationOuterEllipse, outerPosition.Y);
+            var innerPosition = _mViewModel.GetPositionInPoints(new Point(pos.X - _mViewModel.CloneSize / 2 - _mViewModel.CloneFeatherSize / 16, pos.Y - _mViewModel.CloneSize / 2));
+            Canvas.SetLeft(_mViewModel.DestinationInnerEllipse, innerPosition.X);
+            Canvas.SetTop(_mViewModel.DestinationInnerEllipse, innerPosition.Y);
+            var outerPosition2 = _mViewModel.GetPositionInPoints(new Point(pos.X - _mViewModel.TotalMaskSize / 2 + _mViewModel.ImgParalax, pos.Y - _mViewModel.TotalMaskSize / 2));
+            Canvas.SetLeft(_mViewModel.DestinationOuterEllipse2, outerPosition2.X);
+            Canvas.SetTop(_mViewModel.DestinationOuterEllipse2, outerPosition2.Y);
             var location2 = _mViewModel.GetPositionInPoints(new Point(pos.X - _mViewModel.CloneSize / 2 - _mViewModel.CloneFeatherSize / 16 +_mViewModel.ImgParalax, pos.Y - _mViewModel.CloneSize / 2));
             Canvas.SetLeft(_mViewModel.DestinationInnerEllipse2, location2.X);
             Canvas.SetTop(_mViewModel.DestinationInnerEllipse2, location2.Y);
@@ -363,15 +363,15 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void ShowTotalMaskSize(bool b)
         {
-            var blurRadius = ShiftSlider.Value;
-            ShiftLabel.Content = "TotalMaskSizeFormat1: " + blurRadius.ToString("0");
-            ShiftLabelRight.Content = "TotalMaskSizeFormat1: " + blurRadius.ToString("0");
-            Canvas.SetLeft(Guideline1, 60 + blurRadius);
-            Canvas.SetLeft(Guideline2, 140 + blurRadius);
-            Canvas.SetLeft(Guideline3, 220 + blurRadius);
-            Canvas.SetLeft(Guideline4, 300 + blurRadius);
-            Canvas.SetLeft(Guideline5, 380 + blurRadius);
-            Canvas.SetLeft(Guideline6, 460 + blurRadius);
+            var maskSize = ShiftSlider.Value;
+            ShiftLabel.Content = "TotalMaskSizeFormat1: " + maskSize.ToString("0");
+            ShiftLabelRight.Content = "TotalMaskSizeFormat1: " + maskSize.ToString("0");
+            Canvas.SetLeft(Guideline1, 60 + maskSize);
+            Canvas.SetLeft(Guideline2, 140 + maskSize);
+            Canvas.SetLeft(Guideline3, 220 + maskSize);
+            Canvas.SetLeft(Guideline4, 300 + maskSize);
+            Canvas.SetLeft(Guideline5, 380 + maskSize);
+            Canvas.SetLeft(Guideline6, 460 + maskSize);
             Application.Current.Dispatcher.Invoke(() =>
             {
                 this.LeftOverlay.Opacity = 1;
