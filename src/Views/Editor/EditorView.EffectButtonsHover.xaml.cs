@@ -13,8 +13,8 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void Exposure_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            EleventhButton.Foreground = YellowBrush;
-            FortySecondButton.Foreground = YellowBrush;
+            ExposureButton.Foreground = YellowBrush;
+            ExposureSecondButton.Foreground = YellowBrush;
             // cursorImage may be null. Then only the button colours change, and the hand image is
             // not shown.
             if (cursorImage != null)
@@ -27,8 +27,8 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void Exposure_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            EleventhButton.Foreground = WhiteBrush;
-            FortySecondButton.Foreground = WhiteBrush;
+            ExposureButton.Foreground = WhiteBrush;
+            ExposureSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.ArrowCursor;
         }
@@ -39,104 +39,104 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void FillLight_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            TwelfthButton.Foreground = YellowBrush;
-            FortyThirdButton.Foreground = YellowBrush;
+            FillLightButton.Foreground = YellowBrush;
+            FillLightSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.HandCursor;
         }
 
         private void FillLight_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            TwelfthButton.Foreground = WhiteBrush;
-            FortyThirdButton.Foreground = WhiteBrush;
+            FillLightButton.Foreground = WhiteBrush;
+            FillLightSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.ArrowCursor;
         }
 
         private void Gamma_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            FifteenthButton.Foreground = YellowBrush;
-            FortySixthButton.Foreground = YellowBrush;
+            GammaButton.Foreground = YellowBrush;
+            GammaSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.HandCursor;
         }
 
         private void Gamma_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            FifteenthButton.Foreground = WhiteBrush;
-            FortySixthButton.Foreground = WhiteBrush;
+            GammaButton.Foreground = WhiteBrush;
+            GammaSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.ArrowCursor;
         }
 
         private void RGBYBalance_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            SixteenthButton.Foreground = YellowBrush;
-            FortySeventhButton.Foreground = YellowBrush;
+            RGBYBalanceButton.Foreground = YellowBrush;
+            RGBYBalanceSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.HandCursor;
         }
 
         private void RGBYBalance_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            SixteenthButton.Foreground = WhiteBrush;
-            FortySeventhButton.Foreground = WhiteBrush;
+            RGBYBalanceButton.Foreground = WhiteBrush;
+            RGBYBalanceSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.ArrowCursor;
         }
 
         private void Crop_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            SeventeenthButton.Foreground = YellowBrush;
-            FortyEighthButton.Foreground = YellowBrush;
+            CropButton.Foreground = YellowBrush;
+            CropSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.HandCursor;
         }
 
         private void Crop_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            SeventeenthButton.Foreground = WhiteBrush;
-            FortyEighthButton.Foreground = WhiteBrush;
+            CropButton.Foreground = WhiteBrush;
+            CropSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.ArrowCursor;
         }
 
         private void SmartCrop_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            EighteenthButton.Foreground = YellowBrush;
-            FortyNinthButton.Foreground = YellowBrush;
+            SmartCropButton.Foreground = YellowBrush;
+            SmartCropSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.HandCursor;
         }
 
         private void SmartCrop_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            EighteenthButton.Foreground = WhiteBrush;
-            FortyNinthButton.Foreground = WhiteBrush;
+            SmartCropButton.Foreground = WhiteBrush;
+            SmartCropSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.ArrowCursor;
         }
 
         private void Rotate_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            NineteenthButton.Foreground = YellowBrush;
-            FiftiethButton.Foreground = YellowBrush;
+            RotateButton.Foreground = YellowBrush;
+            RotateSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.HandCursor;
         }
 
         private void Rotate_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            NineteenthButton.Foreground = WhiteBrush;
-            FiftiethButton.Foreground = WhiteBrush;
+            RotateButton.Foreground = WhiteBrush;
+            RotateSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.ArrowCursor;
         }
 
         private void Sharpen_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            TwentiethButton.Foreground = YellowBrush;
-            FiftyFirstButton.Foreground = YellowBrush;
+            SharpenButton.Foreground = YellowBrush;
+            SharpenSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.HandCursor;
         }
@@ -147,16 +147,16 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void SharpenR_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            TwentiethButton.Foreground = WhiteBrush;
-            FiftyFirstButton.Foreground = WhiteBrush;
+            SharpenButton.Foreground = WhiteBrush;
+            SharpenSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.ArrowCursor;
         }
 
         private void Deblur_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            TwentyFirstButton.Foreground = YellowBrush;
-            FiftySecondButton.Foreground = YellowBrush;
+            DeblurButton.Foreground = YellowBrush;
+            DeblurSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.HandCursor;
         }
@@ -166,72 +166,72 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void DeblurR_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            TwentyFirstButton.Foreground = WhiteBrush;
-            FiftySecondButton.Foreground = WhiteBrush;
+            DeblurButton.Foreground = WhiteBrush;
+            DeblurSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.ArrowCursor;
         }
 
         private void RemoveNoise_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            TwentySecondButton.Foreground = YellowBrush;
-            FiftyThirdButton.Foreground = YellowBrush;
+            RemoveNoiseButton.Foreground = YellowBrush;
+            RemoveNoiseSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.HandCursor;
         }
 
         private void RemoveNoise_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            TwentySecondButton.Foreground = WhiteBrush;
-            FiftyThirdButton.Foreground = WhiteBrush;
+            RemoveNoiseButton.Foreground = WhiteBrush;
+            RemoveNoiseSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.ArrowCursor;
         }
 
         private void Depth_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            TwentyThirdButton.Foreground = YellowBrush;
-            FiftyFourthButton.Foreground = YellowBrush;
+            DepthButton.Foreground = YellowBrush;
+            DepthSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.HandCursor;
         }
 
         private void Depth_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            TwentyThirdButton.Foreground = WhiteBrush;
-            FiftyFourthButton.Foreground = WhiteBrush;
+            DepthButton.Foreground = WhiteBrush;
+            DepthSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.ArrowCursor;
         }
 
         private void HorizontalFix_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            TwentyFourthButton.Foreground = YellowBrush;
-            FiftyFifthButton.Foreground = YellowBrush;
+            VerticalFixButton.Foreground = YellowBrush;
+            VerticalFixSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.HandCursor;
         }
 
         private void HorizontalFix_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            TwentyFourthButton.Foreground = WhiteBrush;
-            FiftyFifthButton.Foreground = WhiteBrush;
+            VerticalFixButton.Foreground = WhiteBrush;
+            VerticalFixSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.ArrowCursor;
         }
 
         private void Repair_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            TwentySixthButton.Foreground = YellowBrush;
-            FiftySeventhButton.Foreground = YellowBrush;
+            RepairButton.Foreground = YellowBrush;
+            RepairSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.HandCursor;
         }
 
         private void Repair_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            TwentySixthButton.Foreground = WhiteBrush;
-            FiftySeventhButton.Foreground = WhiteBrush;
+            RepairButton.Foreground = WhiteBrush;
+            RepairSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.ArrowCursor;
         }
@@ -242,16 +242,16 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void SwapL_OnMouseEnter_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            TwentyFifthButton.Foreground = YellowBrush;
-            FiftySixthButton.Foreground = YellowBrush;
+            SwapButton.Foreground = YellowBrush;
+            SwapSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.HandCursor;
         }
 
         private void SwapL_OnMouseLeave_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            TwentyFifthButton.Foreground = WhiteBrush;
-            FiftySixthButton.Foreground = WhiteBrush;
+            SwapButton.Foreground = WhiteBrush;
+            SwapSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.ArrowCursor;
         }

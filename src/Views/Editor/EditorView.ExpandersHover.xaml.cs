@@ -111,10 +111,10 @@ namespace MPO_Editor.Views.Editor
             // templates.
             if (viewModel.ChangesWereMade == false)
             {
-                ThirdButton.ContentTemplate = (DataTemplate)(Resources["Undo"]);
-                ThirtyFourthButton.ContentTemplate = (DataTemplate)(Resources["Undo"]);
-                FifthButton.ContentTemplate = (DataTemplate)(Resources["UndoRed"]);
-                ThirtySixthButton.ContentTemplate = (DataTemplate)(Resources["UndoRed"]);
+                DiscardButton.ContentTemplate = (DataTemplate)(Resources["Undo"]);
+                DiscardSecondButton.ContentTemplate = (DataTemplate)(Resources["Undo"]);
+                SaveImageAsButton.ContentTemplate = (DataTemplate)(Resources["UndoRed"]);
+                SaveImageAsSecondButton.ContentTemplate = (DataTemplate)(Resources["UndoRed"]);
             }
         }
 
@@ -124,10 +124,10 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void ApplyDefaultContentTemplates()
         {
-            ThirdButton.ContentTemplate = (DataTemplate)(Resources["RedoRed"]);
-            ThirtyFourthButton.ContentTemplate = (DataTemplate)(Resources["RedoRed"]);
-            FifthButton.ContentTemplate = (DataTemplate)(Resources["Redo"]);
-            ThirtySixthButton.ContentTemplate = (DataTemplate)(Resources["Redo"]);
+            DiscardButton.ContentTemplate = (DataTemplate)(Resources["RedoRed"]);
+            DiscardSecondButton.ContentTemplate = (DataTemplate)(Resources["RedoRed"]);
+            SaveImageAsButton.ContentTemplate = (DataTemplate)(Resources["Redo"]);
+            SaveImageAsSecondButton.ContentTemplate = (DataTemplate)(Resources["Redo"]);
         }
     }
 }

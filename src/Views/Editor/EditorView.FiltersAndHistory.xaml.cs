@@ -473,9 +473,9 @@ namespace MPO_Editor.Views.Editor
         private void Exit_OnMouseEnter(object sender, MouseEventArgs e)
         {
             // The same template is set on both exit buttons so they change together on hover.
-            SecondButton.ContentTemplate =
+            ExitEditorButton.ContentTemplate =
                 (DataTemplate)Resources["VisibilityTrue"];
-            ThirtyThirdButton.ContentTemplate =
+            ExitEditorSecondButton.ContentTemplate =
                 (DataTemplate)Resources["VisibilityTrue"];
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.HandCursor;
@@ -483,9 +483,9 @@ namespace MPO_Editor.Views.Editor
 
         private void Exit_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            SecondButton.ContentTemplate =
+            ExitEditorButton.ContentTemplate =
                 (DataTemplate)Resources["VisibilityFalse"];
-            ThirtyThirdButton.ContentTemplate =
+            ExitEditorSecondButton.ContentTemplate =
                 (DataTemplate)Resources["VisibilityFalse"];
             if (cursorImage != null)
                 cursorImage.Source = StereoCursorService.ArrowCursor;

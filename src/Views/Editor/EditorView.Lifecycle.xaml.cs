@@ -66,8 +66,8 @@ namespace MPO_Editor.Views.Editor
             // keep the template set in XAML.
             if (ServiceManager.Resolve<ISettingsService>().Settings.EnviromentSettings.ShowHistogram)
             {
-                SixthButton.ContentTemplate = (DataTemplate)Resources["IterateTmpl2"];
-                ThirtySeventhButton.ContentTemplate = (DataTemplate)Resources["IterateTmpl2"];
+                HistogramButton.ContentTemplate = (DataTemplate)Resources["IterateTmpl2"];
+                HistogramSecondButton.ContentTemplate = (DataTemplate)Resources["IterateTmpl2"];
             }
 
             ServiceManager.Resolve<IParalaxService>().AdjustWindowParalax(ref RootGrid, 5, 6);
@@ -298,8 +298,8 @@ namespace MPO_Editor.Views.Editor
             if(!SecondListBox.IsMouseOver)
             {
                 viewModel.ShowEffectsHistory = false;
-                SeventhButton.ContentTemplate = (DataTemplate)Resources["IterateTmpl1"];
-                ThirtyEighthButton.ContentTemplate = (DataTemplate)Resources["IterateTmpl1"];
+                EffectsHistoryButton.ContentTemplate = (DataTemplate)Resources["IterateTmpl1"];
+                EffectsHistorySecondButton.ContentTemplate = (DataTemplate)Resources["IterateTmpl1"];
 
             }
 
@@ -415,8 +415,8 @@ namespace MPO_Editor.Views.Editor
         {
             viewModel.ShowEffectsHistory = false;
 
-            SeventhButton.ContentTemplate = (DataTemplate)Resources["IterateTmpl1"];
-            ThirtyEighthButton.ContentTemplate = (DataTemplate)Resources["IterateTmpl1"];
+            EffectsHistoryButton.ContentTemplate = (DataTemplate)Resources["IterateTmpl1"];
+            EffectsHistorySecondButton.ContentTemplate = (DataTemplate)Resources["IterateTmpl1"];
         }
 
         private void CollapseAllExpanders()

@@ -107,89 +107,89 @@ public partial class EditorView {
     private void HookLayoutEvents() {
         PresetListBox.MouseEnter += RatioBox_OnMouseEnter;
         PresetListBox.MouseLeave += RatioBox_MouseLeave;
-        FirstButton.MouseEnter += FavoriteEffect_OnMouseEnter;
-        FirstButton.MouseLeave += FavoriteEffect_OnMouseLeave;
-        SecondButton.MouseEnter += Exit_OnMouseEnter;
-        SecondButton.MouseLeave += Exit_OnMouseLeave;
-        ThirdButton.MouseEnter += Discard_OnMouseEnter;
-        ThirdButton.MouseLeave += Discard_OnMouseLeave;
-        FourthButton.MouseEnter += Trash_OnMouseEnter;
-        FourthButton.MouseLeave += Trash_OnMouseLeave;
-        FifthButton.MouseEnter += Save_OnMouseEnter;
-        FifthButton.MouseLeave += Save_OnMouseLeave;
-        SixthButton.MouseEnter += Histogram_OnMouseEnter;
-        SixthButton.MouseLeave += Histogram_OnMouseLeave;
-        SeventhButton.MouseEnter += History_OnMouseEnter;
-        SeventhButton.MouseLeave += History_OnMouseLeave;
-        EighthButton.MouseEnter += Examine_OnMouseEnter;
-        EighthButton.MouseLeave += Examine_OnMouseLeave;
+        FavoriteEffectButton.MouseEnter += FavoriteEffect_OnMouseEnter;
+        FavoriteEffectButton.MouseLeave += FavoriteEffect_OnMouseLeave;
+        ExitEditorButton.MouseEnter += Exit_OnMouseEnter;
+        ExitEditorButton.MouseLeave += Exit_OnMouseLeave;
+        DiscardButton.MouseEnter += Discard_OnMouseEnter;
+        DiscardButton.MouseLeave += Discard_OnMouseLeave;
+        DeleteButton.MouseEnter += Trash_OnMouseEnter;
+        DeleteButton.MouseLeave += Trash_OnMouseLeave;
+        SaveImageAsButton.MouseEnter += Save_OnMouseEnter;
+        SaveImageAsButton.MouseLeave += Save_OnMouseLeave;
+        HistogramButton.MouseEnter += Histogram_OnMouseEnter;
+        HistogramButton.MouseLeave += Histogram_OnMouseLeave;
+        EffectsHistoryButton.MouseEnter += History_OnMouseEnter;
+        EffectsHistoryButton.MouseLeave += History_OnMouseLeave;
+        ExamineImageButton.MouseEnter += Examine_OnMouseEnter;
+        ExamineImageButton.MouseLeave += Examine_OnMouseLeave;
         // A ListBox exposes no CLR ScrollChanged event. The routed ScrollViewer.ScrollChangedEvent
         // bubbling from its inner ScrollViewer has to be caught with AddHandler.
         SecondListBox.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler(EffectsHistoryListBox_ScrollChanged));
         FirstExpander.Expanded += LightExpander_OnExpanded;
         FirstExpander.MouseEnter += LightExpander_OnMouseEnter;
         FirstExpander.MouseLeave += LightExpander_OnMouseLeave;
-        NinthButton.MouseEnter += Brightnes_OnMouseEnter;
-        NinthButton.MouseLeave += Brightnes_OnMouseLeave;
-        TenthButton.MouseEnter += Contrast_OnMouseEnter;
-        TenthButton.MouseLeave += Contrast_OnMouseLeave;
-        EleventhButton.MouseEnter += Exposure_OnMouseEnter;
-        EleventhButton.MouseLeave += Exposure_OnMouseLeave;
-        TwelfthButton.MouseEnter += FillLight_OnMouseEnter;
-        TwelfthButton.MouseLeave += FillLight_OnMouseLeave;
+        BrightnessButton.MouseEnter += Brightnes_OnMouseEnter;
+        BrightnessButton.MouseLeave += Brightnes_OnMouseLeave;
+        ContrastButton.MouseEnter += Contrast_OnMouseEnter;
+        ContrastButton.MouseLeave += Contrast_OnMouseLeave;
+        ExposureButton.MouseEnter += Exposure_OnMouseEnter;
+        ExposureButton.MouseLeave += Exposure_OnMouseLeave;
+        FillLightButton.MouseEnter += FillLight_OnMouseEnter;
+        FillLightButton.MouseLeave += FillLight_OnMouseLeave;
         SecondExpander.Expanded += ColorExpander_OnExpanded;
         SecondExpander.MouseEnter += LColorExpander_OnMouseEnter;
         SecondExpander.MouseLeave += LColorExpander_OnMouseLeave;
-        ThirteenthButton.MouseEnter += Saturation_OnMouseEnter;
-        ThirteenthButton.MouseLeave += Saturation_OnMouseLeave;
-        FourteenthButton.MouseEnter += Vibrance_OnMouseEnter;
-        FourteenthButton.MouseLeave += Vibrance_OnMouseLeave;
-        FifteenthButton.MouseEnter += Gamma_OnMouseEnter;
-        FifteenthButton.MouseLeave += Gamma_OnMouseLeave;
-        SixteenthButton.MouseEnter += RGBYBalance_OnMouseEnter;
-        SixteenthButton.MouseLeave += RGBYBalance_OnMouseLeave;
+        SaturationButton.MouseEnter += Saturation_OnMouseEnter;
+        SaturationButton.MouseLeave += Saturation_OnMouseLeave;
+        VibranceButton.MouseEnter += Vibrance_OnMouseEnter;
+        VibranceButton.MouseLeave += Vibrance_OnMouseLeave;
+        GammaButton.MouseEnter += Gamma_OnMouseEnter;
+        GammaButton.MouseLeave += Gamma_OnMouseLeave;
+        RGBYBalanceButton.MouseEnter += RGBYBalance_OnMouseEnter;
+        RGBYBalanceButton.MouseLeave += RGBYBalance_OnMouseLeave;
         ThirdExpander.Expanded += GeometryExpander_OnExpanded;
         ThirdExpander.MouseEnter += LGeometryExpander_OnMouseEnter;
         ThirdExpander.MouseLeave += LGeometryExpander_OnMouseLeave;
-        SeventeenthButton.MouseEnter += Crop_OnMouseEnter;
-        SeventeenthButton.MouseLeave += Crop_OnMouseLeave;
-        EighteenthButton.MouseEnter += SmartCrop_OnMouseEnter;
-        EighteenthButton.MouseLeave += SmartCrop_OnMouseLeave;
-        NineteenthButton.MouseEnter += Rotate_OnMouseEnter;
-        NineteenthButton.MouseLeave += Rotate_OnMouseLeave;
+        CropButton.MouseEnter += Crop_OnMouseEnter;
+        CropButton.MouseLeave += Crop_OnMouseLeave;
+        SmartCropButton.MouseEnter += SmartCrop_OnMouseEnter;
+        SmartCropButton.MouseLeave += SmartCrop_OnMouseLeave;
+        RotateButton.MouseEnter += Rotate_OnMouseEnter;
+        RotateButton.MouseLeave += Rotate_OnMouseLeave;
         FourthExpander.Expanded += FiltersExpander_OnExpanded;
         FourthExpander.MouseEnter += LFiltersExpander_OnMouseEnter;
         FourthExpander.MouseLeave += LFiltersExpander_OnMouseLeave;
-        TwentiethButton.MouseEnter += Sharpen_OnMouseEnter;
-        TwentiethButton.MouseLeave += SharpenR_OnMouseLeave;
-        TwentyFirstButton.MouseEnter += Deblur_OnMouseEnter;
-        TwentyFirstButton.MouseLeave += DeblurR_OnMouseLeave;
-        TwentySecondButton.MouseEnter += RemoveNoise_OnMouseEnter;
-        TwentySecondButton.MouseLeave += RemoveNoise_OnMouseLeave;
+        SharpenButton.MouseEnter += Sharpen_OnMouseEnter;
+        SharpenButton.MouseLeave += SharpenR_OnMouseLeave;
+        DeblurButton.MouseEnter += Deblur_OnMouseEnter;
+        DeblurButton.MouseLeave += DeblurR_OnMouseLeave;
+        RemoveNoiseButton.MouseEnter += RemoveNoise_OnMouseEnter;
+        RemoveNoiseButton.MouseLeave += RemoveNoise_OnMouseLeave;
         FifthExpander.Expanded += _3DExpander_OnExpanded;
         FifthExpander.MouseEnter += L3DExpander_OnMouseEnter;
         FifthExpander.MouseLeave += L3DExpander_OnMouseLeave;
-        TwentyThirdButton.MouseEnter += Depth_OnMouseEnter;
-        TwentyThirdButton.MouseLeave += Depth_OnMouseLeave;
-        TwentyFourthButton.MouseEnter += HorizontalFix_OnMouseEnter;
-        TwentyFourthButton.MouseLeave += HorizontalFix_OnMouseLeave;
-        TwentyFifthButton.MouseEnter += SwapL_OnMouseEnter_OnMouseEnter;
-        TwentyFifthButton.MouseLeave += SwapL_OnMouseLeave_OnMouseLeave;
+        DepthButton.MouseEnter += Depth_OnMouseEnter;
+        DepthButton.MouseLeave += Depth_OnMouseLeave;
+        VerticalFixButton.MouseEnter += HorizontalFix_OnMouseEnter;
+        VerticalFixButton.MouseLeave += HorizontalFix_OnMouseLeave;
+        SwapButton.MouseEnter += SwapL_OnMouseEnter_OnMouseEnter;
+        SwapButton.MouseLeave += SwapL_OnMouseLeave_OnMouseLeave;
         SixthExpander.Expanded += RepairExpander_OnExpanded;
         SixthExpander.MouseEnter += LRepairExpander_OnMouseEnter;
         SixthExpander.MouseLeave += LRepairExpander_OnMouseLeave;
-        TwentySixthButton.MouseEnter += Repair_OnMouseEnter;
-        TwentySixthButton.MouseLeave += Repair_OnMouseLeave;
-        TwentySeventhButton.MouseEnter += Undo_OnMouseEnter;
-        TwentySeventhButton.MouseLeave += UndoL_OnMouseLeave;
-        TwentyEighthButton.MouseEnter += Reset_OnMouseEnter;
-        TwentyEighthButton.MouseLeave += Reset_OnMouseLeave;
-        TwentyNinthButton.MouseEnter += Apply_OnMouseEnter;
-        TwentyNinthButton.MouseLeave += Apply_OnMouseLeave;
-        ThirtiethButton.MouseEnter += Previous_OnMouseEnter;
-        ThirtiethButton.MouseLeave += Previous_OnMouseLeave;
-        ThirtyFirstButton.MouseEnter += Next_OnMouseEnter;
-        ThirtyFirstButton.MouseLeave += Next_OnMouseLeave;
+        RepairButton.MouseEnter += Repair_OnMouseEnter;
+        RepairButton.MouseLeave += Repair_OnMouseLeave;
+        UndoEffectButton.MouseEnter += Undo_OnMouseEnter;
+        UndoEffectButton.MouseLeave += UndoL_OnMouseLeave;
+        ResetEffectButton.MouseEnter += Reset_OnMouseEnter;
+        ResetEffectButton.MouseLeave += Reset_OnMouseLeave;
+        ApplyEffectButton.MouseEnter += Apply_OnMouseEnter;
+        ApplyEffectButton.MouseLeave += Apply_OnMouseLeave;
+        PreviousImageButton.MouseEnter += Previous_OnMouseEnter;
+        PreviousImageButton.MouseLeave += Previous_OnMouseLeave;
+        NextImageButton.MouseEnter += Next_OnMouseEnter;
+        NextImageButton.MouseLeave += Next_OnMouseLeave;
         // ThirdListBox reuses the PresetListBox hover handlers. Those handlers always animate
         // PresetListBox, so hovering either list expands or collapses PresetListBox.
         ThirdListBox.MouseEnter += RatioBox_OnMouseEnter;
@@ -236,11 +236,11 @@ public partial class EditorView {
     private void Crop_OnMouseEnter(object sender, MouseEventArgs e) {
         // Every hover handler clones the named application storyboard, so several buttons can
         // animate from the same resource at once without sharing a running instance.
-        SeventeenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        CropButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Crop_OnMouseLeave(object sender, MouseEventArgs e) {
-        SeventeenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        CropButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void RatioBox_OnMouseEnter(object sender, MouseEventArgs e) {
@@ -260,11 +260,11 @@ public partial class EditorView {
     #region Smart Crop
 
     private void SmartCrop_OnMouseEnter(object sender, MouseEventArgs e) {
-        EighteenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        SmartCropButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void SmartCrop_OnMouseLeave(object sender, MouseEventArgs e) {
-        EighteenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        SmartCropButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     #endregion
@@ -272,11 +272,11 @@ public partial class EditorView {
     #region Rotate
 
     private void Rotate_OnMouseEnter(object sender, MouseEventArgs e) {
-        NineteenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        RotateButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Rotate_OnMouseLeave(object sender, MouseEventArgs e) {
-        NineteenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        RotateButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     #endregion
@@ -284,35 +284,35 @@ public partial class EditorView {
     #region Brightness
 
     private void Brightnes_OnMouseEnter(object sender, MouseEventArgs e) {
-        NinthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        BrightnessButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Brightnes_OnMouseLeave(object sender, MouseEventArgs e) {
-        NinthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        BrightnessButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void Contrast_OnMouseEnter(object sender, MouseEventArgs e) {
-        TenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        ContrastButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Contrast_OnMouseLeave(object sender, MouseEventArgs e) {
-        TenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        ContrastButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void Exposure_OnMouseEnter(object sender, MouseEventArgs e) {
-        EleventhButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        ExposureButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Exposure_OnMouseLeave(object sender, MouseEventArgs e) {
-        EleventhButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        ExposureButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void FillLight_OnMouseEnter(object sender, MouseEventArgs e) {
-        TwelfthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        FillLightButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void FillLight_OnMouseLeave(object sender, MouseEventArgs e) {
-        TwelfthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        FillLightButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     /// <summary>
@@ -338,35 +338,35 @@ public partial class EditorView {
     }
 
     private void Saturation_OnMouseEnter(object sender, MouseEventArgs e) {
-        ThirteenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        SaturationButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Saturation_OnMouseLeave(object sender, MouseEventArgs e) {
-        ThirteenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        SaturationButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void Vibrance_OnMouseEnter(object sender, MouseEventArgs e) {
-        FourteenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        VibranceButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Vibrance_OnMouseLeave(object sender, MouseEventArgs e) {
-        FourteenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        VibranceButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void Gamma_OnMouseEnter(object sender, MouseEventArgs e) {
-        FifteenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        GammaButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Gamma_OnMouseLeave(object sender, MouseEventArgs e) {
-        FifteenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        GammaButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void RGBYBalance_OnMouseEnter(object sender, MouseEventArgs e) {
-        SixteenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        RGBYBalanceButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void RGBYBalance_OnMouseLeave(object sender, MouseEventArgs e) {
-        SixteenthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        RGBYBalanceButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void ColorExpander_OnExpanded(object sender, RoutedEventArgs e) {
@@ -410,27 +410,27 @@ public partial class EditorView {
     #region Filters
 
     private void Sharpen_OnMouseEnter(object sender, MouseEventArgs e) {
-        TwentiethButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        SharpenButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void SharpenR_OnMouseLeave(object sender, MouseEventArgs e) {
-        TwentiethButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        SharpenButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void Deblur_OnMouseEnter(object sender, MouseEventArgs e) {
-        TwentyFirstButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        DeblurButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void DeblurR_OnMouseLeave(object sender, MouseEventArgs e) {
-        TwentyFirstButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        DeblurButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void RemoveNoise_OnMouseEnter(object sender, MouseEventArgs e) {
-        TwentySecondButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        RemoveNoiseButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void RemoveNoise_OnMouseLeave(object sender, MouseEventArgs e) {
-        TwentySecondButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        RemoveNoiseButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void FiltersExpander_OnExpanded(object sender, RoutedEventArgs e) {
@@ -454,27 +454,27 @@ public partial class EditorView {
     #region Depth Map
 
     private void Depth_OnMouseEnter(object sender, MouseEventArgs e) {
-        TwentyThirdButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        DepthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Depth_OnMouseLeave(object sender, MouseEventArgs e) {
-        TwentyThirdButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        DepthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void HorizontalFix_OnMouseEnter(object sender, MouseEventArgs e) {
-        TwentyFourthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        VerticalFixButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void HorizontalFix_OnMouseLeave(object sender, MouseEventArgs e) {
-        TwentyFourthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        VerticalFixButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void SwapL_OnMouseEnter_OnMouseEnter(object sender, MouseEventArgs e) {
-        TwentyFifthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        SwapButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void SwapL_OnMouseLeave_OnMouseLeave(object sender, MouseEventArgs e) {
-        TwentyFifthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        SwapButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void _3DExpander_OnExpanded(object sender, RoutedEventArgs e) {
@@ -498,11 +498,11 @@ public partial class EditorView {
     #region Repair
 
     private void Repair_OnMouseEnter(object sender, MouseEventArgs e) {
-        TwentySixthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        RepairButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Repair_OnMouseLeave(object sender, MouseEventArgs e) {
-        TwentySixthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        RepairButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void RepairExpander_OnExpanded(object sender, RoutedEventArgs e) {
@@ -544,11 +544,11 @@ public partial class EditorView {
     }
 
     private void Undo_OnMouseEnter(object sender, MouseEventArgs e) {
-        TwentySeventhButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        UndoEffectButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void UndoL_OnMouseLeave(object sender, MouseEventArgs e) {
-        TwentySeventhButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        UndoEffectButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     #endregion
@@ -566,35 +566,35 @@ public partial class EditorView {
     #endregion
 
     private void Reset_OnMouseEnter(object sender, MouseEventArgs e) {
-        TwentyEighthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        ResetEffectButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Reset_OnMouseLeave(object sender, MouseEventArgs e) {
-        TwentyEighthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        ResetEffectButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void Apply_OnMouseEnter(object sender, MouseEventArgs e) {
-        TwentyNinthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        ApplyEffectButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Apply_OnMouseLeave(object sender, MouseEventArgs e) {
-        TwentyNinthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        ApplyEffectButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void Previous_OnMouseEnter(object sender, MouseEventArgs e) {
-        ThirtiethButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        PreviousImageButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Previous_OnMouseLeave(object sender, MouseEventArgs e) {
-        ThirtiethButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        PreviousImageButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void Next_OnMouseEnter(object sender, MouseEventArgs e) {
-        ThirtyFirstButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        NextImageButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Next_OnMouseLeave(object sender, MouseEventArgs e) {
-        ThirtyFirstButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        NextImageButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     /// <summary>
@@ -609,67 +609,67 @@ public partial class EditorView {
     #endregion
 
     private void FavoriteEffect_OnMouseEnter(object sender, MouseEventArgs e) {
-       FirstButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+       FavoriteEffectButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void FavoriteEffect_OnMouseLeave(object sender, MouseEventArgs e) {
-        FirstButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        FavoriteEffectButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void Exit_OnMouseEnter(object sender, MouseEventArgs e) {
-        SecondButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        ExitEditorButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Exit_OnMouseLeave(object sender, MouseEventArgs e) {
-        SecondButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        ExitEditorButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void Save_OnMouseEnter(object sender, MouseEventArgs e) {
-        FifthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        SaveImageAsButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Save_OnMouseLeave(object sender, MouseEventArgs e) {
-        FifthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        SaveImageAsButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void Histogram_OnMouseEnter(object sender, MouseEventArgs e) {
-        SixthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        HistogramButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Histogram_OnMouseLeave(object sender, MouseEventArgs e) {
-        SixthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        HistogramButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void History_OnMouseEnter(object sender, MouseEventArgs e) {
-        SeventhButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        EffectsHistoryButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void History_OnMouseLeave(object sender, MouseEventArgs e) {
-        SeventhButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        EffectsHistoryButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void Examine_OnMouseEnter(object sender, MouseEventArgs e) {
-        EighthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        ExamineImageButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Examine_OnMouseLeave(object sender, MouseEventArgs e) {
-        EighthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        ExamineImageButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void Discard_OnMouseEnter(object sender, MouseEventArgs e) {
-        ThirdButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        DiscardButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Discard_OnMouseLeave(object sender, MouseEventArgs e) {
-        ThirdButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        DiscardButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void Trash_OnMouseEnter(object sender, MouseEventArgs e) {
-        FourthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
+        DeleteButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleUp"]).Clone());
     }
 
     private void Trash_OnMouseLeave(object sender, MouseEventArgs e) {
-        FourthButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
+        DeleteButton.BeginStoryboard(((Storyboard) Application.Current.Resources["ScaleDown"]).Clone());
     }
 
     private void SaveForce_OnMouseEnter(object sender, MouseEventArgs e) {

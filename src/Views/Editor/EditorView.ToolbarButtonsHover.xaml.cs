@@ -22,8 +22,8 @@ namespace MPO_Editor.Views.Editor
         {
             // These keys are looked up in this window's own Resources and its merged dictionaries,
             // not in application resources. Each entry must be a DataTemplate, or the cast throws.
-            FourthButton.ContentTemplate = (DataTemplate)Resources["Red_DeleteButton"];
-            ThirtyFifthButton.ContentTemplate = (DataTemplate)Resources["Red_DeleteButton"];
+            DeleteButton.ContentTemplate = (DataTemplate)Resources["Red_DeleteButton"];
+            DeleteSecondButton.ContentTemplate = (DataTemplate)Resources["Red_DeleteButton"];
 
             // cursorImage can be null when this runs. Then only the cursor swap is skipped; the
             // icon change above still applies.
@@ -35,8 +35,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Trash_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            FourthButton.ContentTemplate = (DataTemplate)Resources["Black_DeleteButton"];
-            ThirtyFifthButton.ContentTemplate = (DataTemplate)Resources["Black_DeleteButton"];
+            DeleteButton.ContentTemplate = (DataTemplate)Resources["Black_DeleteButton"];
+            DeleteSecondButton.ContentTemplate = (DataTemplate)Resources["Black_DeleteButton"];
 
             if (cursorImage != null)
             {
@@ -46,8 +46,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Histogram_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            SixthButton.ContentTemplate = (DataTemplate)Resources["Red_HistogramButton"];
-            ThirtySeventhButton.ContentTemplate = (DataTemplate)Resources["Red_HistogramButton"];
+            HistogramButton.ContentTemplate = (DataTemplate)Resources["Red_HistogramButton"];
+            HistogramSecondButton.ContentTemplate = (DataTemplate)Resources["Red_HistogramButton"];
 
             if (cursorImage != null)
             {
@@ -65,8 +65,8 @@ namespace MPO_Editor.Views.Editor
             // keeps marking the histogram as on. Only the hidden state goes back to black.
             if (!settingsService.Settings.EnviromentSettings.ShowHistogram)
             {
-                SixthButton.ContentTemplate = (DataTemplate)Resources["Black_HistogramButton"];
-                ThirtySeventhButton.ContentTemplate = (DataTemplate)Resources["Black_HistogramButton"];
+                HistogramButton.ContentTemplate = (DataTemplate)Resources["Black_HistogramButton"];
+                HistogramSecondButton.ContentTemplate = (DataTemplate)Resources["Black_HistogramButton"];
             }
 
             if (cursorImage != null)
@@ -77,8 +77,8 @@ namespace MPO_Editor.Views.Editor
 
         private void History_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            SeventhButton.ContentTemplate = (DataTemplate)Resources["Red_ShowEditsHistoriesButton"];
-            ThirtyEighthButton.ContentTemplate = (DataTemplate)Resources["Red_ShowEditsHistoriesButton"];
+            EffectsHistoryButton.ContentTemplate = (DataTemplate)Resources["Red_ShowEditsHistoriesButton"];
+            EffectsHistorySecondButton.ContentTemplate = (DataTemplate)Resources["Red_ShowEditsHistoriesButton"];
 
             if (cursorImage != null)
             {
@@ -92,8 +92,8 @@ namespace MPO_Editor.Views.Editor
             // effects history is shown and only turns black when it is hidden.
             if (!viewModel.ShowEffectsHistory)
             {
-                SeventhButton.ContentTemplate = (DataTemplate)Resources["Black_ShowEditsHistoriesButton"];
-                ThirtyEighthButton.ContentTemplate = (DataTemplate)Resources["Black_ShowEditsHistoriesButton"];
+                EffectsHistoryButton.ContentTemplate = (DataTemplate)Resources["Black_ShowEditsHistoriesButton"];
+                EffectsHistorySecondButton.ContentTemplate = (DataTemplate)Resources["Black_ShowEditsHistoriesButton"];
             }
 
             if (cursorImage != null)
@@ -104,8 +104,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Examine_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            EighthButton.ContentTemplate = (DataTemplate)Resources["Red_ExamineButton"];
-            ThirtyNinthButton.ContentTemplate = (DataTemplate)Resources["Red_ExamineButton"];
+            ExamineImageButton.ContentTemplate = (DataTemplate)Resources["Red_ExamineButton"];
+            ExamineImageSecondButton.ContentTemplate = (DataTemplate)Resources["Red_ExamineButton"];
 
             if (cursorImage != null)
             {
@@ -115,8 +115,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Examine_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            EighthButton.ContentTemplate = (DataTemplate)Resources["Black_ExamineButton"];
-            ThirtyNinthButton.ContentTemplate = (DataTemplate)Resources["Black_ExamineButton"];
+            ExamineImageButton.ContentTemplate = (DataTemplate)Resources["Black_ExamineButton"];
+            ExamineImageSecondButton.ContentTemplate = (DataTemplate)Resources["Black_ExamineButton"];
 
             if (cursorImage != null)
             {
@@ -126,8 +126,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Undo_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            TwentySeventhButton.ContentTemplate = (DataTemplate)Resources["Red_Undo_Button"];
-            FiftyEighthButton.ContentTemplate = (DataTemplate)Resources["Red_Undo_Button"];
+            UndoEffectButton.ContentTemplate = (DataTemplate)Resources["Red_Undo_Button"];
+            UndoEffectSecondButton.ContentTemplate = (DataTemplate)Resources["Red_Undo_Button"];
 
             if (cursorImage != null)
             {
@@ -137,8 +137,8 @@ namespace MPO_Editor.Views.Editor
 
         private void UndoL_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            TwentySeventhButton.ContentTemplate = (DataTemplate)Resources["Black_Undo_Button"];
-            FiftyEighthButton.ContentTemplate = (DataTemplate)Resources["Black_Undo_Button"];
+            UndoEffectButton.ContentTemplate = (DataTemplate)Resources["Black_Undo_Button"];
+            UndoEffectSecondButton.ContentTemplate = (DataTemplate)Resources["Black_Undo_Button"];
 
             if (cursorImage != null)
             {
@@ -154,8 +154,8 @@ namespace MPO_Editor.Views.Editor
             {
                 // Discard reuses the Undo_Button templates that the undo pair also uses, so
                 // editing those resources restyles both pairs.
-                ThirdButton.ContentTemplate = (DataTemplate)Resources["Red_Undo_Button"];
-                ThirtyFourthButton.ContentTemplate = (DataTemplate)Resources["Red_Undo_Button"];
+                DiscardButton.ContentTemplate = (DataTemplate)Resources["Red_Undo_Button"];
+                DiscardSecondButton.ContentTemplate = (DataTemplate)Resources["Red_Undo_Button"];
             }
             else
             {
@@ -174,8 +174,8 @@ namespace MPO_Editor.Views.Editor
             // the click), this takes the else branch instead of resetting to Black_SaveAs_Button.
             if (viewModel.ChangesWereMade)
             {
-                ThirdButton.ContentTemplate = (DataTemplate)Resources["Black_Undo_Button"];
-                ThirtyFourthButton.ContentTemplate = (DataTemplate)Resources["Black_Undo_Button"];
+                DiscardButton.ContentTemplate = (DataTemplate)Resources["Black_Undo_Button"];
+                DiscardSecondButton.ContentTemplate = (DataTemplate)Resources["Black_Undo_Button"];
             }
             else
             {
@@ -191,8 +191,8 @@ namespace MPO_Editor.Views.Editor
         {
             if (viewModel.ChangesWereMade)
             {
-                FifthButton.ContentTemplate = (DataTemplate)Resources["Red_SaveAs_Button"];
-                ThirtySixthButton.ContentTemplate = (DataTemplate)Resources["Red_SaveAs_Button"];
+                SaveImageAsButton.ContentTemplate = (DataTemplate)Resources["Red_SaveAs_Button"];
+                SaveImageAsSecondButton.ContentTemplate = (DataTemplate)Resources["Red_SaveAs_Button"];
             }
             else
             {
@@ -208,8 +208,8 @@ namespace MPO_Editor.Views.Editor
         {
             if (viewModel.ChangesWereMade)
             {
-                FifthButton.ContentTemplate = (DataTemplate)Resources["Black_SaveAs_Button"];
-                ThirtySixthButton.ContentTemplate = (DataTemplate)Resources["Black_SaveAs_Button"];
+                SaveImageAsButton.ContentTemplate = (DataTemplate)Resources["Black_SaveAs_Button"];
+                SaveImageAsSecondButton.ContentTemplate = (DataTemplate)Resources["Black_SaveAs_Button"];
             }
             else
             {
@@ -223,8 +223,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Reset_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            TwentyEighthButton.ContentTemplate = (DataTemplate)Resources["Red_Reset_Button"];
-            FiftyNinthButton.ContentTemplate = (DataTemplate)Resources["Red_Reset_Button"];
+            ResetEffectButton.ContentTemplate = (DataTemplate)Resources["Red_Reset_Button"];
+            ResetEffectSecondButton.ContentTemplate = (DataTemplate)Resources["Red_Reset_Button"];
 
             if (cursorImage != null)
             {
@@ -234,8 +234,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Reset_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            TwentyEighthButton.ContentTemplate = (DataTemplate)Resources["Black_Reset_Button"];
-            FiftyNinthButton.ContentTemplate = (DataTemplate)Resources["Black_Reset_Button"];
+            ResetEffectButton.ContentTemplate = (DataTemplate)Resources["Black_Reset_Button"];
+            ResetEffectSecondButton.ContentTemplate = (DataTemplate)Resources["Black_Reset_Button"];
 
             if (cursorImage != null)
             {
@@ -245,8 +245,8 @@ namespace MPO_Editor.Views.Editor
 
         private void FavoriteEffect_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            FirstButton.ContentTemplate = (DataTemplate)Resources["Red_FavoriteEffect_Button"];
-            ThirtySecondButton.ContentTemplate = (DataTemplate)Resources["Red_FavoriteEffect_Button"];
+            FavoriteEffectButton.ContentTemplate = (DataTemplate)Resources["Red_FavoriteEffect_Button"];
+            FavoriteEffectSecondButton.ContentTemplate = (DataTemplate)Resources["Red_FavoriteEffect_Button"];
 
             if (cursorImage != null)
             {
@@ -256,8 +256,8 @@ namespace MPO_Editor.Views.Editor
 
         private void FavoriteEffect_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            FirstButton.ContentTemplate = (DataTemplate)Resources["Black_FavoriteEffect_Button"];
-            ThirtySecondButton.ContentTemplate = (DataTemplate)Resources["Black_FavoriteEffect_Button"];
+            FavoriteEffectButton.ContentTemplate = (DataTemplate)Resources["Black_FavoriteEffect_Button"];
+            FavoriteEffectSecondButton.ContentTemplate = (DataTemplate)Resources["Black_FavoriteEffect_Button"];
 
             if (cursorImage != null)
             {
@@ -270,8 +270,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Apply_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            TwentyNinthButton.ContentTemplate = (DataTemplate)Resources["Red_Apply_Button"];
-            SixtiethButton.ContentTemplate = (DataTemplate)Resources["Red_Apply_Button"];
+            ApplyEffectButton.ContentTemplate = (DataTemplate)Resources["Red_Apply_Button"];
+            ApplyEffectSecondButton.ContentTemplate = (DataTemplate)Resources["Red_Apply_Button"];
 
             if (cursorImage != null)
             {
@@ -281,8 +281,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Apply_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            TwentyNinthButton.ContentTemplate = (DataTemplate)Resources["Black_Apply_Button"];
-            SixtiethButton.ContentTemplate = (DataTemplate)Resources["Black_Apply_Button"];
+            ApplyEffectButton.ContentTemplate = (DataTemplate)Resources["Black_Apply_Button"];
+            ApplyEffectSecondButton.ContentTemplate = (DataTemplate)Resources["Black_Apply_Button"];
 
             if (cursorImage != null)
             {
@@ -311,8 +311,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Previous_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            ThirtiethButton.ContentTemplate = (DataTemplate)Resources["Red_PrevButton"];
-            SixtyFirstButton.ContentTemplate = (DataTemplate)Resources["Red_PrevButton"];
+            PreviousImageButton.ContentTemplate = (DataTemplate)Resources["Red_PrevButton"];
+            PreviousImageSecondButton.ContentTemplate = (DataTemplate)Resources["Red_PrevButton"];
 
             if (cursorImage != null)
             {
@@ -322,8 +322,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Previous_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            ThirtiethButton.ContentTemplate = (DataTemplate)Resources["Black_PrevButton"];
-            SixtyFirstButton.ContentTemplate = (DataTemplate)Resources["Black_PrevButton"];
+            PreviousImageButton.ContentTemplate = (DataTemplate)Resources["Black_PrevButton"];
+            PreviousImageSecondButton.ContentTemplate = (DataTemplate)Resources["Black_PrevButton"];
 
             if (cursorImage != null)
             {
@@ -333,8 +333,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Next_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            ThirtyFirstButton.ContentTemplate = (DataTemplate)Resources["Red_NextButton"];
-            SixtySecondButton.ContentTemplate = (DataTemplate)Resources["Red_NextButton"];
+            NextImageButton.ContentTemplate = (DataTemplate)Resources["Red_NextButton"];
+            NextImageSecondButton.ContentTemplate = (DataTemplate)Resources["Red_NextButton"];
 
             if (cursorImage != null)
             {
@@ -344,8 +344,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Next_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            ThirtyFirstButton.ContentTemplate = (DataTemplate)Resources["Black_NextButton"];
-            SixtySecondButton.ContentTemplate = (DataTemplate)Resources["Black_NextButton"];
+            NextImageButton.ContentTemplate = (DataTemplate)Resources["Black_NextButton"];
+            NextImageSecondButton.ContentTemplate = (DataTemplate)Resources["Black_NextButton"];
 
             if (cursorImage != null)
             {
@@ -365,8 +365,8 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void Brightnes_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            NinthButton.Foreground = YellowBrush;
-            FortiethButton.Foreground = YellowBrush;
+            BrightnessButton.Foreground = YellowBrush;
+            BrightnessSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
             {
                 cursorImage.Source = StereoCursorService.HandCursor;
@@ -375,8 +375,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Brightnes_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            NinthButton.Foreground = WhiteBrush;
-            FortiethButton.Foreground = WhiteBrush;
+            BrightnessButton.Foreground = WhiteBrush;
+            BrightnessSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
             {
                 cursorImage.Source = StereoCursorService.ArrowCursor;
@@ -389,8 +389,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Contrast_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            TenthButton.Foreground = YellowBrush;
-            FortyFirstButton.Foreground = YellowBrush;
+            ContrastButton.Foreground = YellowBrush;
+            ContrastSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
             {
                 cursorImage.Source = StereoCursorService.HandCursor;
@@ -399,8 +399,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Contrast_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            TenthButton.Foreground = WhiteBrush;
-            FortyFirstButton.Foreground = WhiteBrush;
+            ContrastButton.Foreground = WhiteBrush;
+            ContrastSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
             {
                 cursorImage.Source = StereoCursorService.ArrowCursor;
@@ -412,8 +412,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Saturation_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            ThirteenthButton.Foreground = YellowBrush;
-            FortyFourthButton.Foreground = YellowBrush;
+            SaturationButton.Foreground = YellowBrush;
+            SaturationSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
             {
                 cursorImage.Source = StereoCursorService.HandCursor;
@@ -422,8 +422,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Saturation_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            ThirteenthButton.Foreground = WhiteBrush;
-            FortyFourthButton.Foreground = WhiteBrush;
+            SaturationButton.Foreground = WhiteBrush;
+            SaturationSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
             {
                 cursorImage.Source = StereoCursorService.ArrowCursor;
@@ -435,8 +435,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Vibrance_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            FourteenthButton.Foreground = YellowBrush;
-            FortyFifthButton.Foreground = YellowBrush;
+            VibranceButton.Foreground = YellowBrush;
+            VibranceSecondButton.Foreground = YellowBrush;
             if (cursorImage != null)
             {
                 cursorImage.Source = StereoCursorService.HandCursor;
@@ -445,8 +445,8 @@ namespace MPO_Editor.Views.Editor
 
         private void Vibrance_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            FourteenthButton.Foreground = WhiteBrush;
-            FortyFifthButton.Foreground = WhiteBrush;
+            VibranceButton.Foreground = WhiteBrush;
+            VibranceSecondButton.Foreground = WhiteBrush;
             if (cursorImage != null)
             {
                 cursorImage.Source = StereoCursorService.ArrowCursor;
