@@ -32,43 +32,43 @@ namespace MPO_Editor.Views.Editor
                 DarkHighlightsLabel.Content = DarkHighlightsSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 LightMidtonesSlider.Value = 0;
-                EighteenthLabel.Content = LightMidtonesSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
-                EighteenthSlider.Value = 0;
-                MidtonesLabel.Content = EighteenthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                LightMidtonesLabel.Content = LightMidtonesSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                MidtonesSlider.Value = 0;
+                MidtonesLabel.Content = MidtonesSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 DarkMidtonesSlider.Value = 0;
                 DarkMidtonesLabel.Content = DarkMidtonesSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
-                FifteenthSlider.Value = 0;
-                FourteenthLabel.Content = FifteenthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                ShadowsSlider.Value = 0;
+                ShadowsLabel.Content = ShadowsSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 LightShadowsSlider.Value = 0;
-                FifteenthLabel.Content = LightShadowsSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                LightShadowsLabel.Content = LightShadowsSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
                 BrightnessSlider.Value = 0;
                 // Only the two Brightness value labels get the prefix from resource 8564. The
                 // other brightness labels show the bare number.
                 BrightnessValueLabel.Content = ResourceStrings.ReadResourceString(8564) + BrightnessSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
-                FortyFifthSlider.Value = 0;
-                FortyThirdLabel.Content = FortyFifthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                HighlightsRangeSlider.Value = 0;
+                HighlightsSecondLabel.Content = HighlightsRangeSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
                 DarkHighlightsRangeSlider.Value = 0;
                 DarkHighlightsSecondLabel.Content = DarkHighlightsRangeSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
-                FortyThirdSlider.Value = 0;
-                FortyFirstLabel.Content = FortyThirdSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
-                FortySecondSlider.Value = 0;
-                FortiethLabel.Content = FortySecondSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                LightMidtonesRangeSlider.Value = 0;
+                LightMidtonesSecondLabel.Content = LightMidtonesRangeSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                MidtonesRangeSlider.Value = 0;
+                MidtonesSecondLabel.Content = MidtonesRangeSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 DarkMidtonesRangeSlider.Value = 0;
                 DarkMidtonesSecondLabel.Content = DarkMidtonesRangeSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
-                FortiethSlider.Value = 0;
-                LightShadowsSecondLabel.Content = FortiethSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                LightShadowsRangeSlider.Value = 0;
+                LightShadowsSecondLabel.Content = LightShadowsRangeSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 ShadowsRangeSlider.Value = 0;
                 ShadowsSecondLabel.Content = ShadowsRangeSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
-                ThirtyEighthSlider.Value = 0;
+                BrightnessSecondarySlider.Value = 0;
                 // Uses the same prefix as BrightnessValueLabel so both brightness readouts are
                 // built the same way.
-                BrightnessSecondaryLabel.Content = ResourceStrings.ReadResourceString(8564) + ThirtyEighthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                BrightnessSecondaryLabel.Content = ResourceStrings.ReadResourceString(8564) + BrightnessSecondarySlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 // This must stay after every slider above is zeroed, so the effect is re-applied
                 // from the reset values. The sender is null, so the handler must not depend on it.
@@ -104,11 +104,11 @@ namespace MPO_Editor.Views.Editor
         {
             if (viewModel.EffectIsInitialized())
             {
-                // The slider is read once and written to both labels, so both show FirstSlider's
-                // value. TwentySixthSlider is not read here.
-                double value = FirstSlider.Value;
-                FirstLabel.Content = ResourceStrings.ReadResourceString(8592) + value.ToString(ResourceStrings.ReadResourceString(7274));
-                TwentyFifthLabel.Content = ResourceStrings.ReadResourceString(8592) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                // The slider is read once and written to both labels, so both show GammaSlider's
+                // value. GammaSecondSlider is not read here.
+                double value = GammaSlider.Value;
+                GammaLabel.Content = ResourceStrings.ReadResourceString(8592) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                GammaSecondLabel.Content = ResourceStrings.ReadResourceString(8592) + value.ToString(ResourceStrings.ReadResourceString(7274));
             }
         }
 
@@ -123,10 +123,10 @@ namespace MPO_Editor.Views.Editor
 
                 // The label is built after the assignment, so it reflects the stored value,
                 // including any coercion.
-                FirstSlider.Value = 0;
-                FirstLabel.Content = ResourceStrings.ReadResourceString(8592) + FirstSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
-                TwentySixthSlider.Value = 0;
-                TwentyFifthLabel.Content = ResourceStrings.ReadResourceString(8592) + TwentySixthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                GammaSlider.Value = 0;
+                GammaLabel.Content = ResourceStrings.ReadResourceString(8592) + GammaSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                GammaSecondSlider.Value = 0;
+                GammaSecondLabel.Content = ResourceStrings.ReadResourceString(8592) + GammaSecondSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 // Must stay after both sliders are zeroed so the re-apply sees the reset values.
                 GammaSelector_OnApplyOptionsChanged(null, new ApplyOptionsEventArgs()
@@ -151,10 +151,10 @@ namespace MPO_Editor.Views.Editor
         {
             if (viewModel.EffectIsInitialized())
             {
-                // Both labels are filled from SecondSlider alone.
-                double value = SecondSlider.Value;
-                SecondLabel.Content = ResourceStrings.ReadResourceString(8607) + value.ToString(ResourceStrings.ReadResourceString(7274));
-                TwentySixthLabel.Content = ResourceStrings.ReadResourceString(8607) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                // Both labels are filled from ContrastSlider alone.
+                double value = ContrastSlider.Value;
+                ContrastLabel.Content = ResourceStrings.ReadResourceString(8607) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                ContrastSecondLabel.Content = ResourceStrings.ReadResourceString(8607) + value.ToString(ResourceStrings.ReadResourceString(7274));
             }
         }
 
@@ -167,10 +167,10 @@ namespace MPO_Editor.Views.Editor
             if (ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect is ContrastAdjuster)
             {/*Contrast*/
 
-                SecondSlider.Value = 0;
-                SecondLabel.Content = ResourceStrings.ReadResourceString(8607) + SecondSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
-                TwentySeventhSlider.Value = 0;
-                TwentySixthLabel.Content = ResourceStrings.ReadResourceString(8607) + TwentySeventhSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                ContrastSlider.Value = 0;
+                ContrastLabel.Content = ResourceStrings.ReadResourceString(8607) + ContrastSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                ContrastSecondSlider.Value = 0;
+                ContrastSecondLabel.Content = ResourceStrings.ReadResourceString(8607) + ContrastSecondSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 ContrastSelector_OnApplyOptionsChanged(null, new ApplyOptionsEventArgs()
                 {
@@ -194,10 +194,10 @@ namespace MPO_Editor.Views.Editor
         {
             if (viewModel.EffectIsInitialized())
             {
-                // Both labels are filled from SixthSlider alone.
-                double value = SixthSlider.Value;
-                SixthLabel.Content = ResourceStrings.ReadResourceString(8628) + value.ToString(ResourceStrings.ReadResourceString(7274));
-                ThirtiethLabel.Content = ResourceStrings.ReadResourceString(8628) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                // Both labels are filled from FillLightSlider alone.
+                double value = FillLightSlider.Value;
+                FillLightLabel.Content = ResourceStrings.ReadResourceString(8628) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                FillLightSecondLabel.Content = ResourceStrings.ReadResourceString(8628) + value.ToString(ResourceStrings.ReadResourceString(7274));
             }
         }
 
@@ -209,10 +209,10 @@ namespace MPO_Editor.Views.Editor
             if (ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect is FillLightAdjuster)
             {/*Fill Light*/
 
-                SixthSlider.Value = 0;
-                SixthLabel.Content = ResourceStrings.ReadResourceString(8628) + SixthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
-                ThirtyFirstSlider.Value = 0;
-                ThirtiethLabel.Content = ResourceStrings.ReadResourceString(8628) + ThirtyFirstSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                FillLightSlider.Value = 0;
+                FillLightLabel.Content = ResourceStrings.ReadResourceString(8628) + FillLightSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                FillLightSecondSlider.Value = 0;
+                FillLightSecondLabel.Content = ResourceStrings.ReadResourceString(8628) + FillLightSecondSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 FillLightSelector_OnApplyOptionsChanged(null, new ApplyOptionsEventArgs()
                 {
@@ -236,10 +236,10 @@ namespace MPO_Editor.Views.Editor
         {
             if (viewModel.EffectIsInitialized())
             {
-                // Both labels are filled from ThirdSlider alone.
-                double value = ThirdSlider.Value;
-                ThirdLabel.Content = ResourceStrings.ReadResourceString(8653) + value.ToString(ResourceStrings.ReadResourceString(7274));
-                TwentySeventhLabel.Content = ResourceStrings.ReadResourceString(8653) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                // Both labels are filled from ExposureSlider alone.
+                double value = ExposureSlider.Value;
+                ExposureLabel.Content = ResourceStrings.ReadResourceString(8653) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                ExposureSecondLabel.Content = ResourceStrings.ReadResourceString(8653) + value.ToString(ResourceStrings.ReadResourceString(7274));
             }
         }
 
@@ -251,10 +251,10 @@ namespace MPO_Editor.Views.Editor
             if (ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect is ExposureAdjuster)
             {/*Exposure*/
 
-                ThirdSlider.Value = 0;
-                ThirdLabel.Content = ResourceStrings.ReadResourceString(8653) + ThirdSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
-                TwentyEighthSlider.Value = 0;
-                TwentySeventhLabel.Content = ResourceStrings.ReadResourceString(8653) + TwentyEighthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                ExposureSlider.Value = 0;
+                ExposureLabel.Content = ResourceStrings.ReadResourceString(8653) + ExposureSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                ExposureSecondSlider.Value = 0;
+                ExposureSecondLabel.Content = ResourceStrings.ReadResourceString(8653) + ExposureSecondSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 ExposureSelector_OnApplyOptionsChanged(null, new ApplyOptionsEventArgs()
                 {
@@ -278,10 +278,10 @@ namespace MPO_Editor.Views.Editor
         {
             if (viewModel.EffectIsInitialized())
             {
-                // Both labels are filled from FourthSlider alone.
-                double value = FourthSlider.Value;
-                FourthLabel.Content = ResourceStrings.ReadResourceString(8674) + value.ToString(ResourceStrings.ReadResourceString(7274));
-                TwentyEighthLabel.Content = ResourceStrings.ReadResourceString(8674) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                // Both labels are filled from SaturationSlider alone.
+                double value = SaturationSlider.Value;
+                SaturationLabel.Content = ResourceStrings.ReadResourceString(8674) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                SaturationSecondLabel.Content = ResourceStrings.ReadResourceString(8674) + value.ToString(ResourceStrings.ReadResourceString(7274));
             }
         }
 
@@ -293,10 +293,10 @@ namespace MPO_Editor.Views.Editor
             if (ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect is SaturationAdjuster)
             {/*Saturation*/
 
-                FourthSlider.Value = 0;
-                FourthLabel.Content = ResourceStrings.ReadResourceString(8674) + FourthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
-                TwentyNinthSlider.Value = 0;
-                TwentyEighthLabel.Content = ResourceStrings.ReadResourceString(8674) + TwentyNinthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                SaturationSlider.Value = 0;
+                SaturationLabel.Content = ResourceStrings.ReadResourceString(8674) + SaturationSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                SaturationSecondSlider.Value = 0;
+                SaturationSecondLabel.Content = ResourceStrings.ReadResourceString(8674) + SaturationSecondSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 SaturationSelector_OnApplyOptionsChanged(null, new ApplyOptionsEventArgs()
                 {
@@ -320,10 +320,10 @@ namespace MPO_Editor.Views.Editor
         {
             if (viewModel.EffectIsInitialized())
             {
-                // Both labels are filled from FifthSlider alone.
-                double value = FifthSlider.Value;
-                FifthLabel.Content = ResourceStrings.ReadResourceString(8699) + value.ToString(ResourceStrings.ReadResourceString(7274));
-                TwentyNinthLabel.Content = ResourceStrings.ReadResourceString(8699) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                // Both labels are filled from VibranceSlider alone.
+                double value = VibranceSlider.Value;
+                VibranceLabel.Content = ResourceStrings.ReadResourceString(8699) + value.ToString(ResourceStrings.ReadResourceString(7274));
+                VibranceSecondLabel.Content = ResourceStrings.ReadResourceString(8699) + value.ToString(ResourceStrings.ReadResourceString(7274));
             }
         }
 
@@ -334,10 +334,10 @@ namespace MPO_Editor.Views.Editor
             if (ServiceManager.Resolve<Services.Effects.EffectsProvider.IEffectsProviderService>().CurrentEffect is VibranceAdjuster)
             {/*Vibrance*/
 
-                FifthSlider.Value = 0;
-                FifthLabel.Content = ResourceStrings.ReadResourceString(8699) + FifthSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
-                ThirtiethSlider.Value = 0;
-                TwentyNinthLabel.Content = ResourceStrings.ReadResourceString(8699) + ThirtiethSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                VibranceSlider.Value = 0;
+                VibranceLabel.Content = ResourceStrings.ReadResourceString(8699) + VibranceSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
+                VibranceSecondSlider.Value = 0;
+                VibranceSecondLabel.Content = ResourceStrings.ReadResourceString(8699) + VibranceSecondSlider.Value.ToString(ResourceStrings.ReadResourceString(7274));
 
                 // Must stay after both sliders are zeroed, as in the other resets.
                 VibranceSelector_OnApplyOptionsChanged(null, new ApplyOptionsEventArgs()
@@ -372,9 +372,9 @@ namespace MPO_Editor.Views.Editor
             {
                 // The cast truncates toward zero instead of rounding, so 3.7 shows as 3 and -2.6
                 // as -2. A fractional slider value therefore shows a different number here.
-                int value = (int)TwentyFourthSlider.Value;
-                TwentyThirdLabel.Content = value.ToString(ResourceStrings.ReadResourceString(8587));
-                FortySixthLabel.Content = value.ToString(ResourceStrings.ReadResourceString(8587));
+                int value = (int)BlueSlider.Value;
+                BlueLabel.Content = value.ToString(ResourceStrings.ReadResourceString(8587));
+                BlueSecondLabel.Content = value.ToString(ResourceStrings.ReadResourceString(8587));
             }
         }
 
@@ -383,9 +383,9 @@ namespace MPO_Editor.Views.Editor
             if (viewModel.EffectIsInitialized())
             {
                 // Truncates toward zero like UpdateIntegerLabelsOne, so 4.9 shows as 4.
-                int value = (int)TwentyThirdSlider.Value;
-                TwentySecondLabel.Content = value.ToString(ResourceStrings.ReadResourceString(8587));
-                FortyFifthLabel.Content = value.ToString(ResourceStrings.ReadResourceString(8587));
+                int value = (int)GreenSlider.Value;
+                GreenLabel.Content = value.ToString(ResourceStrings.ReadResourceString(8587));
+                GreenSecondLabel.Content = value.ToString(ResourceStrings.ReadResourceString(8587));
             }
         }
 
@@ -394,9 +394,9 @@ namespace MPO_Editor.Views.Editor
             if (viewModel.EffectIsInitialized())
             {
                 // Truncates toward zero like UpdateIntegerLabelsOne, so -0.5 shows as 0.
-                int value = (int)TwentySecondSlider.Value;
-                TwentyFirstLabel.Content = value.ToString(ResourceStrings.ReadResourceString(8587));
-                FortyFourthLabel.Content = value.ToString(ResourceStrings.ReadResourceString(8587));
+                int value = (int)RedSlider.Value;
+                RedLabel.Content = value.ToString(ResourceStrings.ReadResourceString(8587));
+                RedSecondLabel.Content = value.ToString(ResourceStrings.ReadResourceString(8587));
             }
         }
     }

@@ -284,20 +284,20 @@ namespace MPO_Editor.Views.Editor
                 return;
             }
 
-            // The prefix is added only when both this slider and FortyFifthSlider are
+            // The prefix is added only when both this slider and HighlightsRangeSlider are
             // non-negative. Otherwise the bare number is shown, which carries its own minus when
             // negative. Both labels always show the same text.
             var value = (int)this.HighlightsSlider.Value;
 
-            if (this.HighlightsSlider.Value < 0 || this.FortyFifthSlider.Value < 0)
+            if (this.HighlightsSlider.Value < 0 || this.HighlightsRangeSlider.Value < 0)
             {
                 this.HighlightsLabel.Content = value.ToString();
-                this.FortyThirdLabel.Content = value.ToString();
+                this.HighlightsSecondLabel.Content = value.ToString();
             }
             else
             {
                 this.HighlightsLabel.Content = string.Format("{0}{1}", CStringResources.SignMathPositive, value.ToString());
-                this.FortyThirdLabel.Content = string.Format("{0}{1}", CStringResources.SignMathPositive, value.ToString());
+                this.HighlightsSecondLabel.Content = string.Format("{0}{1}", CStringResources.SignMathPositive, value.ToString());
             }
         }
 
@@ -341,16 +341,16 @@ namespace MPO_Editor.Views.Editor
 
             var value = (int)this.LightMidtonesSlider.Value;
 
-            // This follows the same prefix rule, paired with FortyThirdSlider.
-            if (this.LightMidtonesSlider.Value < 0 || this.FortyThirdSlider.Value < 0)
+            // This follows the same prefix rule, paired with LightMidtonesRangeSlider.
+            if (this.LightMidtonesSlider.Value < 0 || this.LightMidtonesRangeSlider.Value < 0)
             {
-                this.EighteenthLabel.Content = value.ToString();
-                this.FortyFirstLabel.Content = value.ToString();
+                this.LightMidtonesLabel.Content = value.ToString();
+                this.LightMidtonesSecondLabel.Content = value.ToString();
             }
             else
             {
-                this.EighteenthLabel.Content = string.Format("{0}{1}", CStringResources.SignMathPositive, value.ToString());
-                this.FortyFirstLabel.Content = string.Format(
+                this.LightMidtonesLabel.Content = string.Format("{0}{1}", CStringResources.SignMathPositive, value.ToString());
+                this.LightMidtonesSecondLabel.Content = string.Format(
                     "{0}{1}",
                     CStringResources.SignMathPositive,
                     value.ToString());
@@ -367,18 +367,18 @@ namespace MPO_Editor.Views.Editor
                 return;
             }
 
-            var value = (int)this.EighteenthSlider.Value;
+            var value = (int)this.MidtonesSlider.Value;
 
-            // This follows the same prefix rule, paired with FortySecondSlider.
-            if (this.EighteenthSlider.Value < 0 || this.FortySecondSlider.Value < 0)
+            // This follows the same prefix rule, paired with MidtonesRangeSlider.
+            if (this.MidtonesSlider.Value < 0 || this.MidtonesRangeSlider.Value < 0)
             {
                 this.MidtonesLabel.Content = value.ToString();
-                this.FortiethLabel.Content = value.ToString();
+                this.MidtonesSecondLabel.Content = value.ToString();
             }
             else
             {
                 this.MidtonesLabel.Content = string.Format("{0}{1}", CStringResources.SignMathPositive, value.ToString());
-                this.FortiethLabel.Content = string.Format(
+                this.MidtonesSecondLabel.Content = string.Format(
                     "{0}{1}",
                     CStringResources.SignMathPositive,
                     value.ToString());
@@ -425,15 +425,15 @@ namespace MPO_Editor.Views.Editor
 
             var value = (int)this.LightShadowsSlider.Value;
 
-            // This follows the same prefix rule, paired with FortiethSlider.
-            if (this.LightShadowsSlider.Value < 0 || this.FortiethSlider.Value < 0)
+            // This follows the same prefix rule, paired with LightShadowsRangeSlider.
+            if (this.LightShadowsSlider.Value < 0 || this.LightShadowsRangeSlider.Value < 0)
             {
-                this.FifteenthLabel.Content = value.ToString();
+                this.LightShadowsLabel.Content = value.ToString();
                 this.LightShadowsSecondLabel.Content = value.ToString();
             }
             else
             {
-                this.FifteenthLabel.Content = string.Format("{0}{1}", CStringResources.SignMathPositive, value.ToString());
+                this.LightShadowsLabel.Content = string.Format("{0}{1}", CStringResources.SignMathPositive, value.ToString());
                 this.LightShadowsSecondLabel.Content = string.Format(
                     "{0}{1}",
                     CStringResources.SignMathPositive,
@@ -451,17 +451,17 @@ namespace MPO_Editor.Views.Editor
                 return;
             }
 
-            var value = (int)this.FifteenthSlider.Value;
+            var value = (int)this.ShadowsSlider.Value;
 
             // This follows the same prefix rule, paired with ShadowsRangeSlider.
-            if (this.FifteenthSlider.Value < 0 || this.ShadowsRangeSlider.Value < 0)
+            if (this.ShadowsSlider.Value < 0 || this.ShadowsRangeSlider.Value < 0)
             {
-                this.FourteenthLabel.Content = value.ToString();
+                this.ShadowsLabel.Content = value.ToString();
                 this.ShadowsSecondLabel.Content = value.ToString();
             }
             else
             {
-                this.FourteenthLabel.Content = string.Format("{0}{1}", CStringResources.SignMathPositive, value.ToString());
+                this.ShadowsLabel.Content = string.Format("{0}{1}", CStringResources.SignMathPositive, value.ToString());
                 this.ShadowsSecondLabel.Content = string.Format(
                     "{0}{1}",
                     CStringResources.SignMathPositive,
@@ -513,13 +513,13 @@ namespace MPO_Editor.Views.Editor
                 // The current effect is reverted only when all seven tone sliders are more than
                 // 0.001 away from zero. If any single slider sits at zero, the current effect is
                 // left in place.
-                if (Math.Abs(this.FifteenthSlider.Value) > 0.001)
+                if (Math.Abs(this.ShadowsSlider.Value) > 0.001)
                 {
                     if (Math.Abs(this.LightShadowsSlider.Value) > 0.001)
                     {
                         if (Math.Abs(this.DarkMidtonesSlider.Value) > 0.001)
                         {
-                            if (Math.Abs(this.EighteenthSlider.Value)
+                            if (Math.Abs(this.MidtonesSlider.Value)
                                 > 0.001)
                             {
                                 if (Math.Abs(this.LightMidtonesSlider.Value)
@@ -566,10 +566,10 @@ namespace MPO_Editor.Views.Editor
                         SelectedSpectrum.LightMidtones);
                 }
 
-                if ((int)this.EighteenthSlider.Value != 0)
+                if ((int)this.MidtonesSlider.Value != 0)
                 {
                     eventArg.AddValue(
-                        (int)this.EighteenthSlider.Value,
+                        (int)this.MidtonesSlider.Value,
                         SelectedSpectrum.Midtones);
                 }
 
@@ -587,10 +587,10 @@ namespace MPO_Editor.Views.Editor
                         SelectedSpectrum.LightShadows);
                 }
 
-                if ((int)this.FifteenthSlider.Value != 0)
+                if ((int)this.ShadowsSlider.Value != 0)
                 {
                     eventArg.AddValue(
-                        (int)this.FifteenthSlider.Value,
+                        (int)this.ShadowsSlider.Value,
                         SelectedSpectrum.Shadows);
                 }
 

@@ -32,9 +32,9 @@ namespace MPO_Editor.Views.Editor
 
             // The yellow value is truncated to an integer and shown on both labels, e.g. 12.8
             // shows as "12".
-            int val = (int)TwentyFifthSlider.Value;
-            TwentyFourthLabel.Content = val.ToString();
-            FortySeventhLabel.Content = val.ToString();
+            int val = (int)YellowSlider.Value;
+            YellowLabel.Content = val.ToString();
+            YellowSecondLabel.Content = val.ToString();
         }
 
         /// <summary>
@@ -50,10 +50,10 @@ namespace MPO_Editor.Views.Editor
             // When all four colour sliders are at zero (within 0.001), the current effect is
             // reverted in the history. The empty settings object is still built and returned
             // afterwards.
-            if (Math.Abs(TwentySecondSlider.Value) < 0.001)
-                if (Math.Abs(TwentyThirdSlider.Value) < 0.001)
-                    if (Math.Abs(TwentyFourthSlider.Value) < 0.001)
-                        if (Math.Abs(TwentyFifthSlider.Value) < 0.001)
+            if (Math.Abs(RedSlider.Value) < 0.001)
+                if (Math.Abs(GreenSlider.Value) < 0.001)
+                    if (Math.Abs(BlueSlider.Value) < 0.001)
+                        if (Math.Abs(YellowSlider.Value) < 0.001)
                         {
                             var historyService = ServiceManager.Resolve<IEffectsHistoryService>();
                             historyService.RevertCurrentEffect();
@@ -63,19 +63,19 @@ namespace MPO_Editor.Views.Editor
 
             // The cast truncates toward zero, so a value between -1 and 1 adds nothing, e.g. 0.6
             // becomes 0. Values are added in the order blue, red, green, yellow.
-            int val = (int) TwentyFourthSlider.Value;
+            int val = (int) BlueSlider.Value;
             if (val != 0)
                 result.AddValue(val, ColorType.Blue);
 
-            val = (int) TwentySecondSlider.Value;
+            val = (int) RedSlider.Value;
             if (val != 0)
                 result.AddValue(val, ColorType.Red);
 
-            val = (int) TwentyThirdSlider.Value;
+            val = (int) GreenSlider.Value;
             if (val != 0)
                 result.AddValue(val, ColorType.Green);
 
-            val = (int) TwentyFifthSlider.Value;
+            val = (int) YellowSlider.Value;
             if (val != 0)
                 result.AddValue(val, ColorType.Yellow);
 
@@ -91,29 +91,29 @@ namespace MPO_Editor.Views.Editor
             var effectService = ServiceManager.Resolve<IEffectsProviderService>();
             if (!(effectService.CurrentEffect is RGBYAdjuster))
                 return;
-            TwentySecondSlider.Value = 0;
-            TwentyFirstLabel.Content = TwentySecondSlider.Value.ToString();
+            RedSlider.Value = 0;
+            RedLabel.Content = RedSlider.Value.ToString();
 
-            TwentyThirdSlider.Value = 0;
-            TwentySecondLabel.Content = TwentyThirdSlider.Value.ToString();
+            GreenSlider.Value = 0;
+            GreenLabel.Content = GreenSlider.Value.ToString();
 
-            TwentyFourthSlider.Value = 0;
-            TwentyThirdLabel.Content = TwentyFourthSlider.Value.ToString();
+            BlueSlider.Value = 0;
+            BlueLabel.Content = BlueSlider.Value.ToString();
 
-            TwentyFifthSlider.Value = 0;
-            TwentyFourthLabel.Content = TwentyFifthSlider.Value.ToString();
+            YellowSlider.Value = 0;
+            YellowLabel.Content = YellowSlider.Value.ToString();
 
-            FortySixthSlider.Value = 0;
-            FortyFourthLabel.Content = FortySixthSlider.Value.ToString();
+            RedSecondSlider.Value = 0;
+            RedSecondLabel.Content = RedSecondSlider.Value.ToString();
 
-            FortySeventhSlider.Value = 0;
-            FortyFifthLabel.Content = FortySeventhSlider.Value.ToString();
+            GreenSecondSlider.Value = 0;
+            GreenSecondLabel.Content = GreenSecondSlider.Value.ToString();
 
-            FortyEighthSlider.Value = 0;
-            FortySixthLabel.Content = FortyEighthSlider.Value.ToString();
+            BlueSecondSlider.Value = 0;
+            BlueSecondLabel.Content = BlueSecondSlider.Value.ToString();
 
-            FortyNinthSlider.Value = 0;
-            FortySeventhLabel.Content = FortyNinthSlider.Value.ToString();
+            YellowSecondSlider.Value = 0;
+            YellowSecondLabel.Content = YellowSecondSlider.Value.ToString();
 
             RGBYSelector_OnApplyOptionsChanged(null,
                new ApplyOptionsEventArgs { Option = ApplyOptions.Both });
@@ -143,7 +143,7 @@ namespace MPO_Editor.Views.Editor
             var effectService = ServiceManager.Resolve<IEffectsProviderService>();
             if (!(effectService.CurrentEffect is RotateEffect))
                 return;
-            EighthSlider.Value = 0;
+            RotationSlider.Value = 0;
             FirstStepper.CurrentValue = 0;
             // Labels are rebuilt as prefix, number, suffix, e.g. prefix "", 0 and suffix "°" give
             // "0°".
@@ -175,10 +175,10 @@ namespace MPO_Editor.Views.Editor
 
             // The slider value is scaled by 100 and truncated for a square size label, e.g. 0.157
             // gives "15x15".
-            int val = (int)(TwelfthSlider.Value * 100);
+            int val = (int)(SharpnessSlider.Value * 100);
 
-            EleventhLabel.Content = string.Format("{0}x{0}", val);
-            ThirtySecondLabel.Content = string.Format("{0}x{0}", val);
+            SharpnessLabel.Content = string.Format("{0}x{0}", val);
+            SharpnessSecondLabel.Content = string.Format("{0}x{0}", val);
         }
 
         private void ResetSharpnessSettings()
@@ -186,12 +186,12 @@ namespace MPO_Editor.Views.Editor
             var effectService = ServiceManager.Resolve<IEffectsProviderService>();
             if (!(effectService.CurrentEffect is SharpnessAdjuster))
                 return;
-            TwelfthSlider.Value = 0;
+            SharpnessSlider.Value = 0;
             // This fixed text is written directly, not computed from the slider value.
-            EleventhLabel.Content = "10x10";
+            SharpnessLabel.Content = "10x10";
 
-            ThirtyFourthSlider.Value = 0;
-            ThirtySecondLabel.Content = "10x10";
+            SharpnessSecondSlider.Value = 0;
+            SharpnessSecondLabel.Content = "10x10";
 
             SharpnessSelector_OnApplyOptionsChanged(null,
                 new ApplyOptionsEventArgs { Option = ApplyOptions.Both });
@@ -211,10 +211,10 @@ namespace MPO_Editor.Views.Editor
                 return;
 
             // Same scaling as sharpness, e.g. 0.2 gives "20x20".
-            int val = (int)(EleventhSlider.Value *100);
+            int val = (int)(DeblurSlider.Value *100);
 
-            TenthLabel.Content = string.Format("{0}x{0}", val);
-            ThirtyFourthLabel.Content = string.Format("{0}x{0}", val);
+            DeblurLabel.Content = string.Format("{0}x{0}", val);
+            DeblurSecondLabel.Content = string.Format("{0}x{0}", val);
         }
 
         private void ResetDeblurSettings()
@@ -222,11 +222,11 @@ namespace MPO_Editor.Views.Editor
             var effectService = ServiceManager.Resolve<IEffectsProviderService>();
             if (!(effectService.CurrentEffect is DeblurAdjuster))
                 return;
-            EleventhSlider.Value = 0;
-            TenthLabel.Content = "10x10";
+            DeblurSlider.Value = 0;
+            DeblurLabel.Content = "10x10";
 
-            ThirtySixthSlider.Value = 0;
-            ThirtyFourthLabel.Content = "10x10";
+            DeblurSecondSlider.Value = 0;
+            DeblurSecondLabel.Content = "10x10";
 
             DeblurSelector_OnApplyOptionsChanged(null,
                 new ApplyOptionsEventArgs { Option = ApplyOptions.Both });
@@ -245,10 +245,10 @@ namespace MPO_Editor.Views.Editor
             if (!viewModel.EffectIsInitialized())
                 return;
 
-            int val = (int)(ThirteenthSlider.Value * 100);
+            int val = (int)(NoiseCancelationSlider.Value * 100);
 
-            TwelfthLabel.Content = string.Format("{0}x{0}", val);
-            ThirtyFifthLabel.Content = string.Format("{0}x{0}", val);
+            NoiseCancelationLabel.Content = string.Format("{0}x{0}", val);
+            NoiseCancelationSecondLabel.Content = string.Format("{0}x{0}", val);
         }
 
         private void ResetDenoiseSettings()
@@ -256,12 +256,12 @@ namespace MPO_Editor.Views.Editor
             var effectService = ServiceManager.Resolve<IEffectsProviderService>();
             if (!(effectService.CurrentEffect is NoiseCancelingAdjuster))
                 return;
-            ThirteenthSlider.Value = 0;
+            NoiseCancelationSlider.Value = 0;
             // "0x0" is what NoiseCancelationValueChanged produces for a slider value of 0.
-            TwelfthLabel.Content = "0x0";
+            NoiseCancelationLabel.Content = "0x0";
 
-            ThirtySeventhSlider.Value = 0;
-            ThirtyFifthLabel.Content = "0x0";
+            NoiseCancelationSecondSlider.Value = 0;
+            NoiseCancelationSecondLabel.Content = "0x0";
 
             NoiseCancelationSelector_OnApplyOptionsChanged(null,
                 new ApplyOptionsEventArgs { Option = ApplyOptions.Both });
@@ -272,9 +272,9 @@ namespace MPO_Editor.Views.Editor
             if (!viewModel.EffectIsInitialized())
                 return;
 
-            int val = (int)NinthSlider.Value;
-            EighthLabel.Content = string.Format("{0}%", val);
-            ThirtyFirstLabel.Content = string.Format("{0}%", val);
+            int val = (int)DepthSlider.Value;
+            DepthLabel.Content = string.Format("{0}%", val);
+            DepthSecondLabel.Content = string.Format("{0}%", val);
         }
 
         private void ResetColorCorrectionSettings()
@@ -282,7 +282,7 @@ namespace MPO_Editor.Views.Editor
             var effectService = ServiceManager.Resolve<IEffectsProviderService>();
             if (!(effectService.CurrentEffect is DepthEffect))
                 return;
-            NinthSlider.Value = 0;
+            DepthSlider.Value = 0;
             // Refreshes the labels through the preview handler. That handler returns early when no
             // effect is initialized, so the labels then keep their old text.
             ColorCorrectionPreviewChanged();
@@ -293,10 +293,10 @@ namespace MPO_Editor.Views.Editor
             if (!viewModel.EffectIsInitialized())
                 return;
 
-            int val = (int)TenthSlider.Value;
+            int val = (int)VerticalFixSlider.Value;
 
-            NinthLabel.Content = string.Format("{0}%", val);
-            ThirtyThirdLabel.Content = string.Format("{0}%", val);
+            VerticalFixLabel.Content = string.Format("{0}%", val);
+            VerticalFixSecondLabel.Content = string.Format("{0}%", val);
         }
 
         private void ResetDebayerSettings()
@@ -304,7 +304,7 @@ namespace MPO_Editor.Views.Editor
             var effectService = ServiceManager.Resolve<IEffectsProviderService>();
             if (!(effectService.CurrentEffect is VerticalParalaxFixEffect))
                 return;
-            TenthSlider.Value = 0;
+            VerticalFixSlider.Value = 0;
             DebayerPreviewChanged();
         }
 

@@ -137,31 +137,31 @@ namespace MPO_Editor.Views.Editor
             // Selectors are wired in pairs with one handler per effect; for example, Ninth and
             // Twentieth both drive sharpness. Adding a selector for an effect means adding it here
             // and to that handler's Sync calls.
-            NinthSelector.OnApplyOptionsChanged += SharpnessSelector_OnApplyOptionsChanged;
-            TwentiethSelector.OnApplyOptionsChanged += SharpnessSelector_OnApplyOptionsChanged;
-            EighthSelector.OnApplyOptionsChanged += DeblurSelector_OnApplyOptionsChanged;
-            TwentyFirstSelector.OnApplyOptionsChanged += DeblurSelector_OnApplyOptionsChanged;
+            SharpnessSelector.OnApplyOptionsChanged += SharpnessSelector_OnApplyOptionsChanged;
+            SharpnessSecondSelector.OnApplyOptionsChanged += SharpnessSelector_OnApplyOptionsChanged;
+            DeblurSelector.OnApplyOptionsChanged += DeblurSelector_OnApplyOptionsChanged;
+            DeblurSecondSelector.OnApplyOptionsChanged += DeblurSelector_OnApplyOptionsChanged;
 
-            TenthSelector.OnApplyOptionsChanged += NoiseCancelationSelector_OnApplyOptionsChanged;
-            TwentySecondSelector.OnApplyOptionsChanged += NoiseCancelationSelector_OnApplyOptionsChanged;
-            SeventhSelector.OnApplyOptionsChanged += RotationSelector_OnApplyOptionsChanged;
-            NineteenthSelector.OnApplyOptionsChanged += RotationSelector_OnApplyOptionsChanged;
-            EleventhSelector.OnApplyOptionsChanged += BrightnessSelector_OnApplyOptionsChanged;
-            TwentyThirdSelector.OnApplyOptionsChanged += BrightnessSelector_OnApplyOptionsChanged;
-            SecondSelector.OnApplyOptionsChanged += ContrastSelector_OnApplyOptionsChanged;
-            FourteenthSelector.OnApplyOptionsChanged += ContrastSelector_OnApplyOptionsChanged;
-            ThirdSelector.OnApplyOptionsChanged += ExposureSelector_OnApplyOptionsChanged;
-            FifteenthSelector.OnApplyOptionsChanged += ExposureSelector_OnApplyOptionsChanged;
-            FourthSelector.OnApplyOptionsChanged += SaturationSelector_OnApplyOptionsChanged;
-            SixteenthSelector.OnApplyOptionsChanged += SaturationSelector_OnApplyOptionsChanged;
-            FifthSelector.OnApplyOptionsChanged += VibranceSelector_OnApplyOptionsChanged;
-            SeventeenthSelector.OnApplyOptionsChanged += VibranceSelector_OnApplyOptionsChanged;
-            SixthSelector.OnApplyOptionsChanged += FillLightSelector_OnApplyOptionsChanged;
-            EighteenthSelector.OnApplyOptionsChanged += FillLightSelector_OnApplyOptionsChanged;
-            FirstOptionsSelector.OnApplyOptionsChanged += GammaSelector_OnApplyOptionsChanged;
-            ThirteenthSelector.OnApplyOptionsChanged += GammaSelector_OnApplyOptionsChanged;
-            TwelfthSelector.OnApplyOptionsChanged += RGBYSelector_OnApplyOptionsChanged;
-            TwentyFourthSelector.OnApplyOptionsChanged += RGBYSelector_OnApplyOptionsChanged;
+            NoiseCancelationSelector.OnApplyOptionsChanged += NoiseCancelationSelector_OnApplyOptionsChanged;
+            NoiseCancelationSecondSelector.OnApplyOptionsChanged += NoiseCancelationSelector_OnApplyOptionsChanged;
+            RotationSelector.OnApplyOptionsChanged += RotationSelector_OnApplyOptionsChanged;
+            RotationSecondSelector.OnApplyOptionsChanged += RotationSelector_OnApplyOptionsChanged;
+            BrightnessSelector.OnApplyOptionsChanged += BrightnessSelector_OnApplyOptionsChanged;
+            BrightnessSecondarySelector.OnApplyOptionsChanged += BrightnessSelector_OnApplyOptionsChanged;
+            ContrastSelector.OnApplyOptionsChanged += ContrastSelector_OnApplyOptionsChanged;
+            ContrastSecondSelector.OnApplyOptionsChanged += ContrastSelector_OnApplyOptionsChanged;
+            ExposureSelector.OnApplyOptionsChanged += ExposureSelector_OnApplyOptionsChanged;
+            ExposureSecondSelector.OnApplyOptionsChanged += ExposureSelector_OnApplyOptionsChanged;
+            SaturationSelector.OnApplyOptionsChanged += SaturationSelector_OnApplyOptionsChanged;
+            SaturationSecondSelector.OnApplyOptionsChanged += SaturationSelector_OnApplyOptionsChanged;
+            VibranceSelector.OnApplyOptionsChanged += VibranceSelector_OnApplyOptionsChanged;
+            VibranceSecondSelector.OnApplyOptionsChanged += VibranceSelector_OnApplyOptionsChanged;
+            FillLightSelector.OnApplyOptionsChanged += FillLightSelector_OnApplyOptionsChanged;
+            FillLightSecondSelector.OnApplyOptionsChanged += FillLightSelector_OnApplyOptionsChanged;
+            GammaSelector.OnApplyOptionsChanged += GammaSelector_OnApplyOptionsChanged;
+            GammaSecondSelector.OnApplyOptionsChanged += GammaSelector_OnApplyOptionsChanged;
+            RGBYSelector.OnApplyOptionsChanged += RGBYSelector_OnApplyOptionsChanged;
+            RGBYSecondSelector.OnApplyOptionsChanged += RGBYSelector_OnApplyOptionsChanged;
         }
 
         /// <summary>
@@ -171,8 +171,8 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void NoiseCancelationSelector_OnApplyOptionsChanged(object sender, ApplyOptionsEventArgs args)
         {
-            TenthSelector.Sync(args.Option);
-            TwentySecondSelector.Sync(args.Option);
+            NoiseCancelationSelector.Sync(args.Option);
+            NoiseCancelationSecondSelector.Sync(args.Option);
 
             viewModel.NoiseCancelationViewModel.ChangeApplyOptions(sender, args);
             RefreshIndividualPreviews(args.Option);
@@ -180,8 +180,8 @@ namespace MPO_Editor.Views.Editor
 
         private void SharpnessSelector_OnApplyOptionsChanged(object sender, ApplyOptionsEventArgs args)
         {
-            NinthSelector.Sync(args.Option);
-            TwentiethSelector.Sync(args.Option);
+            SharpnessSelector.Sync(args.Option);
+            SharpnessSecondSelector.Sync(args.Option);
 
             viewModel.SharpenViewModel.ChangeApplyOptions(sender, args);
 
@@ -190,8 +190,8 @@ namespace MPO_Editor.Views.Editor
 
         private void DeblurSelector_OnApplyOptionsChanged(object sender, ApplyOptionsEventArgs args)
         {
-            EighthSelector.Sync(args.Option);
-            TwentyFirstSelector.Sync(args.Option);
+            DeblurSelector.Sync(args.Option);
+            DeblurSecondSelector.Sync(args.Option);
 
             viewModel.DeblurViewModel.ChangeApplyOptions(sender, args);
 
@@ -200,8 +200,8 @@ namespace MPO_Editor.Views.Editor
 
         private void RotationSelector_OnApplyOptionsChanged(object sender, ApplyOptionsEventArgs args)
         {
-            SeventhSelector.Sync(args.Option);
-            NineteenthSelector.Sync(args.Option);
+            RotationSelector.Sync(args.Option);
+            RotationSecondSelector.Sync(args.Option);
 
             viewModel.RotateViewModel.ChangeApplyOptions(sender, args);
 
@@ -210,8 +210,8 @@ namespace MPO_Editor.Views.Editor
 
         private void BrightnessSelector_OnApplyOptionsChanged(object sender, ApplyOptionsEventArgs args)
         {
-            EleventhSelector.Sync(args.Option);
-            TwentyThirdSelector.Sync(args.Option);
+            BrightnessSelector.Sync(args.Option);
+            BrightnessSecondarySelector.Sync(args.Option);
 
             viewModel.BrightnessViewModel.ChangeApplyOptions(sender, args);
 
@@ -220,8 +220,8 @@ namespace MPO_Editor.Views.Editor
 
         private void ContrastSelector_OnApplyOptionsChanged(object sender, ApplyOptionsEventArgs args)
         {
-            SecondSelector.Sync(args.Option);
-            FourteenthSelector.Sync(args.Option);
+            ContrastSelector.Sync(args.Option);
+            ContrastSecondSelector.Sync(args.Option);
 
             viewModel.ContrastViewModel.ChangeApplyOptions(sender, args);
 
@@ -230,8 +230,8 @@ namespace MPO_Editor.Views.Editor
 
         private void ExposureSelector_OnApplyOptionsChanged(object sender, ApplyOptionsEventArgs args)
         {
-            ThirdSelector.Sync(args.Option);
-            FifteenthSelector.Sync(args.Option);
+            ExposureSelector.Sync(args.Option);
+            ExposureSecondSelector.Sync(args.Option);
 
             viewModel.ExposureViewModel.ChangeApplyOptions(sender, args);
 
@@ -240,8 +240,8 @@ namespace MPO_Editor.Views.Editor
 
         private void SaturationSelector_OnApplyOptionsChanged(object sender, ApplyOptionsEventArgs args)
         {
-            FourthSelector.Sync(args.Option);
-            SixteenthSelector.Sync(args.Option);
+            SaturationSelector.Sync(args.Option);
+            SaturationSecondSelector.Sync(args.Option);
 
             viewModel.SaturationViewModel.ChangeApplyOptions(sender, args);
 
@@ -250,8 +250,8 @@ namespace MPO_Editor.Views.Editor
 
         private void VibranceSelector_OnApplyOptionsChanged(object sender, ApplyOptionsEventArgs args)
         {
-            FifthSelector.Sync(args.Option);
-            SeventeenthSelector.Sync(args.Option);
+            VibranceSelector.Sync(args.Option);
+            VibranceSecondSelector.Sync(args.Option);
 
             viewModel.VibranceViewModel.ChangeApplyOptions(sender, args);
 
@@ -260,8 +260,8 @@ namespace MPO_Editor.Views.Editor
 
         private void FillLightSelector_OnApplyOptionsChanged(object sender, ApplyOptionsEventArgs args)
         {
-            SixthSelector.Sync(args.Option);
-            EighteenthSelector.Sync((args.Option));
+            FillLightSelector.Sync(args.Option);
+            FillLightSecondSelector.Sync((args.Option));
 
             viewModel.FillLightViewModel.ChangeApplyOptions(sender, args);
 
@@ -270,8 +270,8 @@ namespace MPO_Editor.Views.Editor
 
         private void GammaSelector_OnApplyOptionsChanged(object sender, ApplyOptionsEventArgs args)
         {
-            FirstOptionsSelector.Sync(args.Option);
-            ThirteenthSelector.Sync(args.Option);
+            GammaSelector.Sync(args.Option);
+            GammaSecondSelector.Sync(args.Option);
 
             viewModel.GammaViewModel.ChangeApplyOptions(sender, args);
 
@@ -280,8 +280,8 @@ namespace MPO_Editor.Views.Editor
 
         private void RGBYSelector_OnApplyOptionsChanged(object sender, ApplyOptionsEventArgs args)
         {
-            TwelfthSelector.Sync(args.Option);
-            TwentyFourthSelector.Sync(args.Option);
+            RGBYSelector.Sync(args.Option);
+            RGBYSecondSelector.Sync(args.Option);
 
             viewModel.RGBYViewModel.ChangeApplyOptions(sender, args);
 
