@@ -258,93 +258,93 @@ namespace MPO_Editor.Views.Editor
 
         /// <summary>
         /// Only one group stays open. CollapseEffectsHistory runs first, then every group except
-        /// SecondExpander is closed. Setting IsExpanded to false raises Collapsed, not Expanded, so
+        /// ColorExpander is closed. Setting IsExpanded to false raises Collapsed, not Expanded, so
         /// this does not re-enter the other OnExpanded handlers.
         /// </summary>
         private void ColorExpander_OnExpanded(object sender, RoutedEventArgs e)
         {
             CollapseEffectsHistory();
-            FirstExpander.IsExpanded = false;
-            ThirdExpander.IsExpanded = false;
-            FourthExpander.IsExpanded = false;
-            FifthExpander.IsExpanded = false;
-            SixthExpander.IsExpanded = false;
+            LightExpander.IsExpanded = false;
+            GeometryExpander.IsExpanded = false;
+            FiltersExpander.IsExpanded = false;
+            ThreeDExpander.IsExpanded = false;
+            RepairExpander.IsExpanded = false;
         }
 
         /// <summary>
-        /// Keeps FirstExpander open and closes SecondExpander through SixthExpander.
+        /// Keeps LightExpander open and closes ColorExpander through RepairExpander.
         /// </summary>
         private void LightExpander_OnExpanded(object sender, RoutedEventArgs e)
         {
             CollapseEffectsHistory();
-            SecondExpander.IsExpanded = false;
-            ThirdExpander.IsExpanded = false;
-            FourthExpander.IsExpanded = false;
-            FifthExpander.IsExpanded = false;
-            SixthExpander.IsExpanded = false;
+            ColorExpander.IsExpanded = false;
+            GeometryExpander.IsExpanded = false;
+            FiltersExpander.IsExpanded = false;
+            ThreeDExpander.IsExpanded = false;
+            RepairExpander.IsExpanded = false;
         }
 
         /// <summary>
-        /// Keeps ThirdExpander open and closes the other five.
+        /// Keeps GeometryExpander open and closes the other five.
         /// </summary>
         private void GeometryExpander_OnExpanded(object sender, RoutedEventArgs e)
         {
             CollapseEffectsHistory();
-            SecondExpander.IsExpanded = false;
-            FirstExpander.IsExpanded = false;
-            FourthExpander.IsExpanded = false;
-            FifthExpander.IsExpanded = false;
-            SixthExpander.IsExpanded = false;
+            ColorExpander.IsExpanded = false;
+            LightExpander.IsExpanded = false;
+            FiltersExpander.IsExpanded = false;
+            ThreeDExpander.IsExpanded = false;
+            RepairExpander.IsExpanded = false;
         }
 
         /// <summary>
-        /// Keeps SixthExpander open. This is the only list here that closes FifthExpander while
-        /// leaving SixthExpander open.
+        /// Keeps RepairExpander open. This is the only list here that closes ThreeDExpander while
+        /// leaving RepairExpander open.
         /// </summary>
         private void RepairExpander_OnExpanded(object sender, RoutedEventArgs e)
         {
             CollapseEffectsHistory();
-            SecondExpander.IsExpanded = false;
-            FirstExpander.IsExpanded = false;
-            FourthExpander.IsExpanded = false;
-            ThirdExpander.IsExpanded = false;
-            FifthExpander.IsExpanded = false;
+            ColorExpander.IsExpanded = false;
+            LightExpander.IsExpanded = false;
+            FiltersExpander.IsExpanded = false;
+            GeometryExpander.IsExpanded = false;
+            ThreeDExpander.IsExpanded = false;
         }
 
         /// <summary>
-        /// Keeps FourthExpander open and closes the other five.
+        /// Keeps FiltersExpander open and closes the other five.
         /// </summary>
         private void FiltersExpander_OnExpanded(object sender, RoutedEventArgs e)
         {
             CollapseEffectsHistory();
-            SecondExpander.IsExpanded = false;
-            FirstExpander.IsExpanded = false;
-            ThirdExpander.IsExpanded = false;
-            FifthExpander.IsExpanded = false;
-            SixthExpander.IsExpanded = false;
+            ColorExpander.IsExpanded = false;
+            LightExpander.IsExpanded = false;
+            GeometryExpander.IsExpanded = false;
+            ThreeDExpander.IsExpanded = false;
+            RepairExpander.IsExpanded = false;
         }
 
         /// <summary>
-        /// Keeps FifthExpander open and closes the other five.
+        /// Keeps ThreeDExpander open and closes the other five.
         /// </summary>
         private void _3DExpander_OnExpanded(object sender, RoutedEventArgs e)
         {
             CollapseEffectsHistory();
-            SecondExpander.IsExpanded = false;
-            FirstExpander.IsExpanded = false;
-            ThirdExpander.IsExpanded = false;
-            FourthExpander.IsExpanded = false;
-            SixthExpander.IsExpanded = false;
+            ColorExpander.IsExpanded = false;
+            LightExpander.IsExpanded = false;
+            GeometryExpander.IsExpanded = false;
+            FiltersExpander.IsExpanded = false;
+            RepairExpander.IsExpanded = false;
         }
 
         /// <summary>
-        /// FirstExpander and SeventhExpander share one hover look, so both get the same header
+        /// LightExpander and LightSecondExpander share one hover look, so both get the same header
         /// template. A missing resource key yields a null template and not an exception.
         /// </summary>
         private void LightExpander_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            FirstExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9469)];
-            SeventhExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9469)];
+            LightExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9469)];
+            LightSecondExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9469)];
 
             // Window.Cursor applies to the whole window, so LightExpander_OnMouseLeave has to set
             // it back. The Hand170 and Hand100 resources must exist and be FrameworkElements, or
@@ -360,7 +360,7 @@ namespace MPO_Editor.Views.Editor
             // When auto-hide is on, hovering opens the group and LightExpander_OnMouseLeave closes
             // it again. The group is open only while the pointer is over it.
             if (viewModel.AutoHideEffectGroups)
-                FirstExpander.IsExpanded = true;
+                LightExpander.IsExpanded = true;
         }
 
         /// <summary>
@@ -369,8 +369,8 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void LightExpander_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            FirstExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9566)];
-            SeventhExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9566)];
+            LightExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9566)];
+            LightSecondExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9566)];
 
             if (viewModel.UseLargerCursor)
                 Cursor = ((FrameworkElement)Resources["Pointer20"]).Cursor;
@@ -383,17 +383,17 @@ namespace MPO_Editor.Views.Editor
             // Closes only when auto-hide is on. A group the user opened with auto-hide off stays
             // open after the pointer leaves.
             if (viewModel.AutoHideEffectGroups)
-                FirstExpander.IsExpanded = false;
+                LightExpander.IsExpanded = false;
         }
 
         /// <summary>
-        /// Same pattern as LightExpander_OnMouseEnter, for the SecondExpander and EighthExpander
+        /// Same pattern as LightExpander_OnMouseEnter, for the ColorExpander and ColorSecondExpander
         /// headers.
         /// </summary>
         private void LColorExpander_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            SecondExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9605)];
-            EighthExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9605)];
+            ColorExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9605)];
+            ColorSecondExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9605)];
 
             if (viewModel.UseLargerCursor)
                 Cursor = ((FrameworkElement)Resources["Hand170"]).Cursor;
@@ -405,17 +405,17 @@ namespace MPO_Editor.Views.Editor
             // Setting IsExpanded to true raises this expander's Expanded event, so any handler
             // attached to it runs as well.
             if (viewModel.AutoHideEffectGroups)
-                SecondExpander.IsExpanded = true;
+                ColorExpander.IsExpanded = true;
         }
 
         /// <summary>
-        /// Must mirror LColorExpander_OnMouseEnter for both headers, or EighthExpander keeps its
+        /// Must mirror LColorExpander_OnMouseEnter for both headers, or ColorSecondExpander keeps its
         /// hover template.
         /// </summary>
         private void LColorExpander_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            SecondExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9656)];
-            EighthExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9656)];
+            ColorExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9656)];
+            ColorSecondExpander.HeaderTemplate = (DataTemplate)Resources[ResourceStrings.ReadResourceString(9656)];
 
             if (viewModel.UseLargerCursor)
                 Cursor = ((FrameworkElement)Resources["Pointer20"]).Cursor;
@@ -426,7 +426,7 @@ namespace MPO_Editor.Views.Editor
                 cursorImage.Source = StereoCursorService.ArrowCursor;
 
             if (viewModel.AutoHideEffectGroups)
-                SecondExpander.IsExpanded = false;
+                ColorExpander.IsExpanded = false;
         }
     }
 }

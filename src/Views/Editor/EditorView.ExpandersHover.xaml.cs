@@ -18,8 +18,8 @@ namespace MPO_Editor.Views.Editor
         {
             // Each group has two expanders that share one header template. Enter and leave must
             // both set both expanders, or the pair shows different arrows.
-            ThirdExpander.HeaderTemplate = (DataTemplate)(Resources["DashArrowRight"]);
-            NinthExpander.HeaderTemplate = (DataTemplate)(Resources["DashArrowRight"]);
+            GeometryExpander.HeaderTemplate = (DataTemplate)(Resources["DashArrowRight"]);
+            GeometrySecondExpander.HeaderTemplate = (DataTemplate)(Resources["DashArrowRight"]);
             // Resources[...] returns null for a missing key, so the .Cursor read would then throw.
             // The cursor comes from a FrameworkElement resource, and the cast fails if the
             // resource is any other kind.
@@ -30,79 +30,79 @@ namespace MPO_Editor.Views.Editor
             if (cursorImage != null) cursorImage.Source = StereoCursorService.HandCursor;
             // With auto-hide off, entering or leaving never changes IsExpanded, so the user's open
             // or closed choice stays as it is.
-            if (viewModel.AutoHideEffectGroups) ThirdExpander.IsExpanded = true;
+            if (viewModel.AutoHideEffectGroups) GeometryExpander.IsExpanded = true;
         }
 
         private void LGeometryExpander_OnMouseLeave(object sender, MouseEventArgs e)
         {
             // Leave uses the "Move" variant of every resource picked on enter. A new group needs
             // both keys defined.
-            ThirdExpander.HeaderTemplate = (DataTemplate)(Resources["DashArrowRightMove"]);
-            NinthExpander.HeaderTemplate = (DataTemplate)(Resources["DashArrowRightMove"]);
+            GeometryExpander.HeaderTemplate = (DataTemplate)(Resources["DashArrowRightMove"]);
+            GeometrySecondExpander.HeaderTemplate = (DataTemplate)(Resources["DashArrowRightMove"]);
             if (viewModel.UseLargerCursor) Cursor = ((FrameworkElement)(Resources["UpCursorMove"])).Cursor;
             else Cursor = ((FrameworkElement)(Resources["RightCursorMove"])).Cursor;
             if (cursorImage != null) cursorImage.Source = StereoCursorService.ArrowCursor;
-            if (viewModel.AutoHideEffectGroups) ThirdExpander.IsExpanded = false;
+            if (viewModel.AutoHideEffectGroups) GeometryExpander.IsExpanded = false;
         }
 
         private void LRepairExpander_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            SixthExpander.HeaderTemplate = (DataTemplate)(Resources["RRightDashArrowRight"]);
-            TwelfthExpander.HeaderTemplate = (DataTemplate)(Resources["RRightDashArrowRight"]);
+            RepairExpander.HeaderTemplate = (DataTemplate)(Resources["RRightDashArrowRight"]);
+            RepairSecondExpander.HeaderTemplate = (DataTemplate)(Resources["RRightDashArrowRight"]);
             if (viewModel.UseLargerCursor) Cursor = ((FrameworkElement)(Resources["UpCursor"])).Cursor;
             else Cursor = ((FrameworkElement)(Resources["RightCursor"])).Cursor;
             if (cursorImage != null) cursorImage.Source = StereoCursorService.HandCursor;
-            if (viewModel.AutoHideEffectGroups) SixthExpander.IsExpanded = true;
+            if (viewModel.AutoHideEffectGroups) RepairExpander.IsExpanded = true;
         }
 
         private void LRepairExpander_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            SixthExpander.HeaderTemplate = (DataTemplate)(Resources["RRightDashArrowRightMove"]);
-            TwelfthExpander.HeaderTemplate = (DataTemplate)(Resources["RRightDashArrowRightMove"]);
+            RepairExpander.HeaderTemplate = (DataTemplate)(Resources["RRightDashArrowRightMove"]);
+            RepairSecondExpander.HeaderTemplate = (DataTemplate)(Resources["RRightDashArrowRightMove"]);
             if (viewModel.UseLargerCursor) Cursor = ((FrameworkElement)(Resources["UpCursorMove"])).Cursor;
             else Cursor = ((FrameworkElement)(Resources["RightCursorMove"])).Cursor;
             if (cursorImage != null) cursorImage.Source = StereoCursorService.ArrowCursor;
-            if (viewModel.AutoHideEffectGroups) SixthExpander.IsExpanded = false;
+            if (viewModel.AutoHideEffectGroups) RepairExpander.IsExpanded = false;
         }
 
         private void LFiltersExpander_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            FourthExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRightDashArrowRight"]);
-            TenthExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRightDashArrowRight"]);
+            FiltersExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRightDashArrowRight"]);
+            FiltersSecondExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRightDashArrowRight"]);
             if (viewModel.UseLargerCursor) Cursor = ((FrameworkElement)(Resources["UpCursor"])).Cursor;
             else Cursor = ((FrameworkElement)(Resources["RightCursor"])).Cursor;
             if (cursorImage != null) cursorImage.Source = StereoCursorService.HandCursor;
-            if (viewModel.AutoHideEffectGroups) FourthExpander.IsExpanded = true;
+            if (viewModel.AutoHideEffectGroups) FiltersExpander.IsExpanded = true;
         }
 
         private void LFiltersExpander_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            FourthExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRightDashArrowRightMove"]);
-            TenthExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRightDashArrowRightMove"]);
+            FiltersExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRightDashArrowRightMove"]);
+            FiltersSecondExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRightDashArrowRightMove"]);
             if (viewModel.UseLargerCursor) Cursor = ((FrameworkElement)(Resources["UpCursorMove"])).Cursor;
             else Cursor = ((FrameworkElement)(Resources["RightCursorMove"])).Cursor;
             if (cursorImage != null) cursorImage.Source = StereoCursorService.ArrowCursor;
-            if (viewModel.AutoHideEffectGroups) FourthExpander.IsExpanded = false;
+            if (viewModel.AutoHideEffectGroups) FiltersExpander.IsExpanded = false;
         }
 
         private void L3DExpander_OnMouseEnter(object sender, MouseEventArgs e)
         {
-            FifthExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRRightDashArrowRight"]);
-            EleventhExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRRightDashArrowRight"]);
+            ThreeDExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRRightDashArrowRight"]);
+            ThreeDSecondExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRRightDashArrowRight"]);
             if (viewModel.UseLargerCursor) Cursor = ((FrameworkElement)(Resources["UpCursor"])).Cursor;
             else Cursor = ((FrameworkElement)(Resources["RightCursor"])).Cursor;
             if (cursorImage != null) cursorImage.Source = StereoCursorService.HandCursor;
-            if (viewModel.AutoHideEffectGroups) FifthExpander.IsExpanded = true;
+            if (viewModel.AutoHideEffectGroups) ThreeDExpander.IsExpanded = true;
         }
 
         private void L3DExpander_OnMouseLeave(object sender, MouseEventArgs e)
         {
-            FifthExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRRightDashArrowRightMove"]);
-            EleventhExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRRightDashArrowRightMove"]);
+            ThreeDExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRRightDashArrowRightMove"]);
+            ThreeDSecondExpander.HeaderTemplate = (DataTemplate)(Resources["RRRRRightDashArrowRightMove"]);
             if (viewModel.UseLargerCursor) Cursor = ((FrameworkElement)(Resources["UpCursorMove"])).Cursor;
             else Cursor = ((FrameworkElement)(Resources["RightCursorMove"])).Cursor;
             if (cursorImage != null) cursorImage.Source = StereoCursorService.ArrowCursor;
-            if (viewModel.AutoHideEffectGroups) FifthExpander.IsExpanded = false;
+            if (viewModel.AutoHideEffectGroups) ThreeDExpander.IsExpanded = false;
         }
 
         private void ApplyContentTemplatesIfUnchanged()

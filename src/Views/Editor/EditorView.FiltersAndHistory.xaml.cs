@@ -315,26 +315,26 @@ namespace MPO_Editor.Views.Editor
         {
             if (e == null)
                 return;
-            ScrollViewer scroll = ViewSideUtilities.GetScrollViewer(SecondListBox);
+            ScrollViewer scroll = ViewSideUtilities.GetScrollViewer(EffectsHistoryListBox);
             ViewSideUtilities.ScrollIntoView(e, scroll);
-            scroll = ViewSideUtilities.GetScrollViewer(FourthListBox);
+            scroll = ViewSideUtilities.GetScrollViewer(EffectsHistorySecondListBox);
             ViewSideUtilities.ScrollIntoView(e, scroll);
         }
 
         /// <summary>
-        /// Returns the index of the hovered row in SecondListBox, or -1. Rows without a generated
+        /// Returns the index of the hovered row in EffectsHistoryListBox, or -1. Rows without a generated
         /// container give null here and are never matched. If several rows report hover, the last
         /// one wins.
         /// </summary>
         private int GetIndexMouseOnEffect()
         {
             int index = -1;
-            foreach (var item in SecondListBox.Items)
+            foreach (var item in EffectsHistoryListBox.Items)
             {
                 var listBoxItem =
-                    SecondListBox.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
+                    EffectsHistoryListBox.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
                 if (listBoxItem != null && listBoxItem.IsMouseOver)
-                    index = SecondListBox.Items.IndexOf(item);
+                    index = EffectsHistoryListBox.Items.IndexOf(item);
             }
             return index;
         }
@@ -345,16 +345,16 @@ namespace MPO_Editor.Views.Editor
             {
                 ((Button)sender).ContentTemplate = (DataTemplate)Resources["HistoryEffectRevertControlDisplayTemplate"];
 
-                // The index found in SecondListBox is used in FourthListBox, so both lists must
+                // The index found in EffectsHistoryListBox is used in EffectsHistorySecondListBox, so both lists must
                 // hold their items in the same order and count.
                 int index = GetIndexMouseOnEffect();
                 // When no hovered row is found, the method returns here, and the cursor image is
                 // not switched to the hand.
                 if (index == -1)
                     return;
-                object item = FourthListBox.Items.GetItemAt(index);
+                object item = EffectsHistorySecondListBox.Items.GetItemAt(index);
                 var listBoxItem =
-                    FourthListBox.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
+                    EffectsHistorySecondListBox.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
                 if (listBoxItem != null)
                 {
                     var button = ViewSideUtilities.GetButton("IconButton", listBoxItem);
@@ -386,9 +386,9 @@ namespace MPO_Editor.Views.Editor
                 // back to the arrow.
                 if (index == -1)
                     return;
-                object item = FourthListBox.Items.GetItemAt(index);
+                object item = EffectsHistorySecondListBox.Items.GetItemAt(index);
                 var listBoxItem =
-                    FourthListBox.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
+                    EffectsHistorySecondListBox.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
                 if (listBoxItem != null)
                 {
                     var button = ViewSideUtilities.GetButton("IconButton", listBoxItem);
@@ -405,14 +405,14 @@ namespace MPO_Editor.Views.Editor
 
         private void ListBoxItem_MouseEnter(object sender, MouseEventArgs e)
         {
-            // Rows are matched by content in SecondListBox and by position in FourthListBox.
-            // GetItemAt throws if FourthListBox has fewer items than that index.
+            // Rows are matched by content in EffectsHistoryListBox and by position in EffectsHistorySecondListBox.
+            // GetItemAt throws if EffectsHistorySecondListBox has fewer items than that index.
             int index =
-                SecondListBox.Items.IndexOf(((ListBoxItem)sender).Content);
+                EffectsHistoryListBox.Items.IndexOf(((ListBoxItem)sender).Content);
             if (index != -1)
             {
-                object item = FourthListBox.Items.GetItemAt(index);
-                var listBoxItem = FourthListBox.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
+                object item = EffectsHistorySecondListBox.Items.GetItemAt(index);
+                var listBoxItem = EffectsHistorySecondListBox.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
                 if (listBoxItem != null)
                 {
                     ListBoxItem parentItem = listBoxItem;
@@ -436,12 +436,12 @@ namespace MPO_Editor.Views.Editor
         private void ListBoxItem_MouseLeave(object sender, MouseEventArgs e)
         {
             int index =
-                SecondListBox.Items.IndexOf(((ListBoxItem)sender).Content);
+                EffectsHistoryListBox.Items.IndexOf(((ListBoxItem)sender).Content);
             if (index != -1)
             {
-                object item = FourthListBox.Items.GetItemAt(index);
+                object item = EffectsHistorySecondListBox.Items.GetItemAt(index);
                 var listBoxItem =
-                    FourthListBox.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
+                    EffectsHistorySecondListBox.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
                 if (listBoxItem != null)
                 {
                     ListBoxItem parentItem = listBoxItem;

@@ -252,9 +252,9 @@ namespace MPO_Editor.Views.Editor
             {
                 // While the pointer is over any of the six expanders, nothing is hidden and the
                 // stored position stays unchanged.
-                if (FirstExpander.IsMouseOver || SecondExpander.IsMouseOver ||
-                    ThirdExpander.IsMouseOver || FourthExpander.IsMouseOver ||
-                    FifthExpander.IsMouseOver || SixthExpander.IsMouseOver)
+                if (LightExpander.IsMouseOver || ColorExpander.IsMouseOver ||
+                    GeometryExpander.IsMouseOver || FiltersExpander.IsMouseOver ||
+                    ThreeDExpander.IsMouseOver || RepairExpander.IsMouseOver)
                 {
                     return;
                 }

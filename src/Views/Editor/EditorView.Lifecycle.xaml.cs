@@ -295,7 +295,7 @@ namespace MPO_Editor.Views.Editor
         /// </summary>
         private void CollapseExpandersNotHovered()
         {
-            if(!SecondListBox.IsMouseOver)
+            if(!EffectsHistoryListBox.IsMouseOver)
             {
                 viewModel.ShowEffectsHistory = false;
                 EffectsHistoryButton.ContentTemplate = (DataTemplate)Resources["IterateTmpl1"];
@@ -303,19 +303,19 @@ namespace MPO_Editor.Views.Editor
 
             }
 
-            if(!SecondExpander.IsMouseOver)
+            if(!ColorExpander.IsMouseOver)
             {
-                SecondExpander.IsExpanded = false;
+                ColorExpander.IsExpanded = false;
             }
 
-            if(!ThirdExpander.IsMouseOver)
+            if(!GeometryExpander.IsMouseOver)
             {
-                ThirdExpander.IsExpanded = false;
+                GeometryExpander.IsExpanded = false;
             }
 
-            if(!FourthExpander.IsMouseOver)
+            if(!FiltersExpander.IsMouseOver)
             {
-                FourthExpander.IsExpanded = false;
+                FiltersExpander.IsExpanded = false;
             }
         }
 
@@ -421,12 +421,12 @@ namespace MPO_Editor.Views.Editor
 
         private void CollapseAllExpanders()
         {
-            SecondExpander.IsExpanded = false;
-            FirstExpander.IsExpanded = false;
-            ThirdExpander.IsExpanded = false;
-            FourthExpander.IsExpanded = false;
-            FifthExpander.IsExpanded = false;
-            SixthExpander.IsExpanded = false;
+            ColorExpander.IsExpanded = false;
+            LightExpander.IsExpanded = false;
+            GeometryExpander.IsExpanded = false;
+            FiltersExpander.IsExpanded = false;
+            ThreeDExpander.IsExpanded = false;
+            RepairExpander.IsExpanded = false;
         }
 
         #endregion

@@ -92,8 +92,8 @@ public partial class EditorView {
 
         // These are set after HookLayoutEvents, so if IsExpanded actually changes, the Expanded
         // handlers fire here. They start an animation only when the mouse is over the expander.
-        FourthExpander.IsExpanded = true;
-        FifthExpander.IsExpanded = true;
+        FiltersExpander.IsExpanded = true;
+        ThreeDExpander.IsExpanded = true;
 
         _originalProcessor = new OriginalProcessor();
         _processorL = new MVPProcessor();
@@ -125,10 +125,10 @@ public partial class EditorView {
         ExamineImageButton.MouseLeave += Examine_OnMouseLeave;
         // A ListBox exposes no CLR ScrollChanged event. The routed ScrollViewer.ScrollChangedEvent
         // bubbling from its inner ScrollViewer has to be caught with AddHandler.
-        SecondListBox.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler(EffectsHistoryListBox_ScrollChanged));
-        FirstExpander.Expanded += LightExpander_OnExpanded;
-        FirstExpander.MouseEnter += LightExpander_OnMouseEnter;
-        FirstExpander.MouseLeave += LightExpander_OnMouseLeave;
+        EffectsHistoryListBox.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler(EffectsHistoryListBox_ScrollChanged));
+        LightExpander.Expanded += LightExpander_OnExpanded;
+        LightExpander.MouseEnter += LightExpander_OnMouseEnter;
+        LightExpander.MouseLeave += LightExpander_OnMouseLeave;
         BrightnessButton.MouseEnter += Brightnes_OnMouseEnter;
         BrightnessButton.MouseLeave += Brightnes_OnMouseLeave;
         ContrastButton.MouseEnter += Contrast_OnMouseEnter;
@@ -137,9 +137,9 @@ public partial class EditorView {
         ExposureButton.MouseLeave += Exposure_OnMouseLeave;
         FillLightButton.MouseEnter += FillLight_OnMouseEnter;
         FillLightButton.MouseLeave += FillLight_OnMouseLeave;
-        SecondExpander.Expanded += ColorExpander_OnExpanded;
-        SecondExpander.MouseEnter += LColorExpander_OnMouseEnter;
-        SecondExpander.MouseLeave += LColorExpander_OnMouseLeave;
+        ColorExpander.Expanded += ColorExpander_OnExpanded;
+        ColorExpander.MouseEnter += LColorExpander_OnMouseEnter;
+        ColorExpander.MouseLeave += LColorExpander_OnMouseLeave;
         SaturationButton.MouseEnter += Saturation_OnMouseEnter;
         SaturationButton.MouseLeave += Saturation_OnMouseLeave;
         VibranceButton.MouseEnter += Vibrance_OnMouseEnter;
@@ -148,36 +148,36 @@ public partial class EditorView {
         GammaButton.MouseLeave += Gamma_OnMouseLeave;
         RGBYBalanceButton.MouseEnter += RGBYBalance_OnMouseEnter;
         RGBYBalanceButton.MouseLeave += RGBYBalance_OnMouseLeave;
-        ThirdExpander.Expanded += GeometryExpander_OnExpanded;
-        ThirdExpander.MouseEnter += LGeometryExpander_OnMouseEnter;
-        ThirdExpander.MouseLeave += LGeometryExpander_OnMouseLeave;
+        GeometryExpander.Expanded += GeometryExpander_OnExpanded;
+        GeometryExpander.MouseEnter += LGeometryExpander_OnMouseEnter;
+        GeometryExpander.MouseLeave += LGeometryExpander_OnMouseLeave;
         CropButton.MouseEnter += Crop_OnMouseEnter;
         CropButton.MouseLeave += Crop_OnMouseLeave;
         SmartCropButton.MouseEnter += SmartCrop_OnMouseEnter;
         SmartCropButton.MouseLeave += SmartCrop_OnMouseLeave;
         RotateButton.MouseEnter += Rotate_OnMouseEnter;
         RotateButton.MouseLeave += Rotate_OnMouseLeave;
-        FourthExpander.Expanded += FiltersExpander_OnExpanded;
-        FourthExpander.MouseEnter += LFiltersExpander_OnMouseEnter;
-        FourthExpander.MouseLeave += LFiltersExpander_OnMouseLeave;
+        FiltersExpander.Expanded += FiltersExpander_OnExpanded;
+        FiltersExpander.MouseEnter += LFiltersExpander_OnMouseEnter;
+        FiltersExpander.MouseLeave += LFiltersExpander_OnMouseLeave;
         SharpenButton.MouseEnter += Sharpen_OnMouseEnter;
         SharpenButton.MouseLeave += SharpenR_OnMouseLeave;
         DeblurButton.MouseEnter += Deblur_OnMouseEnter;
         DeblurButton.MouseLeave += DeblurR_OnMouseLeave;
         RemoveNoiseButton.MouseEnter += RemoveNoise_OnMouseEnter;
         RemoveNoiseButton.MouseLeave += RemoveNoise_OnMouseLeave;
-        FifthExpander.Expanded += _3DExpander_OnExpanded;
-        FifthExpander.MouseEnter += L3DExpander_OnMouseEnter;
-        FifthExpander.MouseLeave += L3DExpander_OnMouseLeave;
+        ThreeDExpander.Expanded += _3DExpander_OnExpanded;
+        ThreeDExpander.MouseEnter += L3DExpander_OnMouseEnter;
+        ThreeDExpander.MouseLeave += L3DExpander_OnMouseLeave;
         DepthButton.MouseEnter += Depth_OnMouseEnter;
         DepthButton.MouseLeave += Depth_OnMouseLeave;
         VerticalFixButton.MouseEnter += HorizontalFix_OnMouseEnter;
         VerticalFixButton.MouseLeave += HorizontalFix_OnMouseLeave;
         SwapButton.MouseEnter += SwapL_OnMouseEnter_OnMouseEnter;
         SwapButton.MouseLeave += SwapL_OnMouseLeave_OnMouseLeave;
-        SixthExpander.Expanded += RepairExpander_OnExpanded;
-        SixthExpander.MouseEnter += LRepairExpander_OnMouseEnter;
-        SixthExpander.MouseLeave += LRepairExpander_OnMouseLeave;
+        RepairExpander.Expanded += RepairExpander_OnExpanded;
+        RepairExpander.MouseEnter += LRepairExpander_OnMouseEnter;
+        RepairExpander.MouseLeave += LRepairExpander_OnMouseLeave;
         RepairButton.MouseEnter += Repair_OnMouseEnter;
         RepairButton.MouseLeave += Repair_OnMouseLeave;
         UndoEffectButton.MouseEnter += Undo_OnMouseEnter;
@@ -190,11 +190,11 @@ public partial class EditorView {
         PreviousImageButton.MouseLeave += Previous_OnMouseLeave;
         NextImageButton.MouseEnter += Next_OnMouseEnter;
         NextImageButton.MouseLeave += Next_OnMouseLeave;
-        // ThirdListBox reuses the PresetListBox hover handlers. Those handlers always animate
+        // PresetSecondListBox reuses the PresetListBox hover handlers. Those handlers always animate
         // PresetListBox, so hovering either list expands or collapses PresetListBox.
-        ThirdListBox.MouseEnter += RatioBox_OnMouseEnter;
-        ThirdListBox.MouseLeave += RatioBox_MouseLeave;
-        FourthListBox.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler(EffectsHistoryListBox_ScrollChanged));
+        PresetSecondListBox.MouseEnter += RatioBox_OnMouseEnter;
+        PresetSecondListBox.MouseLeave += RatioBox_MouseLeave;
+        EffectsHistorySecondListBox.AddHandler(ScrollViewer.ScrollChangedEvent, new ScrollChangedEventHandler(EffectsHistoryListBox_ScrollChanged));
     }
 
     /// <summary>
@@ -320,21 +320,21 @@ public partial class EditorView {
     /// constructor, stays still when the pointer is elsewhere.
     /// </summary>
     private void LightExpander_OnExpanded(object sender, RoutedEventArgs e) {
-        if (FirstExpander.IsMouseOver) {
+        if (LightExpander.IsMouseOver) {
             // Cloning gives this expansion its own storyboard copy, so the Completed handler
             // attaches to that copy alone and never builds up on the shared application resource.
             Storyboard storyboard = ((Storyboard) Application.Current.Resources["RightToLeft"]).Clone();
             storyboard.Completed += Storyboard_Completed;
-            FirstExpander.BeginStoryboard(storyboard);
+            LightExpander.BeginStoryboard(storyboard);
         }
     }
 
     private void LightExpander_OnMouseEnter(object sender, MouseEventArgs e) {
-        FirstExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRight"]).Clone());
+        LightExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRight"]).Clone());
     }
 
     private void LightExpander_OnMouseLeave(object sender, MouseEventArgs e) {
-        FirstExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRightReturn"]).Clone());
+        LightExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRightReturn"]).Clone());
     }
 
     private void Saturation_OnMouseEnter(object sender, MouseEventArgs e) {
@@ -370,19 +370,19 @@ public partial class EditorView {
     }
 
     private void ColorExpander_OnExpanded(object sender, RoutedEventArgs e) {
-        if (SecondExpander.IsMouseOver) {
+        if (ColorExpander.IsMouseOver) {
             Storyboard storyboard = ((Storyboard) Application.Current.Resources["RightToLeft"]).Clone();
             storyboard.Completed += Storyboard_Completed;
-            SecondExpander.BeginStoryboard(storyboard);
+            ColorExpander.BeginStoryboard(storyboard);
         }
     }
 
     private void LColorExpander_OnMouseEnter(object sender, MouseEventArgs e) {
-        SecondExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRight"]).Clone());
+        ColorExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRight"]).Clone());
     }
 
     private void LColorExpander_OnMouseLeave(object sender, MouseEventArgs e) {
-        SecondExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRightReturn"]).Clone());
+        ColorExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRightReturn"]).Clone());
     }
 
     #endregion
@@ -390,19 +390,19 @@ public partial class EditorView {
     #region Transform
 
     private void GeometryExpander_OnExpanded(object sender, RoutedEventArgs e) {
-        if (ThirdExpander.IsMouseOver) {
+        if (GeometryExpander.IsMouseOver) {
             Storyboard storyboard = ((Storyboard) Application.Current.Resources["RightToLeft"]).Clone();
             storyboard.Completed += Storyboard_Completed;
-            ThirdExpander.BeginStoryboard(storyboard);
+            GeometryExpander.BeginStoryboard(storyboard);
         }
     }
 
     private void LGeometryExpander_OnMouseEnter(object sender, MouseEventArgs e) {
-        ThirdExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRight"]).Clone());
+        GeometryExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRight"]).Clone());
     }
 
     private void LGeometryExpander_OnMouseLeave(object sender, MouseEventArgs e) {
-        ThirdExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRightReturn"]).Clone());
+        GeometryExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRightReturn"]).Clone());
     }
 
     #endregion
@@ -434,19 +434,19 @@ public partial class EditorView {
     }
 
     private void FiltersExpander_OnExpanded(object sender, RoutedEventArgs e) {
-        if (FourthExpander.IsMouseOver) {
+        if (FiltersExpander.IsMouseOver) {
             Storyboard storyboard = ((Storyboard) Application.Current.Resources["RightToLeft"]).Clone();
             storyboard.Completed += Storyboard_Completed;
-            FourthExpander.BeginStoryboard(storyboard);
+            FiltersExpander.BeginStoryboard(storyboard);
         }
     }
 
     private void LFiltersExpander_OnMouseEnter(object sender, MouseEventArgs e) {
-        FourthExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRight"]).Clone());
+        FiltersExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRight"]).Clone());
     }
 
     private void LFiltersExpander_OnMouseLeave(object sender, MouseEventArgs e) {
-        FourthExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRightReturn"]).Clone());
+        FiltersExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRightReturn"]).Clone());
     }
 
     #endregion
@@ -478,19 +478,19 @@ public partial class EditorView {
     }
 
     private void _3DExpander_OnExpanded(object sender, RoutedEventArgs e) {
-        if (FifthExpander.IsMouseOver) {
+        if (ThreeDExpander.IsMouseOver) {
             Storyboard storyboard = ((Storyboard) Application.Current.Resources["RightToLeft"]).Clone();
             storyboard.Completed += Storyboard_Completed;
-            FifthExpander.BeginStoryboard(storyboard);
+            ThreeDExpander.BeginStoryboard(storyboard);
         }
     }
 
     private void L3DExpander_OnMouseEnter(object sender, MouseEventArgs e) {
-        FifthExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRight"]).Clone());
+        ThreeDExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRight"]).Clone());
     }
 
     private void L3DExpander_OnMouseLeave(object sender, MouseEventArgs e) {
-        FifthExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRightReturn"]).Clone());
+        ThreeDExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRightReturn"]).Clone());
     }
 
     #endregion
@@ -506,29 +506,29 @@ public partial class EditorView {
     }
 
     private void RepairExpander_OnExpanded(object sender, RoutedEventArgs e) {
-        if (SixthExpander.IsMouseOver) {
+        if (RepairExpander.IsMouseOver) {
             Storyboard storyboard = ((Storyboard) Application.Current.Resources["RightToLeft"]).Clone();
             storyboard.Completed += Storyboard_Completed;
-            SixthExpander.BeginStoryboard(storyboard);
+            RepairExpander.BeginStoryboard(storyboard);
         }
     }
 
     private void LRepairExpander_OnMouseEnter(object sender, MouseEventArgs e) {
-        SixthExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRight"]).Clone());
+        RepairExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRight"]).Clone());
     }
 
     private void LRepairExpander_OnMouseLeave(object sender, MouseEventArgs e) {
-        SixthExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRightReturn"]).Clone());
+        RepairExpander.BeginStoryboard(((Storyboard) Application.Current.Resources["LeftToRightReturn"]).Clone());
     }
 
     #endregion
 
     /// <summary>
-    /// Shared by SecondListBox and FourthListBox, but it only reads SecondListBox.Items.Count,
-    /// whichever list scrolled. An empty SecondListBox leaves UndoBlock unchanged.
+    /// Shared by EffectsHistoryListBox and EffectsHistorySecondListBox, but it only reads EffectsHistoryListBox.Items.Count,
+    /// whichever list scrolled. An empty EffectsHistoryListBox leaves UndoBlock unchanged.
     /// </summary>
     private void EffectsHistoryListBox_ScrollChanged(object sender, ScrollChangedEventArgs e) {
-        if (SecondListBox.Items.Count == 0) {
+        if (EffectsHistoryListBox.Items.Count == 0) {
             return;
         }
         // The cap is checked before the new height is assigned, so the block can end up to one
@@ -540,7 +540,7 @@ public partial class EditorView {
         }
         // This is 15 pixels of padding plus 26 per entry, for example 5 entries give 145. Fewer
         // entries shrink it again as long as the cap has not been reached.
-        UndoBlock.Height = 15 + SecondListBox.Items.Count * 26;
+        UndoBlock.Height = 15 + EffectsHistoryListBox.Items.Count * 26;
     }
 
     private void Undo_OnMouseEnter(object sender, MouseEventArgs e) {
