@@ -46,7 +46,7 @@ namespace MPO_Editor.Views.Editor
             if (!viewModel.EffectIsInitialized())
                 return null;
 
-            var effectService = ServiceManager.Resolve<IEffectsProviderService>();
+            ServiceManager.Resolve<IEffectsProviderService>();
             // When all four colour sliders are at zero (within 0.001), the current effect is
             // reverted in the history. The empty settings object is still built and returned
             // afterwards.

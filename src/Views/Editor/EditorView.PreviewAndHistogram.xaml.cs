@@ -43,12 +43,12 @@ namespace MPO_Editor.Views.Editor
 				// example, 1080 / 1920 = 0.5625.
 				var ratio2 = (double)currentImage.LeftImage.PixelHeight / currentImage.LeftImage.PixelWidth;
 
-				var brush = Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
+				Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 				{
 					FirstImage.ImageBrush(currentImage.LeftImage, ratio2);
 				}));
 
-				var brush2 = Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
+				Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 				{
 					SecondImage.ImageBrush(currentImage.RightImage, ratio2);
 				}));
@@ -57,12 +57,12 @@ namespace MPO_Editor.Views.Editor
 			{
 				var ratio2 = (double)alteredImage.AlteredMpoImage.LeftImage.PixelHeight / alteredImage.AlteredMpoImage.LeftImage.PixelWidth;
 
-				var brush = Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
+				Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 				{
 					FirstImage.ImageBrush(alteredImage.AlteredMpoImage.LeftImage, ratio2);
 				}));
 
-				var brush2 = Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
+				Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 				{
 					SecondImage.ImageBrush(alteredImage.AlteredMpoImage.RightImage, ratio2);
 				}));
@@ -101,12 +101,12 @@ namespace MPO_Editor.Views.Editor
 			{
 				var ratio2 = (double)alteredImage.AlteredMpoImage.LeftImage.PixelHeight / alteredImage.AlteredMpoImage.LeftImage.PixelWidth;
 
-				var brush = Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
+				Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 				{
 					FirstImage.ImageBrush(alteredImage.AlteredMpoImage.LeftImage, ratio2);
 				}));
 
-				var brush2 = Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
+				Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 				{
 					SecondImage.ImageBrush(alteredImage.AlteredMpoImage.RightImage, ratio2);
 				}));
@@ -115,14 +115,14 @@ namespace MPO_Editor.Views.Editor
 			{
 				var ratio2 = (double)effectsHistoryService.GetCurrentImage().LeftImage.PixelHeight / effectsHistoryService.GetCurrentImage().LeftImage.PixelWidth;
 
-				var brush = Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
+				Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 				{
 					// The image is fetched when the queued call runs, not when it is queued, so it
 					// reflects whatever is current at that moment.
 					FirstImage.ImageBrush(effectsHistoryService.GetCurrentImage().LeftImage, ratio2);
 				}));
 
-				var brush2 = Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
+				Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() =>
 				{
 					SecondImage.ImageBrush(effectsHistoryService.GetCurrentImage().RightImage, ratio2);
 				}));
@@ -188,7 +188,7 @@ namespace MPO_Editor.Views.Editor
 			histogramThread.Start(HV);
 			//this code is responsible to avoid blocking the thread when making fast zooms 
 			// unfortunately slows the proccess if called after histogramThread.Start()
-			bool signaled = ResetEvent.WaitOne();
+			ResetEvent.WaitOne();
 
 			return HV;
 		}
