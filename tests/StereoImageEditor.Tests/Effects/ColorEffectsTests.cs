@@ -29,6 +29,9 @@ namespace StereoImageEditor.Tests.Effects
             Assert.Equal((255, 15, 150), Pixel(image.RightImageData, 5));
             Assert.Equal((100, 0, 255), Pixel(new ContrastAdjuster().ApplyEffect(Pair(Flat(4, 4, 100, 0, 255), Flat(4, 4, 1, 2, 3)),
                 new ContrastSettings(0, ApplyOptions.Both), Worker()).LeftImageData, 15));
+            // A small decrease raises no level.
+            Assert.Equal((100, 0, 255), Pixel(new ContrastAdjuster().ApplyEffect(Pair(Flat(4, 4, 100, 0, 255), Flat(4, 4, 1, 2, 3)),
+                new ContrastSettings(-2, ApplyOptions.Both), Worker()).LeftImageData, 15));
         }
 
         [Fact]

@@ -7,8 +7,8 @@ namespace MPO_Editor.Model.Editor.Settings.ColorEffects
     /// <summary>
     /// Maps every pixel level through one linear factor taken from the signed percentage. Positive
     /// changes and zero use 1 + change / 50, so 25 gives 1.5 and level 100 becomes 150, and 0 leaves
-    /// every level as it is. Negative changes use 1.1 + change / 50, so -25 gives 0.6 and level 101
-    /// becomes 60.6, which the cast truncates to 60.
+    /// every level as it is. Negative changes use 1.1 + change / 50, at most 1, so -25 gives 0.6 and
+    /// level 101 becomes 60.6, which the cast truncates to 60, and -1 to -4 raise no level.
     /// </summary>
     public class ContrastSettings : ColorEffectSettings
     {
@@ -58,7 +58,7 @@ namespace MPO_Editor.Model.Editor.Settings.ColorEffects
             else
             {
                 //Computes a double which will be used to decrease the contrast.
-                double _newValue = 1.1 + (double)this.ColorEffectChange / 50;
+                double _newValue = Math.Min(1, 1.1 + (double)this.ColorEffectChange / 50);
 
                 //A for loop is used to itterate over the 256 possible pixel values.
                 for (int _pixelValue = 0; _pixelValue < 256; _pixelValue++)
