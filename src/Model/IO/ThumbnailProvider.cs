@@ -185,8 +185,8 @@ namespace MPO_Editor.Model.IO
             var str = Encoding.UTF8.GetString(cachedValue);
             var parsedResults = str.Split(';');
             // Fewer than ten split parts, that is fewer than nine entries plus the empty trailing
-            // part, is treated as corrupt and gives null.
-            if (parsedResults.Count() < 10)                                                                                     // Too small, corrupted db file
+            // part, gives null: too few to rewrite.
+            if (parsedResults.Count() < 10)                                                                                     // Too small to rewrite
                 return null;
 
             var returnList = new List<ThumbnailWrapper>();
@@ -204,13 +204,15 @@ namespace MPO_Editor.Model.IO
         }
 
         // Rewrites both database files from the entries that can be read back from them,
-        // deleting both files if this fails
+        // deleting both files if this fails; a file of fewer than nine entries is kept as it is
         public void RewriteLocalDB()
         {
             try
             {
                 var leftDBValues = PerformGetAllThumbFromDB(true);
                 var rightDBValues = PerformGetAllThumbFromDB(false);
+                if (leftDBValues == null || rightDBValues == null)
+                    return;
                 // The per-eye locks taken by StoreThumbnailInFile are nested inside this one,
                 // always in the order paired lock, then eye lock.
                 lock (pairedFileAccessLock)                                                                                     // Lock on who else is writing in said file

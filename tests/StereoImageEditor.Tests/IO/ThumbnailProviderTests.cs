@@ -30,6 +30,16 @@ namespace StereoImageEditor.Tests.IO
             });
         }
 
+        [Fact]
+        public void RewritingAStoreOfFewThumbnailsKeepsIt()
+        {
+            WithLeftIndex("ba.mpo:128008:640x480x32bpp;", provider =>
+            {
+                provider.RewriteLocalDB();
+                Assert.True(provider.ThumbnailIsAlreadyStored("ba.mpo", true));
+            });
+        }
+
         private static void WithLeftIndex(string entries, Action<ThumbnailProvider> check)
         {
             var folder = Path.Combine(Path.GetTempPath(), "thumbs-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
