@@ -400,17 +400,20 @@ namespace MPO_Editor.Utils.UserControls
 
         /// <summary>
         /// The animations fade whole layers (both eyes) by their grid's opacity, which the polling
-        /// loop in ShowNextImage checks; this sets the revealed layer's grid to 1.
+        /// loop in ShowNextImage checks; this sets the revealed layer's grid to 1 and the other to
+        /// 0, the values the loop reads when the next fade starts.
         /// </summary>
         private void storyboard_Completed(Object sender, EventArgs args)
         {
             if (_isImageAActive)
             {
                 firstGrid.Opacity = 1;
+                secondGrid.Opacity = 0;
             }
             else
             {
                 secondGrid.Opacity = 1;
+                firstGrid.Opacity = 0;
             }
         }
     }
