@@ -296,8 +296,14 @@ namespace MPO_Editor.ViewModels.Viewer
             else
             {
                 // The image is loaded again from disk so the edits show, and the next image is
-                // recomputed from it.
-                CurrentImage = GenericIO.LoadStereoImage(CurrentImage.ImageName, false);
+                // recomputed from it; the view closes if it can't be loaded.
+                var reloadedImage = GenericIO.LoadStereoImage(CurrentImage.ImageName, false);
+                if (reloadedImage == null)
+                {
+                    OnClosingView();
+                    return;
+                }
+                CurrentImage = reloadedImage;
                 NextImage = GenericIO.GetNextPicture(_imagePath, CurrentImage.ImageName, false);
 
                 _imageView.ShowImage(CurrentImage, NextImage);
