@@ -624,11 +624,11 @@ namespace MPO_Editor.Model.IO
                 }
 
                 string imgName;
-                if (mpoToSave.ImageName.Contains("."))
+                if (mpoToSave.ImageName.Split('\\').Last().Contains("."))
                 {
-                    // The last four characters are dropped as a three-letter extension with its
-                    // dot: "IMG_01.MPO" becomes "IMG_01".
-                    imgName = mpoToSave.ImageName.Substring(0, mpoToSave.ImageName.Length - 4);
+                    // The file name is cut at its last dot: "IMG_01.MPO" becomes "IMG_01", and a
+                    // dot in a folder name is kept.
+                    imgName = mpoToSave.ImageName.Substring(0, mpoToSave.ImageName.LastIndexOf('.'));
                 }
                 else
                 {
