@@ -322,7 +322,7 @@ namespace MPO_Editor.Utils.UserControls
         }
 
         /// <summary>
-        /// Instant switch; the storyboard and its Completed handler are not involved.
+        /// Instant switch, with no storyboard; a finished fade ends here too.
         /// </summary>
         private void ShowImageA()
         {
@@ -400,20 +400,18 @@ namespace MPO_Editor.Utils.UserControls
 
         /// <summary>
         /// The animations fade whole layers (both eyes) by their grid's opacity, which the polling
-        /// loop in ShowNextImage checks; this sets the revealed layer's grid to 1 and the other to
-        /// 0, the values the loop reads when the next fade starts.
+        /// loop in ShowNextImage checks; this leaves the grids as the instant switch does, the
+        /// revealed one at 1 and the other at 0, the values the loop reads when the next fade starts.
         /// </summary>
         private void storyboard_Completed(Object sender, EventArgs args)
         {
             if (_isImageAActive)
             {
-                firstGrid.Opacity = 1;
-                secondGrid.Opacity = 0;
+                ShowImageA();
             }
             else
             {
-                secondGrid.Opacity = 1;
-                firstGrid.Opacity = 0;
+                ShowImageB();
             }
         }
     }
